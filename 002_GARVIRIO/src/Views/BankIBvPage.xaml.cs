@@ -1,0 +1,50 @@
+using GARVIRIO.Helpers;
+using Rg.Plugins.Popup.Services;
+using System;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace GARVIRIO.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class BankIBvPage : ContentPage
+    {
+        public BankIBvPage()
+        {
+            InitializeComponent();
+            indicator.IsVisible = true;
+            indicator.IsRunning = true;
+            var query = "%3FMenu%3Dfalse%3Ftab%3Dibv";
+            // The return path and its query are appended unescaped, so only the pre-encoded query
+            // suffix carries %3F and %3D escapes.
+            var url = string.Format("{0}/Pages/Login.aspx?ReturnUrl=/Dashboard/BankVerification/Verify?id={1}", "https://www.lender.example", Utils.PowerId) + query;
+            MyWebview.Source = url;
+        }
+        protected override void OnAppearing()
+        {
+            // Subscription lives only while the page is visible; OnDisappearing removes it, so
+            // re-appearing does not stack handlers.
+            MessagingCenter.Subscribe<App>(this, "ApplicationRestart", async (sender) =>
+            {
+                await PopupNavigation.Instance.PopAsync();
+            });
+            base.OnAppearing();
+            // Spinner hides after a fixed ten seconds regardless of whether the page has finished
+            // loading.
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                await Task.Delay(10000);
+                indicator.IsVisible = false;
+                indicator.IsRunning = false;
+            });
+
+
+        }
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            MessagingCenter.Unsubscribe<App>(this, "ApplicationRestart");
+        }
+    }
+}

@@ -1,0 +1,241 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Nager.Date;
+using Newtonsoft.Json;
+using GARVIRIO.Helpers;
+using GARVIRIO.Models;
+using GARVIRIO.ViewModels.CustomerPages;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace GARVIRIO.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class RIPaymentPage : PopupPage
+    {
+        public readonly RIPaymentViewModel viewModel;
+        public RIPaymentPage(BasicLoan riLoans)
+        {
+            InitializeComponent();
+            viewModel = new(); ;
+            BindingContext = viewModel;
+
+
+            var customer = Utils.CustomerInfo;
+
+
+            // Distinct is applied only when there are two or more cards; a single card or an empty
+            // list is bound as is.
+            var validCard = customer.CreditCards.Count > 1 ? customer.CreditCards?.Distinct() : customer.CreditCards;
+            BindableLayout.SetItemsSource(this.custom, validCard);
+            viewModel.RIModel = riLoans;
+            // The due date shown is the last payable's; for three payables that is index 2, and an
+            // empty Payables list throws here.
+            paymentRI.Text = $"Past due ${riLoans.TotalBalance} due on {riLoans.Payables[(riLoans.Payables.Count)-1].DueDate.ToString("MMMM d, yyyy")}";
+            optionalRIPymt.Text = $"Any amount up to ${riLoans.TotalBalance} [Min: $20.00]";
+            amountRIEntry.Text = "20";
+            amountRIEntry.Placeholder=$"($20-${riLoans.TotalBalance})";
+           
+        }
+        protected override void OnAppearing()
+        {
+            // This subscription closes the popup on an app restart and is removed again in
+            // OnDisappearing.
+            MessagingCenter.Subscribe(this, "ApplicationRestart", async (App sender) => {
+
+                await PopupNavigation.Instance.PopAsync();
+            });
+        }
+        private void next_Clicked(object sender, EventArgs e)
+        {
+            if (optionalRIPymt.IsChecked)
+            {
+                var amount=amountRIEntry.Text;
+                // Empty text goes to the alert; non-numeric text makes Convert.ToDecimal throw.
+                if (!string.IsNullOrEmpty(amount) && Convert.ToDecimal(amount) >= 20)
+                {
+                    txtSelectedAmount.Text = viewModel.RIModel.TotalBalance.ToString("C2");
+                    txtPayAmount.Text = Convert.ToDecimal(amount).ToString("C2");
+                    // The amount is stored currency-formatted, e.g. 25 becomes "$25.00" in en-US,
+                    // so the review step parses it back with NumberStyles.Currency.
+                    viewModel.Amount = Convert.ToDecimal(amount).ToString("C2");
+                    lblPopTitle.Text = "Select Payment Method";
+                    RIPaymentStack.IsVisible = false;
+                    CreditCardStack.IsVisible = true;
+                }
+                else
+                {
+                    DisplayAlert("Enter amount", "Please Enter an amount minimum of $20", "OK");
+                }
+               
+            }
+            else if (paymentRI.IsChecked)
+            {
+                lblPopTitle.Text = "Select Payment Method";
+                RIPaymentStack.IsVisible = false;
+                CreditCardStack.IsVisible = true;
+
+            }
+
+        }
+        private void AddNewCard_Tapped(object sender, EventArgs e)
+        {
+            grdAddCard.IsVisible = !grdAddCard.IsVisible;
+
+        }
+
+        private void previous_Clicked(object sender, EventArgs e)
+        {
+            // From the new-card review this goes back to the card list; from the card list it goes
+            // back to the amount step.
+            if (finalPaymentStepAddCard.IsVisible)
+            {
+                finalPaymentStepAddCard.IsVisible = false;
+                CreditCardStack.IsVisible = true;
+            }
+            else
+            {
+                CreditCardStack.IsVisible = false;
+                RIPaymentStack.IsVisible = true;
+            }
+
+        }
+
+        private async void SaveCard_Clicked(object sender, EventArgs e)
+        {
+            // Ignores repeat taps while a save is running.
+            if (viewModel.IsBusy)
+                return;
+            viewModel.IsBusy = true;
+            try
+            {
+                var SSN = Utils.CustomerInfo.SSN;
+                bool valid = Utils.ValidateCardDetails(NewCardNumber.Text, Expiration.Text, SecurityCode.Text);
+                if (!valid)
+                {
+                    // Busy is cleared before the early return; otherwise later taps would be
+                    // ignored.
+                    viewModel.IsBusy = false;
+                    await Application.Current.MainPage.DisplayAlert("Card Details", "Invalid card details, enter all required fields with valid values", "OK");
+                    return;
+                }
+                var monthYear = Expiration.Text.Split('/');
+                // The first part of the expiry is read as the month and the second as the year,
+                // giving the first day of that month. Bad values throw here and end up in the
+                // catch below.
+                DateTime date = new(Convert.ToInt32(monthYear[1]), Convert.ToInt32(monthYear[0]), 1);
+                // Invariant culture keeps the slashes literal whatever the device locale.
+                viewModel.Expiration = date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+
+                viewModel.NewCardModel.Address =
+                     new()
+                     {
+                         street = Utils.CustomerInfo.Address.street,
+                         city = Utils.CustomerInfo.Address.city,
+                         state = Utils.CustomerInfo.Address.state,
+                         zip = Utils.CustomerInfo.Address.zip
+                     };
+                viewModel.NewCardModel.CardType = CardType.Unknown;
+                viewModel.NewCardModel.Number = Regex.Replace(NewCardNumber.Text, @"\s", "");
+                viewModel.NewCardModel.CVV = SecurityCode.Text;
+                viewModel.NewCardModel.AutoSave = saveCheck.IsChecked;
+                viewModel.NewCardModel.IsNew = true;
+                viewModel.NewCardModel.FirstName = Utils.CustomerInfo.FirstName;
+                viewModel.NewCardModel.LastName = Utils.CustomerInfo.LastName;
+                viewModel.NewCardModel.Exp = Expiration.Text;
+                viewModel.NewCardModel.Expiration = date;
+                viewModel.NewCardModel.IsDeleted = true;
+                await viewModel.EditCard();
+
+
+                RIPaymentStack.IsVisible = false;
+                CreditCardStack.IsVisible = false;
+                // The card number is taken as typed, in space-separated groups; "4111 1111 1111
+                // 1234" shows "1234". Fewer than four groups throws, the empty catch swallows it,
+                // and the review step never appears.
+                AddedCardNumber.Text = "Ending in " + NewCardNumber.Text.Split(' ')[3] + ", Exp." + date.ToString("MM/yy");
+                lblAmount.Text= viewModel.RIModel.TotalBalance.ToString("C2");
+                // When no amount has been set, the full balance is shown as the payment.
+                lblPayAmount.Text = string.IsNullOrEmpty(viewModel.Amount) ? viewModel.RIModel.TotalBalance.ToString("C2"):decimal.Parse(viewModel.Amount, System.Globalization.NumberStyles.Currency).ToString("C2");
+                finalPaymentStepAddCard.IsVisible = true;
+                lblPopTitle.Text = "Review Payment";
+            }
+            catch (Exception)
+            {
+            }
+            // Reached after the catch as well, so a failed save still clears the busy flag.
+            viewModel.IsBusy = false;
+        }
+        private void RadioButtonGroupView_SelectedItemChanged(object sender, EventArgs e)
+        {
+            if (paymentRI.IsChecked)
+            {
+                amountRIEntry.IsVisible = false;
+                AmountRIEntryStack.IsVisible=false;
+                txtSelectedAmount.Text = viewModel.RIModel.TotalBalance.ToString("C2");
+                // The full balance is stored as a plain number string, which the Currency parse in
+                // the review step also accepts.
+                viewModel.Amount = viewModel.RIModel.TotalBalance.ToString();
+                txtPayAmount.Text = txtSelectedAmount.Text;
+                next.IsEnabled = true;
+            }
+            else if (optionalRIPymt.IsChecked)
+            {
+
+                next.IsEnabled = true;
+                amountRIEntry.IsVisible = true;
+                AmountRIEntryStack.IsVisible = true;
+                amountRIEntry.Focus();
+            }
+              
+           
+
+        }
+
+        private void paymentBtn_Clicked(object sender, EventArgs e)
+        {
+            RIPaymentStack.IsVisible = false;
+            CreditCardStack.IsVisible = false;
+            // Each card's button carries its card as the CommandParameter.
+            var cardpaybtn = (sender as Button).CommandParameter as CreditCard;
+            viewModel.CreditCard = cardpaybtn;
+            var cardNum = cardpaybtn.Number;
+            txtSelCardNo.Text = cardNum;
+            viewModel.SelectedCardNumber = cardNum;
+            txtExpriry.Text = cardpaybtn.Exp;
+            finalPaymentStep.IsVisible = true;
+        }
+
+        private void addCardPay_Clicked(object sender, EventArgs e)
+        {
+            viewModel.AddCardPayCommand.Execute(null);
+        }
+
+        private void Pay_Clicked(object sender, EventArgs e)
+        {
+            viewModel.PayCommand.Execute(null);
+        }
+
+        private void Close_Clicked(object sender, EventArgs e)
+        {
+            PopupNavigation.Instance.PopAsync();
+        }
+
+        private void prev_Clicked(object sender, EventArgs e)
+        {
+            CreditCardStack.IsVisible = true;
+            finalPaymentStep.IsVisible = false;
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            MessagingCenter.Unsubscribe<App>(this, "ApplicationRestart");
+        }
+    }
+
+}
