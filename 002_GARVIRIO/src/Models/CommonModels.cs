@@ -1,6 +1,5 @@
 namespace GARVIRIO.Models
 {
-    using Syncfusion.SfRotator.XForms;
 
     public class ReferralCode
     {

@@ -1,5 +1,3 @@
-using Plugin.Settings.Abstractions;
-using Plugin.Settings;
 
 namespace GARVIRIO.Models
 {

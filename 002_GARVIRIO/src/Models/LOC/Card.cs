@@ -1,0 +1,6 @@
+namespace GARVIRIO.Models.LOC
+{
+    public class Card
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace GARVIRIO.Models.LOC.Common
+{
+    public class Authorizations
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace GARVIRIO.Models.LOC.Contracts
+{
+    public class LOCContract
+    {
+    }
+}

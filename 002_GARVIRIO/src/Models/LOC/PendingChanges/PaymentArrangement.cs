@@ -1,0 +1,6 @@
+namespace GARVIRIO.Models.LOC.PendingChanges
+{
+    public class PaymentArrangement
+    {
+    }
+}

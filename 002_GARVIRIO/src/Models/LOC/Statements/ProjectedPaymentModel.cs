@@ -1,0 +1,6 @@
+namespace GARVIRIO.Models.LOC.Statements
+{
+    public class ProjectedPaymentModel : ProjectedPayment
+    {
+    }
+}
