@@ -1,0 +1,8 @@
+namespace Peldera.SourceResolver.Infrastructure;
+
+public enum DependencyType
+{
+    Gradle,
+    Garvirio,
+    Lerna
+}

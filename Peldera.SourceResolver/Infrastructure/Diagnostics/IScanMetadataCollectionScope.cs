@@ -1,0 +1,6 @@
+namespace Peldera.SourceResolver.Infrastructure.Diagnostics;
+
+public interface IScanMetadataCollectionScope : IDisposable
+{
+    IScanMetadataCollectionScope StartNewScope(string name);
+}

@@ -1,0 +1,7 @@
+namespace Peldera.SourceResolver.Infrastructure.HttpRequests;
+
+public enum ProxyType
+{
+    Http,
+    Https
+}

@@ -1,0 +1,6 @@
+namespace Peldera.SourceResolver.Infrastructure;
+
+public interface ISourceResolverConfiguration
+{
+    bool DisablePackageManagersProxy { get; }
+}

@@ -1,0 +1,6 @@
+namespace Peldera.SourceResolver.Infrastructure.OperatingSystem;
+
+public interface IOperatingSystemProvider
+{
+    bool IsWindows();
+}

@@ -1,0 +1,6 @@
+namespace Peldera.SourceResolver.Infrastructure.ScanArgumentsConfiguration;
+
+public interface IScanArgumentsProvider
+{
+    IScanArguments GetScanArguments();
+}

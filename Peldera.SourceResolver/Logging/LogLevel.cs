@@ -1,0 +1,9 @@
+namespace Peldera.Logging.Abstractions;
+
+public enum LogLevel
+{
+    Debug,
+    Info,
+    Warning,
+    Error
+}

@@ -1,0 +1,7 @@
+namespace Peldera.SourceResolver.PackageManagersDomain.Models.DependenciesScan;
+
+public sealed class ResolvedDependencyAdditionalData
+{
+    public string ArtifactId { get; set; }
+    public string GroupId { get; set; }
+}

@@ -1,0 +1,9 @@
+namespace Peldera.SourceResolver.PackageManagersDomain;
+
+public enum ResolvingModuleType
+{
+    Package,
+    Module,
+    Gradle,
+    Garvirio
+}
