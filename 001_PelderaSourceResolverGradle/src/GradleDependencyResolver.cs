@@ -107,7 +107,7 @@ public sealed partial class GradleDependencyResolver : IDependencyResolver
             _logger.Error("Gradle package manager is not installed");
             // A missing Gradle is reported as a single result whose status is still InProgress,
             // since no other status is set on this path.
-            return EndDependencyResolution().ToArray();
+            return new[] { EndDependencyResolution() };
         }
         
         var dependencyResolutionList = new List<DependencyResolutionResult>();
@@ -121,14 +121,14 @@ public sealed partial class GradleDependencyResolver : IDependencyResolver
             e.Log(_logger);
             _dependencyResolutionService.SetDependencyResolverStatus(e.Status);
             _dependencyResolutionService.SetMessage($"Gradle package manager failed - {e.Message}");
-            return EndDependencyResolution().ToArray();
+            return new[] { EndDependencyResolution() };
         }
         catch (Exception e)
         {
             _logger.Error($"GradleDependencyResolver failed.", e);
             _dependencyResolutionService.SetDependencyResolverStatus(DependencyResolverStatus.RuntimeError);
             _dependencyResolutionService.SetMessage($"GradleDependencyResolver failed - {e.Message}");
-            return EndDependencyResolution().ToArray();
+            return new[] { EndDependencyResolution() };
         }
 
         foreach (var (tree, isFallback, modulePath) in results)

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Autofac.Features.Indexed;
 using Peldera.SourceResolver.Gradle.Fallback.Templates;
 using Peldera.SourceResolver.Gradle.Models;
-using Peldera.SourceResolver.Gradle.ResultPostProcessor.GradleProcessorStage;
 using Peldera.SourceResolver.Infrastructure.FileSystem;
 
 namespace Peldera.SourceResolver.Gradle.Fallback
