@@ -1,4 +1,3 @@
-using System.Reflection;
 using Autofac;
 using Peldera.SourceResolver.Garvirio.Services;
 using Peldera.SourceResolver.PackageManagersDomain.DependencyResolution;

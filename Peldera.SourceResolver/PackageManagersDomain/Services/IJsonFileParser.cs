@@ -1,0 +1,6 @@
+namespace Peldera.SourceResolver.PackageManagersDomain.Services;
+
+public interface IJsonFileParser
+{
+    T ParseString<T>(string json);
+}
