@@ -2,7 +2,6 @@ using Plugin.Settings.Abstractions;
 using System;
 using System.Windows.Input;
 using Xamarin.Forms;
-using GARVIRIO.Helpers.Analytics;
 using GARVIRIO.Models;
 using GARVIRIO.Services;
 using GARVIRIO.Views;

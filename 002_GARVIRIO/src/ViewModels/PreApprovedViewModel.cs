@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using GARVIRIO.Helpers.Analytics;
 using GARVIRIO.Models;
 using GARVIRIO.Services;
 using GARVIRIO.Views;

@@ -1,7 +1,6 @@
 using GARVIRIO.Helpers;
 using GARVIRIO.ViewModels;
 using System;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

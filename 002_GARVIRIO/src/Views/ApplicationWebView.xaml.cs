@@ -1,5 +1,3 @@
-using GARVIRIO.Core;
-using GARVIRIO.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -84,7 +84,7 @@ namespace GARVIRIO.Views
             }
         }
 
-        private void MonthOftenPicker_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void MonthOftenPicker_SelectionChanged(object sender, Syncfusion.XForms.ComboBox.SelectionChangedEventArgs e)
         {
             // Index 0 shows the same-date fields. Any other index shows the week-based fields.
             if (MonthOftenPicker.SelectedIndex == 0)

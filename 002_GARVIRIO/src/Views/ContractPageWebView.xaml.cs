@@ -1,4 +1,3 @@
-using GARVIRIO.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -24,6 +24,7 @@ namespace GARVIRIO.Views
         protected override void OnAppearing()
         {
             VersionTracking.Track();
+            viewModel.ExecutePageAppearingCommand();
 
             // Removing before adding keeps exactly one subscription when the page appears again
             // without having disappeared, so a dropped connection raises one alert, not several.
@@ -96,7 +97,7 @@ namespace GARVIRIO.Views
                 return;
             viewModel.IsBusy = true;
 
-            await Navigation.PushAsync(new RegistrationWizardView());
+            await Navigation.PushAsync(new RegistrationWizardView(0));
 
             viewModel.IsBusy = false;
         }
@@ -200,6 +201,7 @@ namespace GARVIRIO.Views
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
+            viewModel.ExecutePageDisappearingCommand();
             // Unsubscribing here keeps a page that is not showing from raising network alerts.
             Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
         }

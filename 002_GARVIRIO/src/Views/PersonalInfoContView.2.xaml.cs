@@ -14,16 +14,11 @@ namespace GARVIRIO.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PersonalInfoContView : ContentView
     {
-        /// <summary>
-        /// Builds the whole tree in code, then replaces the binding context with a fresh view
-        /// model, so the one set inside InitializeComponent is discarded.
-        /// </summary>
-        public PersonalInfoContView()
-        {
-            InitializeComponent();
-
-            BindingContext = new PersonalInfoViewModel();
-        }
+        private SfLinearProgressBar progress;
+        private SfTextInputLayout ZipContainer, addressContainer, cityContainer, stateContainer, YearsContainer, MonthsContainer, HomePhoneContainer, optionalContainer;
+        private Entry ZipCode, Address, City, YearsResidence, MonthsResidence, HomePhone, MarketingCellPhone;
+        private SfComboBox stateSelectPicker;
+        private Button btnBack, btnNext;
 
         /// <summary>
         /// Throws if the key is absent from application resources or holds another type.

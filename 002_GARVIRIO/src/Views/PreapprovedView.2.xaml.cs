@@ -9,6 +9,13 @@ namespace GARVIRIO.Views {
     
     
     public partial class PreapprovedView : ContentView {
+        private PreapprovedViewModel viewModel;
+        private SfLinearProgressBar progress;
+        private StackLayout loanAmtList;
+        private Label txtChoosenLoan;
+        private Picker loanAmountPicker;
+        private Button btnNext;
+        private Button btnBack;
         
         /// <summary>
         /// Builds the whole screen in code and sets the view model as the binding context before
@@ -18,7 +25,7 @@ namespace GARVIRIO.Views {
             viewModel = new PreapprovedViewModel();
             this.SetValue(BindableObject.BindingContextProperty, viewModel);
             this.Resources.Add("LoanTypeStringConverter", new LoanTypeStringConverter());
-            this.Resources.Add("TextToVisibleConverter", new TextToVisibleConverter());
+            this.Resources.Add("TextToVisibleConverter", new GARVIRIO.TextToVisibleConverter());
             this.Resources.Add("TextInfoOneConverter", new PreapprovedLoanInfoOneTextConverter());
             this.Resources.Add("TextInfoTwoConverter", new PreapprovedLoanInfoTwoTextConverter());
             this.Resources.Add("BoolToColorConverter", new BoolToColorConverter());
@@ -117,13 +124,7 @@ namespace GARVIRIO.Views {
                 Spacing = 10d
             };
             loanAmtList.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("ProductList", BindingMode.TwoWay));
-            var loanTemplate = new DataTemplate();
-            var templateLoader = new kd {
-                parentValues = new object[] { loanTemplate, loanAmtList, contentStack, scrollView, rootGrid, this },
-                root = this
-            };
-            ((IDataTemplate)loanTemplate).LoadTemplate = templateLoader.LoadDataTemplate;
-            BindableLayout.SetItemTemplate(loanAmtList, loanTemplate);
+            BindableLayout.SetItemTemplate(loanAmtList, CreateLoanTypeTemplate());
             contentStack.Children.Add(loanAmtList);
             
             txtChoosenLoan = new Label {

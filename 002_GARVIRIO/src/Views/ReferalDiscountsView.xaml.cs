@@ -1,6 +1,5 @@
 using GARVIRIO.Helpers;
 using GARVIRIO.Models;
-using GARVIRIO.ServiceManager;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -14,7 +13,7 @@ namespace GARVIRIO.Views
         public ReferalDiscountsView()
         {
             InitializeComponent();
-            MessagingCenter.Subscribe<App, string>(this, "LoadReferalDataSteps", (obj, load) =>
+            MessagingCenter.Subscribe<GARVIRIO.ViewModels.RegistrationWizardViewModel, string>(this, "LoadReferalDataSteps", (obj, load) =>
             {
                 LoadAndBindReferalData();
             });

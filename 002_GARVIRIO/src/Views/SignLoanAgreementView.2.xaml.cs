@@ -1,6 +1,4 @@
 using System;
-using GARVIRIO.Models.DTO.Equifax;
-using GARVIRIO.ViewModels.Shared;
 using Syncfusion.XForms.AvatarView;
 using Syncfusion.XForms.PopupLayout;
 using Syncfusion.XForms.ProgressBar;
@@ -11,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace GARVIRIO.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SignLoanAgreementView : ContentView
     {
         private SignLoanAgreementViewModel viewModel;
@@ -22,15 +19,6 @@ namespace GARVIRIO.Views
         private Button btnNext;
         private Button btnBack;
 
-        public SignLoanAgreementView()
-        {
-            InitializeComponent();
-
-            // Reads back the view model InitializeComponent created and set as BindingContext; if
-            // InitializeComponent stops setting it, this cast yields null.
-            viewModel = (SignLoanAgreementViewModel)BindingContext;
-        }
-
         /// <summary>
         /// Builds the whole view tree in code.
         /// </summary>
@@ -38,7 +26,7 @@ namespace GARVIRIO.Views
         {
             viewModel = new SignLoanAgreementViewModel();
             BindingContext = viewModel;
-            Resources.Add("TextToVisibleConverter", new TextToVisibleConverter());
+            Resources.Add("TextToVisibleConverter", new GARVIRIO.TextToVisibleConverter());
 
             var rootGrid = new Grid();
             var scroll = new ScrollView { VerticalScrollBarVisibility = ScrollBarVisibility.Never };
@@ -132,10 +120,7 @@ namespace GARVIRIO.Views
             Contracts.SetBinding(BindableLayout.ItemsSourceProperty, "Contracts.Sections");
             BindableLayout.SetEmptyView(Contracts, "No Documents Available");
             var contractsTemplate = new DataTemplate();
-            var contractsTemplateLoader = new ContractSectionTemplate();
-            contractsTemplateLoader.parentValues = new object[] { contractsTemplate, Contracts, content, scroll, rootGrid, this };
-            contractsTemplateLoader.root = this;
-            ((Xamarin.Forms.Internals.IDataTemplate)contractsTemplate).LoadTemplate = contractsTemplateLoader.LoadDataTemplate;
+            ((Xamarin.Forms.Internals.IDataTemplate)contractsTemplate).LoadTemplate = LoadDataTemplate;
             BindableLayout.SetItemTemplate(Contracts, contractsTemplate);
             content.Children.Add(Contracts);
 

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace GARVIRIO.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SignLoanAgreementView : Xamarin.Forms.ContentView
     {
         private DataTemplate CreateAgreementItemTemplate()
@@ -41,18 +40,6 @@ namespace GARVIRIO.Views
 
                 return layout;
             });
-        }
-
-        private object FindResource(string key)
-        {
-            // Keys in the view's own resources take precedence over the application's, and a key
-            // absent from both throws.
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-            {
-                return value;
-            }
-
-            return Application.Current.Resources[key];
         }
     }
 }

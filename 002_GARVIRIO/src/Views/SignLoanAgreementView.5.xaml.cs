@@ -6,8 +6,11 @@ namespace GARVIRIO.Views
 {
     public partial class SignLoanAgreementView : ContentView
     {
-        private sealed partial class kj
+        private sealed partial class NudgePopupTemplate
         {
+            internal object[] parentValues;
+            internal object root;
+
             /// <summary>
             /// Builds the notice as a fresh StackLayout holding the alert image, title, notice text
             /// and the two choice buttons.
@@ -106,7 +109,7 @@ namespace GARVIRIO.Views
                         // IsResourcesCreated is checked first so that a provider with no resource
                         // dictionary is skipped instead of having one created just for this
                         // lookup.
-                        if (value is IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out var resource))
+                        if (value is VisualElement provider && provider.Resources.TryGetValue(key, out var resource))
                             return resource;
                     }
                 }

@@ -1,6 +1,5 @@
 using System;
 using GARVIRIO.Models;
-using Xamarin.CommunityToolkit.Extensions;
 
 using Plugin.InputKit.Shared.Controls;
 
@@ -16,6 +15,10 @@ namespace GARVIRIO.Views
         public SignLoanAgreementView()
         {
             InitializeComponent();
+
+            // Reads back the view model InitializeComponent created and set as BindingContext; if
+            // InitializeComponent stops setting it, this cast yields null.
+            viewModel = (SignLoanAgreementViewModel)BindingContext;
 
             // Both name fields share one style instance with a 17pt helper label.
             Syncfusion.XForms.TextInputLayout.LabelStyle labelStyle = new Syncfusion.XForms.TextInputLayout.LabelStyle()

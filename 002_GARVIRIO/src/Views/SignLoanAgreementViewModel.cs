@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Linq;
 using GARVIRIO.Helpers;
 using GARVIRIO.Models;
-using GARVIRIO.Localization;
 using GARVIRIO.ViewModels;
 using GARVIRIO.Models.User;
 
@@ -159,6 +158,14 @@ namespace GARVIRIO.Views
                 return new Command<string>(ExecuteBackCommand);
             }
         }
+
+        public ICommand LinkTapped
+        {
+            get
+            {
+                return new Command<Option>(ExecuteLinkTapped);
+            }
+        }
         #endregion
 
         #region Constructor
@@ -203,6 +210,16 @@ namespace GARVIRIO.Views
         private async void ExecuteViewDocumentCommand(Section section)
         {
             await Application.Current.MainPage.Navigation.PushAsync(new ContractPageWebView(section.contract));
+        }
+
+        /// <summary>
+        /// An option's document is the contract of the section that holds the option.
+        /// </summary>
+        private void ExecuteLinkTapped(Option option)
+        {
+            var section = Contracts.Sections.FirstOrDefault(x => x.options != null && x.options.Contains(option));
+            if (section != null)
+                ExecuteViewDocumentCommand(section);
         }
 
         /// <summary>

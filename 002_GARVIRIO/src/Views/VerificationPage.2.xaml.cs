@@ -1,6 +1,3 @@
-using GARVIRIO.CustomControls;
-using GARVIRIO.Interfaces;
-using GARVIRIO.Resources;
 using GARVIRIO.ViewModels;
 using GARVIRIO.ViewModels.CustomerPages;
 using Syncfusion.XForms.Accordion;
@@ -14,11 +11,11 @@ namespace GARVIRIO.Views
 {
     public partial class VerificationPage : ContentPage
     {
-         public VerificationPage()
-         {
-            InitializeComponent();
-           
-        }
+        private VerificationViewModel viewModel;
+        private Button btnVerify;
+        private CarouselView verifyCarosal;
+        private SfAccordion verifyAccordion;
+        private AccordionItem accordItem1, accordItem2, accordItem3, accordItem4;
 
         /// <summary>
         /// Builds the whole page in code; viewModel must be created before BindingContext and the
@@ -94,10 +91,7 @@ namespace GARVIRIO.Views
                 Margin = new Thickness(10)
             };
             verifyCarosal.SetBinding(ItemsView.ItemsSourceProperty, "CarosalCollection");
-            var carouselTemplateLoader = new js { root = this };
-            var carouselTemplate = new DataTemplate(carouselTemplateLoader.LoadDataTemplate);
-            carouselTemplateLoader.parentValues = new object[] { carouselTemplate, verifyCarosal, contentStack, scrollView, this };
-            verifyCarosal.ItemTemplate = carouselTemplate;
+            verifyCarosal.ItemTemplate = LoadDataTemplate();
             contentStack.Children.Add(verifyCarosal);
 
             contentStack.Children.Add(CreateSectionLabel("FAQ"));
@@ -255,28 +249,22 @@ namespace GARVIRIO.Views
             answerLabel.SetValue(Label.FontProperty, IdiomFont(15, 22));
             return answerLabel;
         }
+    }
 
-        /// <summary>
-        /// Runs only when the app is not in offline mode; otherwise the tap does nothing. Any
-        /// exception thrown while posting is caught and discarded, so a failed request leaves
-        /// isLoading as it was set and shows no error.
-        /// </summary>
-        private void BankVerification_Tapped(object sender, EventArgs e)
+    /// <summary>
+    /// Turns an accordion item's IsExpanded into its header icon: an up arrow while expanded, a
+    /// down arrow while collapsed.
+    /// </summary>
+    public class ExpanderIconConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            try
-            {
-                if (!App.inMemory_offlineMode)
-                {
-                    viewModel.isLoading = true;
-                    viewModel.ExecuteLeadPost("AUTHVERIFY");
-                   
-                }
-            }
-            catch (Exception ex)
-            {
-            }
-           
+            return ImageSource.FromFile(value is bool expanded && expanded ? "ic_up_arrow.png" : "ic_down_arrow.png");
         }
 
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return null;
+        }
     }
 }

@@ -5,7 +5,6 @@ using GARVIRIO.ViewModels.CustomerPages;
 
 namespace GARVIRIO.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class VerificationPage : ContentPage
     {
         /// <summary>
