@@ -1,0 +1,7 @@
+// Stand-in for Android.Content.Context (Mono.Android).
+namespace Android.Content
+{
+    public class Context
+    {
+    }
+}

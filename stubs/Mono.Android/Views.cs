@@ -1,0 +1,27 @@
+// Stand-in for Android.Views (Mono.Android): View and ScrollbarStyles.
+using Android.Content;
+
+namespace Android.Views
+{
+    public enum ScrollbarStyles
+    {
+        InsideOverlay = 0,
+        InsideInset = 16777216,
+        OutsideOverlay = 33554432,
+        OutsideInset = 50331648
+    }
+
+    public class View
+    {
+        public View(Context context)
+        {
+            Context = context;
+        }
+
+        public Context Context { get; }
+
+        public virtual ScrollbarStyles ScrollBarStyle { get; set; }
+
+        public bool ScrollbarFadingEnabled { get; set; } = true;
+    }
+}

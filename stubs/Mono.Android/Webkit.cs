@@ -1,0 +1,124 @@
+// Stand-in for Android.Webkit (Mono.Android): WebView, WebSettings, WebViewClient, IWebResourceRequest, WebResourceError.
+// Headless: the web view records each page it is asked to load with its headers and prints it, then tells its client
+// the page started and finished, on the thread's synchronization context (the main loop) when there is one.
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using Android.Content;
+using Android.Graphics;
+
+namespace Android.Webkit
+{
+    public class WebSettings
+    {
+        bool _supportZoom = true;
+
+        public bool JavaScriptEnabled { get; set; }
+
+        public bool BuiltInZoomControls { get; set; }
+
+        public void SetSupportZoom(bool support) => _supportZoom = support;
+
+        public bool SupportZoom() => _supportZoom;
+    }
+
+    public interface IWebResourceRequest
+    {
+        global::System.Uri Url { get; }
+        string Method { get; }
+        IDictionary<string, string> RequestHeaders { get; }
+        bool IsForMainFrame { get; }
+    }
+
+    public class WebResourceError
+    {
+        public WebResourceError(int errorCode, string description)
+        {
+            ErrorCode = errorCode;
+            Description = description;
+        }
+
+        public int ErrorCode { get; }
+
+        public string Description { get; }
+    }
+
+    public class WebViewClient
+    {
+        public virtual void OnPageStarted(WebView view, string url, Bitmap favicon)
+        {
+        }
+
+        public virtual void OnPageFinished(WebView view, string url)
+        {
+        }
+
+        public virtual void OnReceivedError(WebView view, IWebResourceRequest request, WebResourceError error)
+        {
+        }
+    }
+
+    /// <summary>One page load the web view was asked for.</summary>
+    public class WebViewLoad
+    {
+        public WebViewLoad(string url, IDictionary<string, string> headers)
+        {
+            Url = url;
+            Headers = headers;
+        }
+
+        public string Url { get; }
+
+        public IDictionary<string, string> Headers { get; }
+    }
+
+    public class WebView : Android.Views.View
+    {
+        static readonly List<WebViewLoad> s_loads = new List<WebViewLoad>();
+        WebViewClient _client = new WebViewClient();
+
+        public WebView(Context context) : base(context)
+        {
+        }
+
+        /// <summary>Every page any web view was asked to load, in order (for hosts and tests).</summary>
+        public static IReadOnlyList<WebViewLoad> Loads
+        {
+            get { lock (s_loads) return s_loads.ToArray(); }
+        }
+
+        public WebSettings Settings { get; } = new WebSettings();
+
+        /// <summary>Height of the laid-out page content; a headless web view lays out nothing, so it stays 0.</summary>
+        public int ContentHeight { get; protected set; }
+
+        public string Url { get; private set; }
+
+        public void SetWebViewClient(WebViewClient client) => _client = client ?? new WebViewClient();
+
+        public void LoadUrl(string url) => LoadUrl(url, new Dictionary<string, string>());
+
+        public void LoadUrl(string url, IDictionary<string, string> additionalHttpHeaders)
+        {
+            var headers = new Dictionary<string, string>(additionalHttpHeaders ?? new Dictionary<string, string>());
+            lock (s_loads) s_loads.Add(new WebViewLoad(url, headers));
+            Url = url;
+            Console.WriteLine("[WebView] GET " + url);
+            foreach (var header in headers)
+                Console.WriteLine("[WebView]   " + header.Key + ": " + header.Value);
+
+            var client = _client;
+            void Load()
+            {
+                client.OnPageStarted(this, url, null);
+                client.OnPageFinished(this, url);
+            }
+
+            var context = SynchronizationContext.Current;
+            if (context != null)
+                context.Post(_ => Load(), null);
+            else
+                Load();
+        }
+    }
+}
