@@ -1,0 +1,57 @@
+// Stand-in for the lender's back end (the web API at the addresses in the app's Services/Constants.cs):
+// serves the paths RestService calls, on the address given with --urls (e.g. http://127.0.0.1:5080),
+// with its state loaded from the data file given with --data (default: data.json beside it).
+using System.Text.Json.Nodes;
+using LenderApi;
+
+var builder = WebApplication.CreateBuilder(args);
+builder.Logging.ClearProviders();
+var app = builder.Build();
+var lender = Lender.Load(app.Configuration["data"] ?? Path.Combine(AppContext.BaseDirectory, "data.json"));
+app.Lifetime.ApplicationStarted.Register(() => Console.WriteLine("Lender back end listening on " + string.Join(", ", app.Urls)));
+
+const string Auth = "/api/authentication/v1/users", V1 = "/api/v1", LM = "/api/loan-management/v1", TM = "/api/accounting/v1/transactions";
+
+// One request at a time works on the state; signed-in calls need a session this back end issued.
+IResult Open(Func<IResult> reply)
+{
+    lock (lender) return reply();
+}
+
+IResult Signed(HttpRequest request, Func<JsonObject, IResult> reply) =>
+    Open(() => lender.Session(request) is { } customer ? reply(customer) : Results.Text("Not signed in", statusCode: 401));
+
+IResult Json(JsonNode node) => Results.Text(node.ToJsonString(), "application/json");
+
+void Read(string path, Func<JsonObject, JsonNode> reply) => app.MapGet(path, (HttpRequest r) => Signed(r, c => Json(reply(c))));
+
+app.MapPost(Auth + "/mfa/token", async (HttpRequest r) => { var b = await Lender.Body(r); return Open(() => lender.RequestCode(Lender.Str(b, "email"))); });
+app.MapPost(Auth + "/mfa/validate", async (HttpRequest r) => { var b = await Lender.Body(r); return Open(() => lender.ValidateCode(Lender.Str(b, "token"), Lender.Str(b, "code"))); });
+app.MapPost(Auth + "/login", async (HttpRequest r) => { var b = await Lender.Body(r); return Open(() => lender.LogIn(Lender.Str(b, "email"), Lender.Str(b, "password"), Lender.Str(b, "token"))); });
+app.MapGet(Auth + "/roles", (HttpRequest r) => Signed(r, c => Json(new JsonArray(Lender.Str(c, "role")))));
+app.MapGet(Auth + "/me", (HttpRequest r) => Signed(r, c => Json(new JsonObject { ["passwordExpiresOn"] = Lender.Str(c, "passwordExpiresOn") })));
+app.MapPost(Auth + "/password", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.ChangePassword(c, Lender.Str(b, "NewPassword"))); });
+
+app.MapGet(V1 + "/apply", (HttpRequest r) => Signed(r, c => c["application"] is { } a ? Json(a) : Results.NotFound()));
+Read(V1 + "/customer", lender.Profile);
+Read(V1 + "/customer/eligibilities", lender.Eligibilities);
+Read(V1 + "/loans", c => lender.Loans(c, "Open", "Paid"));
+Read(V1 + "/loans/scheduled", lender.Scheduled);
+Read(V1 + "/collections", c => lender.Loans(c, "Collections"));
+Read(V1 + "/payment-plans", c => lender.Loans(c, "PaymentPlan"));
+Read(V1 + "/applications/pending", lender.PendingApplications);
+Read(V1 + "/pending-changes", lender.PendingChanges);
+app.MapPost(V1 + "/proposals", async (HttpRequest r) =>
+{
+    var asked = JsonNode.Parse(await new StreamReader(r.Body).ReadToEndAsync()) as JsonArray ?? new JsonArray();
+    return Signed(r, c => Json(lender.Proposals(c, asked)));
+});
+Read(V1 + "/notifications", lender.Notifications);
+app.MapPut(V1 + "/notifications", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => { lender.SaveNotifications(c, b); return Results.Ok(); }); });
+app.MapPut(V1 + "/notifications/device", async (HttpRequest r) => { var b = await Lender.Body(r); return Open(() => lender.SaveDeviceNotifications(b)); });
+
+Read(LM + "/loans", lender.LineOfCreditLoans);
+app.MapGet(LM + "/statements", (HttpRequest r, int? loanId) => Signed(r, c => Json(lender.Statements(c, loanId))));
+app.MapGet(TM + "/ach", (HttpRequest r, int? loanId) => Signed(r, c => Json(lender.AchHistory(c, loanId))));
+
+app.Run();
