@@ -18,7 +18,7 @@ public sealed class GarvirioTextTreeRow : ITextTreeRow
     public int Hierarchy { get; set; }
     public bool ShouldBeIgnored { get; set; }
 
-    private GarvirioTextTreeRow(string name, string version, bool development, int hierarchy)
+    public GarvirioTextTreeRow(string name, string version, bool development, int hierarchy)
     {
         Name = name;
         Version = version;
