@@ -6,6 +6,8 @@ namespace GARVIRIO.Views
 
     public partial class DashboardTabbedPage : global::Xamarin.Forms.TabbedPage {
         private sealed partial class fc {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate() {
                 var loanFrame = new Frame();
                 var nameScope = new NameScope();
@@ -29,7 +31,7 @@ namespace GARVIRIO.Views
                 loanFrame.SetValue(VisualElement.BackgroundColorProperty, Color.WhiteSmoke);
                 loanFrame.SetValue(Frame.HasShadowProperty, true);
                 loanFrame.SetValue(Frame.CornerRadiusProperty, 10f);
-                loanFrame.SetValue(Layout.PaddingProperty, new Thickness(15d));
+                loanFrame.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(15d));
 
                 loanLayout.SetValue(View.VerticalOptionsProperty, LayoutOptions.Center);
                 loanLayout.SetValue(View.MarginProperty, new Thickness(5d, 0d));

@@ -8,6 +8,8 @@ namespace GARVIRIO.Views
     {
         private sealed partial class fd
         {
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds one payment plan card; called once per item, so every element here is created
             /// fresh for each card.
@@ -143,7 +145,7 @@ namespace GARVIRIO.Views
                 {
                     // IsResourcesCreated is checked first so that reading Resources does not
                     // create an empty dictionary on parents that never declared one.
-                    if (parent is IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out var value))
+                    if (parent is VisualElement provider && provider.Resources.TryGetValue(key, out var value))
                         return value;
                 }
 

@@ -1,4 +1,3 @@
-using GARVIRIO.Extensions;
 using GARVIRIO.Models;
 using GARVIRIO.Services;
 using GARVIRIO.ViewModels;
@@ -9,12 +8,9 @@ using Syncfusion.SfRotator.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using GARVIRIO.Helpers;
-using GARVIRIO.CloudServices;
-using Xamarin.CommunityToolkit.Extensions;
 
 namespace GARVIRIO.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DashboardTabbedPage : TabbedPage
     {
     }

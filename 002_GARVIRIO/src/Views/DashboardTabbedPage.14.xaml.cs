@@ -4,14 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace GARVIRIO.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DashboardTabbedPage : TabbedPage
     {
-        public DashboardTabbedPage()
-        {
-            InitializeComponent();
-        }
-
         private DataTemplate CreatePendingChangesTemplate()
         {
             // The factory runs once per item, so every card gets its own labels and button.

@@ -1,4 +1,3 @@
-using Syncfusion.XForms.TabView;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
@@ -6,6 +5,8 @@ using Xamarin.Forms.Xaml;
 namespace GARVIRIO.Views {
     public partial class DashboardTabbedPage : TabbedPage {
         private sealed partial class fg {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate() {
                 // Builds one card for a pending application. Every binding here resolves against
                 // that application as the context.

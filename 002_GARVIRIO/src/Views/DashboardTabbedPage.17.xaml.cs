@@ -7,7 +7,7 @@ namespace GARVIRIO.Views {
         /// Builds one loan-history row: a four-column grid of start date, amount, status and arrow,
         /// followed by a 1-unit gray divider, all in a tappable stack.
         /// </summary>
-        private object LoadDataTemplate() {
+        private object LoadHistoryDataTemplate() {
             var historyStack = new StackLayout();
 
             var historyTap = new TapGestureRecognizer();

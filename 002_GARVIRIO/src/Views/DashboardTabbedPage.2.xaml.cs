@@ -1,5 +1,3 @@
-using Syncfusion.Cards.XForms;
-using Syncfusion.DataSource;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.ComboBox;

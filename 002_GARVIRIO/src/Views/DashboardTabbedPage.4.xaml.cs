@@ -6,20 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace GARVIRIO.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DashboardTabbedPage : TabbedPage
     {
-        /// <summary>
-        /// Looks in the page's own resources first, then falls back to the application resources; a
-        /// key found in neither throws from the application dictionary indexer.
-        /// </summary>
-        private object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
-        }
-
         /// <summary>
         /// A fresh OnIdiom value is built for each label: 15 on phones and 20 on tablets.
         /// </summary>

@@ -148,29 +148,5 @@ namespace GARVIRIO.Views
             frame.Content = stack;
             return frame;
         }
-
-        private static Font IdiomFont()
-        {
-            // OnIdiom converts implicitly to Font, picking 15 on phones and 20 on tablets; other
-            // idioms get the default Font.
-            return new OnIdiom<Font>
-            {
-                Phone = Font.SystemFontOfSize(15),
-                Tablet = Font.SystemFontOfSize(20)
-            };
-        }
-
-        /// <summary>
-        /// Looks in the page's resources first, then the application's; returns null when neither
-        /// holds the key, so the casts at call sites for a value type like Color would throw.
-        /// </summary>
-        private object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            value = null;
-            Application.Current?.Resources?.TryGetValue(key, out value);
-            return value;
-        }
     }
 }

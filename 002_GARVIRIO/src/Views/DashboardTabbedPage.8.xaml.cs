@@ -1,6 +1,5 @@
 namespace GARVIRIO.Views
 {
-    using GARVIRIO.Helper;
     using GARVIRIO.Models;
     using System;
     using Xamarin.Forms;
@@ -9,7 +8,6 @@ namespace GARVIRIO.Views
     /// <summary>
     /// Dashboard tabbed page.
     /// </summary>
-    [XamlCompilationAttribute(XamlCompilationOptions.Compile)]
     public partial class DashboardTabbedPage : Xamarin.Forms.TabbedPage
     {
         /// <summary>
@@ -209,21 +207,6 @@ namespace GARVIRIO.Views
                 Phone = Font.SystemFontOfSize(15),
                 Tablet = Font.SystemFontOfSize(20)
             };
-        }
-
-        /// <summary>
-        /// Keys on this page take precedence over application-wide resources with the same name.
-        /// When neither has the key, the application dictionary indexer throws, so every key used
-        /// above must exist in one of them.
-        /// </summary>
-        private object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-            {
-                return value;
-            }
-
-            return Application.Current.Resources[key];
         }
     }
 }

@@ -1,8 +1,5 @@
 using System;
-using GARVIRIO.Helpers.Values;
 using GARVIRIO.Models;
-using Syncfusion.XForms.Popup;
-using Syncfusion.XForms.TabView;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
@@ -17,6 +14,19 @@ namespace GARVIRIO.Views
 		public DashboardTabbedPage ()
 		{
 			InitializeComponent ();
+
+            // The loan lists are filled from the view model; each gets the card its piece builds.
+            BindableLayout.SetItemTemplate(pastDue, new DataTemplate(() => loansPage.ControlTemplate.CreateContent()));
+            BindableLayout.SetItemTemplate(LOCStackCard, new DataTemplate(LoadLoanCardTemplate));
+            BindableLayout.SetItemTemplate(InstallmentExtendPaymentList, CreateInstallmentItemTemplate());
+            BindableLayout.SetItemTemplate(TexasPaydayView, new DataTemplate(LoadDataTemplate));
+            BindableLayout.SetItemTemplate(TexasPaydayPendingRolloverView, new DataTemplate(CreatePendingRolloverLoanCard));
+            BindableLayout.SetItemTemplate(caPaydayList, new DataTemplate(new fc { parentValues = new object[] { this } }.LoadDataTemplate));
+            BindableLayout.SetItemTemplate(paymentPlan, new DataTemplate(new fd { parentValues = new object[] { this } }.LoadDataTemplate));
+            BindableLayout.SetItemTemplate(PendingApplications, new DataTemplate(new fg { parentValues = new object[] { this } }.LoadDataTemplate));
+            BindableLayout.SetItemTemplate(PendingChanges, CreatePendingChangesTemplate());
+            BindableLayout.SetItemTemplate(PtpPraposalList, CreatePaymentPlanTemplate());
+            BindableLayout.SetItemTemplate(lHistoryStack, new DataTemplate(LoadHistoryDataTemplate));
 		}
 
         /// <summary>
@@ -83,6 +93,14 @@ namespace GARVIRIO.Views
             // Drops the subscription once the user is signed out, so later restart messages no
             // longer reach this page.
             MessagingCenter.Unsubscribe<App>(this, "ApplicationRestart");
+        }
+
+        private void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
+        {
+            if (e.NetworkAccess == NetworkAccess.None)
+            {
+                DisplayAlert("Network Error", "You seem to have lost Internet Connection. Try again later", "OK");
+            }
         }
 
         private async void OnGetLoadLoans(object sender)
