@@ -144,6 +144,14 @@ namespace GARVIRIO
             }
         }
 
+        /// <summary>
+        /// Shows a short confirmation over the current page.
+        /// </summary>
+        public static void ShowToast(string message)
+        {
+            Device.BeginInvokeOnMainThread(async () => await Current.MainPage.DisplayAlert(string.Empty, message, "OK"));
+        }
+
         public static void NewEventHandler(object sender, WebNavigatedEventArgs e)
         {
             e.Url.ToString();

@@ -1,0 +1,31 @@
+using GARVIRIO.Models;
+using System;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace GARVIRIO
+{
+    /// <summary>
+    /// The status of one payment-plan instalment (PTPStatement) for the schedule grid.
+    /// </summary>
+    public class PaymentPlanInstallmentsConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (!(value is PTPStatement statement))
+                return string.Empty;
+            if (statement.isDeleted)
+                return "Cancelled";
+            if (statement.isPaid)
+                return "Paid";
+            if (statement.isPending)
+                return "Pending";
+            return statement.dueDate.Date < DateTime.Today ? "Past Due" : "Scheduled";
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}
