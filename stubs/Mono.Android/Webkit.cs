@@ -102,11 +102,24 @@ namespace Android.Webkit
         {
             var headers = new Dictionary<string, string>(additionalHttpHeaders ?? new Dictionary<string, string>());
             lock (s_loads) s_loads.Add(new WebViewLoad(url, headers));
-            Url = url;
             Console.WriteLine("[WebView] GET " + url);
             foreach (var header in headers)
                 Console.WriteLine("[WebView]   " + header.Key + ": " + header.Value);
+            Show(url);
+        }
 
+        /// <summary>Shows the given HTML as a page at the base address (about:blank when there is none).</summary>
+        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl)
+        {
+            var url = string.IsNullOrEmpty(baseUrl) ? "about:blank" : baseUrl;
+            lock (s_loads) s_loads.Add(new WebViewLoad(url, new Dictionary<string, string>()));
+            Console.WriteLine("[WebView] " + (mimeType ?? "text/html") + " page at " + url + ", " + (data?.Length ?? 0) + " characters");
+            Show(url);
+        }
+
+        void Show(string url)
+        {
+            Url = url;
             var client = _client;
             void Load()
             {

@@ -5,6 +5,8 @@
 // Driver API for hosts and tests (all static; call from one thread, which becomes the main thread):
 //   Xamarin.Forms.Forms.Init(context, bundle)         installs the platform (Android.App.Activity.Start/StartMainLauncher
 //                                                    start an activity whose OnCreate does this and LoadApplication)
+//   HeadlessPlatform.Load(app)                       what FormsAppCompatActivity.LoadApplication(app) does, for a host
+//                                                    without an activity (after Forms.Init)
 //   MainLoop.Run() / MainLoop.Quit()                  pump the main thread until Quit (the host's main)
 //   MainLoop.RunUntil(() => cond, timeout) -> bool   pump until cond holds (true) or the timeout passes (false)
 //   MainLoop.RunUntilIdle()                          drain pending work: pump until nothing ran for 200 ms
@@ -79,7 +81,7 @@ namespace Xamarin.Forms.Platform.Android
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(s_subscriber, Page.ActionSheetSignalName, (page, args) => OnActionSheet(args));
         }
 
-        internal static void Load(Application application)
+        public static void Load(Application application)
         {
             if (!Forms.IsInitialized)
                 throw new InvalidOperationException("Call Forms.Init() before LoadApplication()");
