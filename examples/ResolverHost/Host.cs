@@ -2,6 +2,7 @@ using Autofac;
 using Autofac.Core;
 using Peldera.Logging.Abstractions.Interfaces;
 using Peldera.SourceResolver.CommandExecution;
+using Peldera.SourceResolver.Garvirio;
 using Peldera.SourceResolver.Gradle;
 using Peldera.SourceResolver.Infrastructure;
 using Peldera.SourceResolver.Infrastructure.Diagnostics;
@@ -11,6 +12,7 @@ using Peldera.SourceResolver.Infrastructure.ScanArgumentsConfiguration;
 using Peldera.SourceResolver.Infrastructure.UserContextConfiguration;
 using Peldera.SourceResolver.PackageManagersDomain.DependencyResolution;
 using Peldera.SourceResolver.PackageManagersDomain.Models;
+using Peldera.SourceResolver.PackageManagersDomain.Services;
 
 namespace ResolverHost;
 
@@ -26,6 +28,7 @@ public static class Host
     public static IModule[] PluginModules() => new IModule[]
     {
         new GradleRegistrarModule(),
+        new GarvirioRegistrarModule(),
     };
 
     public static IContainer BuildContainer(IScanArguments scanArguments, IExtendedLogger logger)
@@ -39,6 +42,8 @@ public static class Host
         builder.RegisterType<UserContextProvider>().As<IUserContextProvider>();
         builder.RegisterType<OperatingSystemProvider>().As<IOperatingSystemProvider>();
         builder.RegisterType<DependencyResolutionService>().As<IDependencyResolutionService>();
+        builder.RegisterType<JsonFileParser>().As<IJsonFileParser>();
+        builder.RegisterType<ConfigurationFileProvider>().As<IConfigurationFileProvider>();
         foreach (var module in PluginModules())
         {
             builder.RegisterModule(module);
