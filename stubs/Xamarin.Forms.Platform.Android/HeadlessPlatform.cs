@@ -124,9 +124,9 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>Lets an unparented page (a popup) navigate through the navigation of the page on screen beneath it.</summary>
         public static void LinkNavigation(Page page)
         {
-            var beneath = s_modals.Count > 0 ? s_modals[s_modals.Count - 1] : s_app?.MainPage;
+            var beneath = CurrentPage;
             if (beneath != null && beneath != page)
-                page.NavigationProxy.Inner = beneath is NavigationPage ? beneath.Navigation : (INavigation)s_navigation;
+                page.NavigationProxy.Inner = beneath.Navigation;
         }
 
         static void OnAppPropertyChanging(object sender, PropertyChangingEventArgs e)
