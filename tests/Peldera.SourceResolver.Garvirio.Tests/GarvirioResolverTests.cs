@@ -54,6 +54,18 @@ public sealed class GarvirioResolverTests : IDisposable
     }
 
     [Fact]
+    public async Task AnalyzerSkipsAnInvalidPackageJson()
+    {
+        _host.WriteApp(App);
+        _host.Write("broken/package.json", "{");
+
+        var configuration = await _host.Container.Resolve<IResolveOptionsAnalyzer>()
+            .GenerateResolveOptions(new[] { "app/package.json", "broken/package.json" }, _host.Folder, _host.ScanArguments);
+
+        Assert.Equal("app/package.json", Assert.Single(configuration.FileResolveConfigurations).Key);
+    }
+
+    [Fact]
     public async Task PartialResultsFallBackToTheDeclaredDependencies()
     {
         _host.WriteApp(AppWithMissingPackage);
