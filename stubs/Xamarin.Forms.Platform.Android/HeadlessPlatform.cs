@@ -22,6 +22,8 @@
 // For other stand-ins (e.g. a popup stack): HeadlessPlatform.Appear(page) / Disappear(page) raise a page's Appearing /
 // Disappearing as the device would (and print it, create its renderers); HeadlessPlatform.LinkNavigation(page) makes an
 // unparented page's Navigation reach the main page's navigation (PushAsync onto the main NavigationPage, modals).
+// A page whose Parent is the application and that is sent Appearing directly (IPageController.SendAppearing) is
+// picked up too (printed, alerts answered, renderers made).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -90,6 +92,7 @@ namespace Xamarin.Forms.Platform.Android
                 s_app.PropertyChanging -= OnAppPropertyChanging;
                 s_app.PropertyChanged -= OnAppPropertyChanged;
                 s_app.DescendantAdded -= OnDescendantAdded;
+                s_app.PageAppearing -= OnAppPageAppearing;
             }
             s_modals.Clear();
             s_visible.Clear();
@@ -99,6 +102,7 @@ namespace Xamarin.Forms.Platform.Android
             application.PropertyChanging += OnAppPropertyChanging;
             application.PropertyChanged += OnAppPropertyChanged;
             application.DescendantAdded += OnDescendantAdded;
+            application.PageAppearing += OnAppPageAppearing;
             MainLoop.Post(() =>
             {
                 application.SendStart();
@@ -192,6 +196,15 @@ namespace Xamarin.Forms.Platform.Android
             s_visible.Add(page);
             Console.WriteLine("[Page] " + page.GetType().FullName + " \"" + page.Title + "\"");
             CreateRenderers(page);
+        }
+
+        /// <summary>A page below the application that appeared without being hooked (e.g. a popup given the application as parent).</summary>
+        static void OnAppPageAppearing(object sender, Page page)
+        {
+            if (s_hooked.TryGetValue(page, out _))
+                return;
+            Attach(page);
+            OnPageAppearing(page, EventArgs.Empty);
         }
 
         static void OnPageDisappearing(object sender, EventArgs e) => s_visible.Remove((Page)sender);
