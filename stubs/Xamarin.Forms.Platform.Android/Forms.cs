@@ -1,4 +1,7 @@
 // Stand-in for Xamarin.Forms.Forms (Xamarin.Forms' Android platform): Init installs the headless platform services.
+using System;
+using System.Linq;
+using System.Reflection;
 using Android.Content;
 using Android.OS;
 using Xamarin.Forms.Internals;
@@ -21,6 +24,12 @@ namespace Xamarin.Forms
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
+            if (!IsInitialized)
+            {
+                // Renderers of assemblies loaded later (e.g. a test that loads the Android head after Init) count too.
+                AppDomain.CurrentDomain.AssemblyLoad += (sender, e) =>
+                    Registrar.RegisterRenderers(e.LoadedAssembly.GetCustomAttributes<ExportRendererAttribute>().ToArray());
+            }
             HeadlessPlatform.Init();
             IsInitialized = true;
         }
