@@ -25,7 +25,7 @@ namespace GARVIRIO.Views
                 // The initial border colour comes from isSelected through BoolToColorConverter;
                 // taps later overwrite BorderColor directly.
                 prodFrame.SetBinding(Frame.BorderColorProperty,
-                    new Binding("isSelected", BindingMode.OneWay, (IValueConverter)App.Current.Resources["BoolToColorConverter"]));
+                    new Binding("isSelected", BindingMode.OneWay, (IValueConverter)Resources["BoolToColorConverter"]));
 
                 var itemTap = new TapGestureRecognizer();
                 itemTap.Tapped += Item_TapGesture_Tapped;
@@ -41,7 +41,7 @@ namespace GARVIRIO.Views
                     Style = (Style)App.Current.Resources["LabelStyle"]
                 };
                 titleLabel.SetBinding(Label.TextProperty,
-                    new Binding("LoanType", converter: (IValueConverter)App.Current.Resources["LoanTypeStringConverter"], stringFormat: "{0} Loan"));
+                    new Binding("LoanType", converter: (IValueConverter)Resources["LoanTypeStringConverter"], stringFormat: "{0} Loan"));
                 stack.Children.Add(titleLabel);
 
                 var introSpan = new Span { Text = "You are pre-approved for " };
@@ -77,7 +77,7 @@ namespace GARVIRIO.Views
                     Margin = new Thickness(0, 15, 0, 5)
                 };
                 infoLabel.SetBinding(Label.TextProperty,
-                    new Binding("LoanType", converter: (IValueConverter)App.Current.Resources["LoanTypeStringConverter"], stringFormat: "More information on {0} loans"));
+                    new Binding("LoanType", converter: (IValueConverter)Resources["LoanTypeStringConverter"], stringFormat: "More information on {0} loans"));
 
                 var expandTap = new TapGestureRecognizer();
                 expandTap.Tapped += Expand_TapGesture_Tapped;
@@ -106,17 +106,17 @@ namespace GARVIRIO.Views
                 // through TextToVisibleConverter, not by the item, so changing that spacing on
                 // infoLabel shows or hides the grid.
                 detailsGrid.SetBinding(VisualElement.IsVisibleProperty,
-                    new Binding("CharacterSpacing", converter: (IValueConverter)App.Current.Resources["TextToVisibleConverter"], source: infoLabel));
+                    new Binding("CharacterSpacing", converter: (IValueConverter)Resources["TextToVisibleConverter"], source: infoLabel));
 
                 var firstInfoLabel = new Label { Style = (Style)App.Current.Resources["LabelStyle"] };
                 firstInfoLabel.SetBinding(Label.TextProperty,
-                    new Binding("LoanType", converter: (IValueConverter)App.Current.Resources["TextInfoOneConverter"]));
+                    new Binding("LoanType", converter: (IValueConverter)Resources["TextInfoOneConverter"]));
 
                 // This row uses TextInfoOneConverter, the same converter as the first row, so both
                 // rows show the same text.
                 var secondInfoLabel = new Label { Style = (Style)App.Current.Resources["LabelStyle"] };
                 secondInfoLabel.SetBinding(Label.TextProperty,
-                    new Binding("LoanType", converter: (IValueConverter)App.Current.Resources["TextInfoOneConverter"]));
+                    new Binding("LoanType", converter: (IValueConverter)Resources["TextInfoOneConverter"]));
 
                 // Each row pairs a bullet in column 0 with its text in column 1, matching the four
                 // auto-height rows defined above.
