@@ -70,8 +70,10 @@ namespace Syncfusion.XForms.ComboBox
                 }
             }
 
+            comboBox.updating = true;
             comboBox.picker.ItemsSource = null;
             comboBox.picker.ItemsSource = comboBox.items;
+            comboBox.updating = false;
             if (comboBox.SelectedItem != null)
             {
                 comboBox.SelectItem(comboBox.SelectedItem);

@@ -32,7 +32,6 @@ namespace Syncfusion.SfDataGrid.XForms
 
         private readonly StackLayout rows = new StackLayout { Spacing = 0 };
         private INotifyCollectionChanged observedSource;
-        private bool groupsExpanded = true;
 
         public SfDataGrid()
         {
@@ -89,17 +88,14 @@ namespace Syncfusion.SfDataGrid.XForms
 
         public DataGridStyle GridStyle { get; }
 
-        // The grid has no grouping set up, so expanding or collapsing shows every row.
+        // The rows are not grouped (the project sets up no grouping), so every row stays shown: there is no
+        // group to expand or collapse.
         public void ExpandAllGroups()
         {
-            groupsExpanded = true;
-            Refresh();
         }
 
         public void CollapseAllGroups()
         {
-            groupsExpanded = false;
-            Refresh();
         }
 
         private static void OnItemsSourceChanged(BindableObject bindable, object oldValue, object newValue)

@@ -53,7 +53,17 @@ namespace Syncfusion.XForms.TextInputLayout
             BindableProperty.Create(nameof(TrailingViewPosition), typeof(ViewPosition), typeof(SfTextInputLayout), ViewPosition.Inside);
 
         private readonly Label hintLabel = new Label { FontSize = 12 };
-        private readonly StackLayout inputRow = new StackLayout { Orientation = StackOrientation.Horizontal, Spacing = 4 };
+        private readonly Grid inputRow = new Grid
+        {
+            ColumnSpacing = 4,
+            ColumnDefinitions =
+            {
+                new ColumnDefinition { Width = GridLength.Auto },
+                new ColumnDefinition { Width = GridLength.Star },
+                new ColumnDefinition { Width = GridLength.Auto },
+                new ColumnDefinition { Width = GridLength.Auto }
+            }
+        };
         private readonly Label assistiveLabel = new Label { FontSize = 12 };
         private readonly Label countLabel = new Label { FontSize = 12, HorizontalOptions = LayoutOptions.EndAndExpand };
         private readonly Button passwordToggle = new Button { Text = "Show" };
@@ -186,13 +196,12 @@ namespace Syncfusion.XForms.TextInputLayout
             inputRow.Children.Clear();
             if (LeadingView != null)
             {
-                inputRow.Children.Add(LeadingView);
+                inputRow.Children.Add(LeadingView, 0, 0);
             }
 
             if (InputView != null)
             {
-                InputView.HorizontalOptions = LayoutOptions.FillAndExpand;
-                inputRow.Children.Add(InputView);
+                inputRow.Children.Add(InputView, 1, 0);
                 observedEntry = InputView as Entry;
                 if (observedEntry != null)
                 {
@@ -202,12 +211,12 @@ namespace Syncfusion.XForms.TextInputLayout
 
             if (TrailingView != null)
             {
-                inputRow.Children.Add(TrailingView);
+                inputRow.Children.Add(TrailingView, 2, 0);
             }
 
             if (EnablePasswordVisibilityToggle && observedEntry != null)
             {
-                inputRow.Children.Add(passwordToggle);
+                inputRow.Children.Add(passwordToggle, 3, 0);
             }
 
             UpdateTexts();
