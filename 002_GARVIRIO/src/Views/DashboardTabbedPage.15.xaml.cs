@@ -37,7 +37,7 @@ namespace GARVIRIO.Views {
                     TextColor = Color.Black,
                     Font = new OnIdiom<Font> { Phone = Font.SystemFontOfSize(15), Tablet = Font.SystemFontOfSize(20) }
                 };
-                scope.RegisterName("Queue", LoanNumber);
+                ((INameScope)scope).RegisterName("Queue", LoanNumber);
                 LoanNumber.SetBinding(Label.TextProperty, new Binding("AppID"));
 
                 Label LoanType = new Label {

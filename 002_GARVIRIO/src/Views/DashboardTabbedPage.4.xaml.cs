@@ -60,7 +60,7 @@ namespace GARVIRIO.Views
                     HorizontalTextAlignment = TextAlignment.Center,
                     Font = IdiomFont()
                 };
-                nameScope.RegisterName("InstallmentfirstLabel", installmentFirstLabel);
+                ((INameScope)nameScope).RegisterName("InstallmentfirstLabel", installmentFirstLabel);
                 // StyleId is set to the same name only when it has no value yet, so an existing
                 // value is kept.
                 if (installmentFirstLabel.StyleId == null)

@@ -51,7 +51,7 @@ namespace GARVIRIO.Views
                 HorizontalTextAlignment = TextAlignment.Center,
                 Font = IdiomFont()
             };
-            nameScope.RegisterName("txLabel", txLabel);
+            ((INameScope)nameScope).RegisterName("txLabel", txLabel);
             var loanTypeSpan = new Span { FontAttributes = FontAttributes.Bold };
             loanTypeSpan.SetBinding(Span.TextProperty, new Binding("LoanType",
                 converter: (IValueConverter)FindResource("LoanTypeStringConverter"),
