@@ -6,7 +6,6 @@ namespace GARVIRIO.Droid {
     /// <summary>
     ///  Fake resource class.
     /// </summary>
-    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "12.3.0.26")]
     public partial class Resource {
         
         public partial class Style {

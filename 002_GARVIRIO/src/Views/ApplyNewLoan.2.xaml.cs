@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Globalization;
-using GARVIRIO.Interface;
 using GARVIRIO.Models;
 using GARVIRIO.Services;
 using Newtonsoft.Json;
@@ -17,7 +16,6 @@ using RadioButton = Plugin.InputKit.Shared.Controls.RadioButton;
 
 namespace GARVIRIO.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ApplyNewLoan : ContentPage
     {
         #region Variables
@@ -76,7 +74,7 @@ namespace GARVIRIO.Views
             Style = FromResources<Style>("ContentPageStyle");
             BindingContext = viewModel;
             Resources.Add("LoanTypeStringConverter", new LoanTypeStringConverter());
-            Resources.Add("TextToVisibleConverter", new TextToVisibleConverter());
+            Resources.Add("TextToVisibleConverter", new GARVIRIO.TextToVisibleConverter());
             Resources.Add("TextInfoOneConverter", new PreapprovedLoanInfoOneTextConverter());
             Resources.Add("TextInfoTwoConverter", new PreapprovedLoanInfoTwoTextConverter());
             Resources.Add("BoolToColorConverter", new BoolToColorConverter());
@@ -470,8 +468,7 @@ namespace GARVIRIO.Views
             loanAmtList.SetBinding(BindableLayout.ItemsSourceProperty, "EligList", BindingMode.TwoWay);
             loanAmtList.Margin = new Thickness(0, 10, 0, 0);
             loanAmtList.Spacing = 10;
-            var loanItemTemplate = new LoanItemTemplate { root = this };
-            BindableLayout.SetItemTemplate(loanAmtList, new DataTemplate(loanItemTemplate.LoadDataTemplate));
+            BindableLayout.SetItemTemplate(loanAmtList, new DataTemplate(CreateLoanProductTemplate));
 
             stkLoansList = new StackLayout
             {

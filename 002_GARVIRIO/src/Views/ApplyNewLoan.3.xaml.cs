@@ -167,8 +167,8 @@ namespace GARVIRIO.Views
             // them collide across cards.
             var nameScope = new NameScope();
             NameScope.SetNameScope(prodFrame, nameScope);
-            nameScope.RegisterName("prodFrame", prodFrame);
-            nameScope.RegisterName("infoLabel", infoLabel);
+            ((INameScope)nameScope).RegisterName("prodFrame", prodFrame);
+            ((INameScope)nameScope).RegisterName("infoLabel", infoLabel);
 
             return prodFrame;
         }

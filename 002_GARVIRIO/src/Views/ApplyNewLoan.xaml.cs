@@ -1,7 +1,6 @@
 using GARVIRIO.Helpers;
 using GARVIRIO.Models;
 using GARVIRIO.Models.LOC.Enums;
-using GARVIRIO.Models.Request;
 using GARVIRIO.ViewModels.CustomerPages;
 using Nager.Date;
 using Plugin.InputKit.Shared.Controls;

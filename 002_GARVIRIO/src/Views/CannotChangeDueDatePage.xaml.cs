@@ -1,6 +1,5 @@
 using GARVIRIO.Helpers;
 using GARVIRIO.Models;
-using GARVIRIO.ViewModels.Pages.Dialog_Pages;
 using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Timers;

@@ -1,4 +1,3 @@
-using GARVIRIO.Controls.PopUps;
 using GARVIRIO.Helpers;
 using GARVIRIO.Models;
 using GARVIRIO.Models.LOC.Enums;
@@ -62,7 +61,7 @@ namespace GARVIRIO.Views
         {
             try
             {
-                RadioButton btn = sender as RadioButton;
+                Plugin.InputKit.Shared.Controls.RadioButton btn = sender as Plugin.InputKit.Shared.Controls.RadioButton;
 
                 if (btn.IsChecked)
                 {

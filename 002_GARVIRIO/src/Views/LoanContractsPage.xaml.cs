@@ -6,7 +6,6 @@ using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
 using GARVIRIO.Models;
-using GARVIRIO.Views.Dashboard;
 using Xamarin.Essentials;
 using System.Collections.ObjectModel;
 using GARVIRIO.Helpers;

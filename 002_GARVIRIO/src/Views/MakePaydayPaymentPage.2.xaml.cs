@@ -1,6 +1,5 @@
 using Plugin.InputKit.Shared.Controls;
 
-using Rg.Plugins.Popup.Contracts;
 using Rg.Plugins.Popup.Pages;
 
 using System;
@@ -10,7 +9,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace GARVIRIO.Views {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MakePaydayPaymentPage : PopupPage {
 
         /// <summary>

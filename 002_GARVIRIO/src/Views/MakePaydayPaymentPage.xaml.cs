@@ -1,6 +1,5 @@
 using GARVIRIO.Helpers;
 using GARVIRIO.Models;
-using GARVIRIO.Resources;
 using GARVIRIO.ViewModels.CustomerPages;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;

@@ -4,7 +4,6 @@ using GARVIRIO.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
-using GARVIRIO.Mgr.Provider;
 using GARVIRIO.Models;
 using Syncfusion.XForms.ComboBox;
 using GARVIRIO.Views;

@@ -1,6 +1,5 @@
 using GARVIRIO.Models;
 using GARVIRIO.ViewModels.CustomerPages;
-using GARVIRIO.Views.Popups;
 using Plugin.InputKit;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -8,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace GARVIRIO.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     [XamlFilePath("Views\\CustomerPages\\ProfilePage.xaml")]
     public partial class ProfilePage : ContentPage
     {
@@ -19,10 +17,6 @@ namespace GARVIRIO.Views
 
         #region Constructors
 
-        public ProfilePage()
-        {
-            InitializeComponent();
-        }
 
         #endregion
 

@@ -1,5 +1,3 @@
-using GARVIRIO.Data;
-using GARVIRIO.Infrastructure;
 using GARVIRIO.Models;
 using GARVIRIO.ViewModels.CustomerPages;
 using System;

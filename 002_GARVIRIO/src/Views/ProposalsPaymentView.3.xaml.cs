@@ -1,9 +1,7 @@
 using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
-using Rg.Plugins.Popup.Animations.Base;
 using Syncfusion.XForms.TextInputLayout;
-using GARVIRIO.CustomRenders;
 using GARVIRIO.ViewModels.CustomerPages;
 using System;
 using Xamarin.Forms;
@@ -13,7 +11,6 @@ using GARVIRIO.Models;
 
 namespace GARVIRIO.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProposalsPaymentView : PopupPage
     {
         public ProposalsPaymentView()

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 using InputRadioButton = Plugin.InputKit.Shared.Controls.RadioButton;
 
 namespace GARVIRIO.Views {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProposalsPaymentView : PopupPage {
 
         /// <summary>
@@ -75,7 +74,7 @@ namespace GARVIRIO.Views {
             optionsLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("options", BindingMode.OneWay));
             // Each entry in options is rendered with CreateOptionItemView, so the list rebuilds
             // whenever options changes.
-            BindableLayout.SetItemTemplate(optionsLayout, new DataTemplate(CreateOptionItemView));
+            BindableLayout.SetItemTemplate(optionsLayout, CreateOptionItemView());
             itemLayout.Children.Add(optionsLayout);
 
             var divider = new BoxView

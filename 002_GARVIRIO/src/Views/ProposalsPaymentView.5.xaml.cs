@@ -3,7 +3,6 @@ using SyncfusionData = Syncfusion.Data;
 using Xamarin.Forms.Xaml;
 using GARVIRIO.Services;
 using GARVIRIO.ViewModels;
-using GARVIRIO.ServicesInterfaces;
 using Rg.Plugins.Popup.Pages;
 using Plugin.InputKit.Shared.Controls;
 using GARVIRIO.ViewModels.CustomerPages;
@@ -11,10 +10,9 @@ using GARVIRIO.Models;
 
 namespace GARVIRIO.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProposalsPaymentView : PopupPage
     {
-        private DataTemplate CreateSubCategoryItemTemplate()
+        private DataTemplate CreateOptionItemView()
         {
             // The factory runs once per row, so each row gets its own label and checkbox and the
             // visibility binding's source always refers to the label in that same row.

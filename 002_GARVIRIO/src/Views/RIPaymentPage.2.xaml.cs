@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace GARVIRIO.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RIPaymentPage : PopupPage
     {
         /// <summary>

@@ -11,7 +11,6 @@ using System.Windows.Input;
 
 namespace GARVIRIO.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RewardsPage : ContentPage
     {
         /// <summary>
@@ -19,10 +18,6 @@ namespace GARVIRIO.Views
         /// </summary>
         private bool _isGroupingExpanded = true; // Track the state of grouping    
 
-        public RewardsPage()
-        {         
-            InitializeComponent();
-        }
 
       
 

@@ -1,12 +1,9 @@
 using System;
 using Xamarin.Forms;
-using Syncfusion.DataSource;
+using Xamarin.Forms.Xaml;
 using GARVIRIO.ViewModels.CustomerPages;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
-using Xamarin.CommunityToolkit.UI.Views;
-using Xamarin.CommunityToolkit.Extensions;
-using GARVIRIO.Models.CustomerModels;
 
 namespace GARVIRIO.Views
 {

@@ -2,7 +2,6 @@ using GARVIRIO.Helpers;
 using GARVIRIO.Models;
 using GARVIRIO.ViewModels.CustomerPages;
 using Plugin.InputKit.Shared.Controls;
-using Syncfusion.Data.Extensions;
 using Syncfusion.XForms.TextInputLayout;
 using System;
 using System.Collections.Generic;
@@ -117,7 +116,7 @@ namespace GARVIRIO.Views
                 {
                     // Sub-options copy the section's checked state, so ticking a section ticks all
                     // of its options and unticking clears them.
-                    exproblem.options.ForEach(x => x.isChecked = exproblem.isChecked);
+                    exproblem.options.ToList().ForEach(x => x.isChecked = exproblem.isChecked);
                 }
             }
             catch (Exception ex)

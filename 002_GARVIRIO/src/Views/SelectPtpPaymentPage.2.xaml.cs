@@ -9,15 +9,10 @@ using Plugin.InputKit.Shared.Controls;
 using CheckBox = Plugin.InputKit.Shared.Controls.CheckBox;
 using static GARVIRIO.ViewModels.CustomerPages.LoanPageViewModel;
 using Xamarin.Essentials;
-using Syncfusion.SfTabView.XForms;
-using GARVIRIO.DataService;
-using MockData;
-using GARVIRIO.Helper;
 using Xamarin.Forms;
 
 namespace GARVIRIO.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SelectPtpPaymentPage : Rg.Plugins.Popup.Pages.PopupPage
     {
         public SelectPtpPaymentPage()

@@ -1,11 +1,9 @@
 using Rg.Plugins.Popup.Extensions;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace GARVIRIO.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SelectPtpPaymentPage : Rg.Plugins.Popup.Pages.PopupPage
     {
         private DataTemplate LoadDataTemplate()

@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(CustomWebView), typeof(GARVIRIO.Droid.Renderers.CustomWebViewRenderer))]
 namespace GARVIRIO.Droid.Renderers
 {
     class CookieNavigationEventArgs

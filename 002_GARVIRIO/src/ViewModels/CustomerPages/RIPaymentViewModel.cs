@@ -9,9 +9,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
     using Rg.Plugins.Popup.Services;
     using Newtonsoft.Json;
     using GARVIRIO.Models;
-    using GARVIRIO.Models.LOC.Model;
     using GARVIRIO.Helpers;
-    using GARVIRIO.Cells.CustomerPage;
 
     /// <summary>
     /// View model for paying a collections balance by card, either with a saved card or with newly

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using GARVIRIO.Helpers;
 using GARVIRIO.Models;
 using GARVIRIO.Models.LOC.Enums;
-using GARVIRIO.Models.LOC.Interface;
 using GARVIRIO.Models.Rewards;
 using GARVIRIO.Views;
 using Xamarin.Essentials;

@@ -1,4 +1,4 @@
-using GARVIRIO.Helpers.Utils;
+using static GARVIRIO.Helpers.Utils;
 using GARVIRIO.Models;
 using GARVIRIO.Models.LOC;
 using GARVIRIO.Models.LOC.Loans;
