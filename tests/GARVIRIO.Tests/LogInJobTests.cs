@@ -1,0 +1,257 @@
+using System;
+using System.Collections.Generic;
+using Process = System.Diagnostics.Process;
+using ProcessStartInfo = System.Diagnostics.ProcessStartInfo;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Net.Sockets;
+using System.Threading;
+using Android.App;
+using GARVIRIO.Droid;
+using GARVIRIO.Helpers;
+using GARVIRIO.Models;
+using GARVIRIO.ViewModels;
+using GARVIRIO.ViewModels.CustomerPages;
+using GARVIRIO.Views;
+using Newtonsoft.Json.Linq;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+
+namespace GARVIRIO.Tests
+{
+    /// <summary>
+    /// stubs/LenderApi started on a free loopback port with the data file written here; the app is
+    /// pointed at it with GARVIRIO_API_URL.
+    /// </summary>
+    public sealed class LenderBackEnd : IDisposable
+    {
+        const string Data = @"{ ""products"": [ { ""LoanType"": ""Payday"", ""MaxAmount"": 500 } ], ""customers"": [
+  { ""email"": ""ann@example.com"", ""password"": ""Ann#12345"", ""phone"": ""5550001"", ""role"": ""client"", ""passwordExpiresOn"": ""2099-01-01"",
+    ""profile"": { ""FirstName"": ""Ann"", ""PowerID"": 11 }, ""notifications"": { ""token"": ""ann-device"", ""allowMarketing"": false },
+    ""loans"": [
+      { ""loanID"": 101, ""loanType"": ""Payday"", ""loanAmount"": 300, ""payables"": [ { ""dueDate"": ""2099-01-15"", ""principal"": 300, ""cabFee"": 45 } ] },
+      { ""loanID"": 102, ""loanType"": ""InterestBearing"", ""loanAmount"": 900, ""payables"": [ { ""dueDate"": ""2099-02-01"", ""principal"": 150, ""interest"": 40 } ] },
+      { ""loanID"": 103, ""loanType"": ""Payday"", ""status"": ""Collections"", ""payables"": [ { ""dueDate"": ""2020-01-01"", ""principal"": 200, ""fees"": 25 } ] },
+      { ""loanID"": 104, ""loanType"": ""PreComputed"", ""status"": ""PaymentPlan"", ""payables"": [ { ""dueDate"": ""2099-01-31"", ""principal"": 120 } ] },
+      { ""loanID"": 105, ""loanType"": ""LineOfCredit"", ""creditLimit"": 1000, ""statements"": [ { ""origDueDate"": ""2099-01-20"", ""dueDate"": ""2099-01-20"",
+        ""period"": { ""startDate"": ""2098-12-20"", ""endDate"": ""2099-01-19"" }, ""balance"": { ""principal"": 250, ""interest"": 10 } } ] } ],
+    ""applications"": [ { ""AppID"": 201, ""Amount"": 400, ""LoanType"": ""Payday"", ""Status"": ""Pending"" } ],
+    ""pendingChanges"": [ { ""loanID"": 102, ""changeID"": 301, ""changeType"": ""DueDate"" } ] },
+  { ""email"": ""ben@example.com"", ""password"": ""Ben#12345"", ""phone"": ""5550002"", ""role"": ""client"", ""passwordExpiresOn"": ""2001-01-01"", ""profile"": { ""PowerID"": 12 } } ] }";
+
+        readonly Process process;
+        readonly List<string> output = new List<string>();
+        public string Url { get; }
+
+        public LenderBackEnd()
+        {
+            var port = new TcpListener(IPAddress.Loopback, 0);
+            port.Start();
+            Url = "http://127.0.0.1:" + ((IPEndPoint)port.LocalEndpoint).Port;
+            port.Stop();
+            var data = Path.GetTempFileName();
+            File.WriteAllText(data, Data);
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
+            foreach (var arg in new[] { Path.Combine(AppContext.BaseDirectory, "LenderApi.dll"), "--urls", Url, "--data", data })
+                start.ArgumentList.Add(arg);
+            process = Process.Start(start);
+            process.OutputDataReceived += (s, e) => { lock (output) output.Add(e.Data ?? ""); };
+            process.BeginOutputReadLine();
+            if (!SpinWait.SpinUntil(() => { lock (output) return output.Any(l => l.Contains("listening")); }, 30000))
+                throw new TimeoutException("The lender back end did not start");
+            Environment.SetEnvironmentVariable("GARVIRIO_API_URL", Url);
+            Environment.SetEnvironmentVariable("GARVIRIO_SETTINGS_FILE", data + ".settings");
+        }
+
+        /// <summary>Pumps the app until the back end prints an SMS, and takes its code.</summary>
+        public string Sms()
+        {
+            string line = null;
+            Assert.True(MainLoop.RunUntil(() => { lock (output) return (line = output.FirstOrDefault(l => l.StartsWith("SMS to "))) != null && output.Remove(line); }, TimeSpan.FromSeconds(20)));
+            return line.Substring(line.Length - 6);
+        }
+
+        /// <summary>What the back end now holds, read with the app's session.</summary>
+        public JObject Get(string path)
+        {
+            using (var http = new HttpClient())
+            {
+                http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Utils.AccessToken);
+                return JObject.Parse(MainLoop.Wait(http.GetStringAsync(Url + path)));
+            }
+        }
+
+        public void Dispose()
+        {
+            process.Kill();
+            process.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// Log in with an SMS code and land on the dashboard (issue 7), through MainActivity on the
+    /// stand-ins against the lender back end stand-in.
+    /// </summary>
+    public class LogInJobTests : IClassFixture<LenderBackEnd>
+    {
+        readonly LenderBackEnd lender;
+        Login login;
+        LoginViewModel vm;
+        int alertsBefore;
+
+        public LogInJobTests(LenderBackEnd lender) => this.lender = lender;
+
+        static void Until(Func<bool> condition) => Assert.True(MainLoop.RunUntil(condition, TimeSpan.FromSeconds(20)));
+
+        static IEnumerable<Element> All(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
+
+        static void Press(Button button) => ((IButtonController)button).SendClicked();
+
+        AlertRecord LastAlert => HeadlessPlatform.Alerts.Skip(alertsBefore).Last();
+
+        void Tap(string button)
+        {
+            Press(login.FindByName<Button>(button));
+            Until(() => !vm.IsBusy);
+        }
+
+        void Enter(string entry, string text) => login.FindByName<Entry>(entry).Text = text;
+
+        /// <summary>Starts the app as Android does; on Login: the e-mail, then "Send Code".</summary>
+        void SendCode(string email)
+        {
+            alertsBefore = HeadlessPlatform.Alerts.Count;
+            // The previous test's app leaves the screen, as a closed app's pages do.
+            if (Application.Current?.MainPage != null)
+                HeadlessPlatform.Disappear(Application.Current.MainPage);
+            Activity.Start(typeof(MainActivity));
+            login = (Login)((NavigationPage)Application.Current.MainPage).CurrentPage;
+            vm = (LoginViewModel)login.BindingContext;
+            MainLoop.RunUntilIdle();
+            Enter("email", email);
+            Tap("btnCode");
+        }
+
+        void LogIn(string email, string password)
+        {
+            SendCode(email);
+            Enter("SmsCode", lender.Sms());
+            Tap("btnCode");
+            Enter("password", password);
+            Tap("Sign_in");
+        }
+
+        DashboardTabbedPage SignedIn()
+        {
+            LogIn("ann@example.com", "Ann#12345");
+            var dashboard = Assert.IsType<DashboardTabbedPage>(((NavigationPage)Application.Current.MainPage).RootPage);
+            Until(() => Utils.IsLoansLoaded);
+            return dashboard;
+        }
+
+        [Fact]
+        public void LogInWithThePrintedCodeShowsTheDataFilesLoansOnTheDashboard()
+        {
+            var dashboard = SignedIn();
+
+            Assert.Equal(11, Utils.PowerId);
+            foreach (var (list, id) in new[] { ("caPaydayList", 101), ("InstallmentExtendPaymentList", 102), ("pastDue", 103), ("PtpPraposalList", 103),
+                ("paymentPlan", 104), ("LOCStackCard", 105), ("PendingApplications", 201), ("PendingChanges", 102) })
+            {
+                var stack = dashboard.FindByName<StackLayout>(list);
+                var shown = Assert.Single(BindableLayout.GetItemsSource(stack).Cast<object>());
+                Assert.Equal(id, shown switch { BasicLoan b => b.LoanID, PtpProposal p => p.loanID, PendingApplication a => a.AppID, _ => ((PendingChange)shown).loanID });
+                Assert.Single(stack.Children);
+            }
+            Assert.Equal(345, ((BasicLoan)dashboard.FindByName<StackLayout>("caPaydayList").Children[0].BindingContext).TotalBalance);
+        }
+
+        [Fact]
+        public void AnExpiredPasswordIsChanged()
+        {
+            LogIn("ben@example.com", "Ben#12345");
+            Until(() => HeadlessPlatform.CurrentPage is PasswordExpiredPage);
+            var page = (PasswordExpiredPage)HeadlessPlatform.CurrentPage;
+            page.FindByName<Entry>("NewPassword").Text = page.FindByName<Entry>("ConfirmPassword").Text = "Ben#67890";
+
+            Press(page.FindByName<Button>("changePassword"));
+
+            Until(() => HeadlessPlatform.Alerts.Skip(alertsBefore).Any(a => a.Message == "Password updated successfully."));
+            Assert.True(lender.Get("/api/authentication/v1/users/me").Value<DateTime>("passwordExpiresOn") > DateTime.Now);
+            Assert.Equal("Ben#67890", Settings.Password);
+        }
+
+        [Fact]
+        public void NotificationSettingsChangedFromTheDashboardAreSaved()
+        {
+            var dashboard = SignedIn();
+            Press(All(dashboard).OfType<Button>().First(b => b.Text == "NOTIFICATION SETTINGS"));
+            Until(() => HeadlessPlatform.CurrentPage is NotificationSettingsPage);
+            var page = (NotificationSettingsPage)HeadlessPlatform.CurrentPage;
+            MainLoop.RunUntilIdle();
+
+            page.FindByName<Switch>("MyFourthSwitch").IsToggled = true;
+
+            Until(() => !((DashboardViewModel)page.BindingContext).IsBusy);
+            Assert.True(lender.Get("/api/v1/notifications").Value<bool>("allowMarketing"));
+        }
+
+        [Fact]
+        public void SignOutFromTheDashboardReturnsToLogin()
+        {
+            var dashboard = SignedIn();
+
+            Press(All(dashboard).OfType<Button>().First(b => b.Text == "SIGN OUT"));
+
+            Until(() => HeadlessPlatform.CurrentPage is Login);
+            Assert.Empty(Utils.AccessToken);
+        }
+
+        [Fact]
+        public void ResumingAfterMoreThanTwoMinutesAwaySignsOut()
+        {
+            SignedIn();
+            HeadlessPlatform.Sleep();
+            App._sessionStart = DateTime.Now.AddMinutes(-3);
+
+            HeadlessPlatform.Resume();
+
+            Until(() => HeadlessPlatform.CurrentPage is Login);
+            Assert.Contains(HeadlessPlatform.Alerts.Skip(alertsBefore), a => a.Title == "Timed out");
+        }
+
+        [Fact]
+        public void AWrongCodeIsRefused()
+        {
+            SendCode("ann@example.com");
+            Enter("SmsCode", lender.Sms() == "000000" ? "000001" : "000000");
+
+            Tap("btnCode");
+
+            Assert.Equal(("Failed", "Invalid code, try again"), (LastAlert.Title, LastAlert.Message));
+            Assert.False(vm.IsPasswordVisible);
+        }
+
+        [Fact]
+        public void AWrongPasswordIsRefused()
+        {
+            LogIn("ann@example.com", "Wrong#123");
+
+            Assert.Equal(("Login Failed", "Invalid email or password"), (LastAlert.Title, LastAlert.Message));
+            Assert.Same(login, HeadlessPlatform.CurrentPage);
+        }
+
+        [Fact]
+        public void AnEmptyPasswordIsNotSent()
+        {
+            LogIn("ann@example.com", "");
+
+            Assert.Equal(("Login Failed", "Invalid password, try again"), (LastAlert.Title, LastAlert.Message));
+            Assert.Empty(Utils.AccessToken);
+        }
+    }
+}
