@@ -1,7 +1,6 @@
 using GARVIRIO.Helpers;
 using GARVIRIO.Models;
 using GARVIRIO.Models.User;
-using GARVIRIO.Views;
 using System;
 using System.Text.RegularExpressions;
 using System.Windows.Input;

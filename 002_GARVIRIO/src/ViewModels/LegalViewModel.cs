@@ -3,7 +3,6 @@ using System;
 using System.Windows.Input;
 using Xamarin.Forms;
 using GARVIRIO.Models;
-using GARVIRIO.Services;
 using GARVIRIO.Views;
 using GARVIRIO.Models.User;
 using GARVIRIO.Helpers;

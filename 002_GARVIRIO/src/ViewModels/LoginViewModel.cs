@@ -1,6 +1,5 @@
 using GARVIRIO.Helpers;
 using GARVIRIO.Models;
-using GARVIRIO.Services;
 using GARVIRIO.Views;
 using System;
 using System.IO;

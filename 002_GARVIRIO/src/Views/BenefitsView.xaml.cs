@@ -1,5 +1,3 @@
-using GARVIRIO.ViewModels;
-using Syncfusion.XForms.ComboBox;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,5 +1,4 @@
 using GARVIRIO.Helpers;
-using GARVIRIO.ViewModels;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;

@@ -1,4 +1,3 @@
-using GARVIRIO.ViewModels;
 using System;
 using Xamarin.Forms;
 

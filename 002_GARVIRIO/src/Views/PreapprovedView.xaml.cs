@@ -1,5 +1,4 @@
 using System;
-using GARVIRIO.ViewModels;
 using Syncfusion.XForms.Buttons;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

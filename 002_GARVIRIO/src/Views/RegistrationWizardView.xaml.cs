@@ -1,4 +1,3 @@
-using GARVIRIO.ViewModels;
 
 using Xamarin.Essentials;
 using Xamarin.Forms;

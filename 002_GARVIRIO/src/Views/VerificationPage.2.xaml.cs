@@ -1,4 +1,3 @@
-using GARVIRIO.ViewModels;
 using GARVIRIO.ViewModels.CustomerPages;
 using Syncfusion.XForms.Accordion;
 using Syncfusion.XForms.Expander;

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using GARVIRIO.ViewModels.CustomerPages;
 
 
 namespace GARVIRIO.Views

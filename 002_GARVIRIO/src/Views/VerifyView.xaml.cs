@@ -1,4 +1,3 @@
-using GARVIRIO.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
