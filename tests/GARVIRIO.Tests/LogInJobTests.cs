@@ -209,6 +209,9 @@ namespace GARVIRIO.Tests
 
             Until(() => HeadlessPlatform.CurrentPage is Login);
             Assert.Empty(Utils.AccessToken);
+            // "Remember me" (on by default) kept the e-mail and password, and Login fills them in.
+            var next = (LoginViewModel)HeadlessPlatform.CurrentPage.BindingContext;
+            Assert.Equal(("ann@example.com", "Ann#12345"), (next.Username, next.Password));
         }
 
         [Fact]
