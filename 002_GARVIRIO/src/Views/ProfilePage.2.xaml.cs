@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace GARVIRIO.Views
 {
-    [XamlFilePath("Views\\CustomerPages\\ProfilePage.xaml")]
     public partial class ProfilePage : ContentPage
     {
         #region Variables
