@@ -220,13 +220,23 @@ namespace GARVIRIO.ViewModels.CustomerPages
 
         public async Task GetNotificationsModel()
         {
-            Utils.NotifModel = await App.ServiceManager.GetNotificationsModelAsync();
+            try
+            {
+                Utils.NotifModel = await App.ServiceManager.GetNotificationsModelAsync();
+            }
+            catch (Exception ex)
+            {
+            }
         }
 
+        /// <summary>
+        /// Pull-to-refresh loads the customer too, so the cards refresh even when the first load
+        /// was skipped (the expired-password path).
+        /// </summary>
         async Task ExecuteRefreshLoansCommand()
         {
             IsRefreshing = true;
-            await GetLoansOnRefresh();
+            await GetLoadUserLoanDataAsync();
             IsRefreshing = false;
         }
 
