@@ -162,36 +162,35 @@ namespace GARVIRIO
     }
 
     /// <summary>
-    /// Application documents exist to be viewed once the application is approved or signed.
+    /// An application's documents can be viewed whatever its status.
     /// </summary>
     public class ViewDocVisibleConverter : OneWayConverter
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var status = value?.ToString();
-            return status == "Approved" || status == "Signed";
+            return !string.IsNullOrEmpty(value?.ToString());
         }
     }
 
     /// <summary>
-    /// An approved application waits for the customer's signature.
+    /// A pending application waits for the customer's signature.
     /// </summary>
     public class SignDocVisibleConverter : OneWayConverter
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return value is PendingApplication application && application.Status == "Approved";
+            return value is PendingApplication application && application.Status == "Pending";
         }
     }
 
     /// <summary>
-    /// An application can be cancelled until it is signed.
+    /// An application can be cancelled while it is pending.
     /// </summary>
     public class CancelAppVisibleConverter : OneWayConverter
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return value is PendingApplication application && application.Status != "Signed";
+            return value is PendingApplication application && application.Status == "Pending";
         }
     }
 }
