@@ -15,7 +15,8 @@ namespace GARVIRIO.Views
 		{
 			InitializeComponent ();
 
-            // The loan lists are filled from the view model; each gets the card its piece builds.
+            // Each loan list declared in the XAML gets the card its piece builds; the past-due card
+            // is the loans tab's ControlTemplate.
             BindableLayout.SetItemTemplate(pastDue, new DataTemplate(() => loansPage.ControlTemplate.CreateContent()));
             BindableLayout.SetItemTemplate(LOCStackCard, new DataTemplate(LoadLoanCardTemplate));
             BindableLayout.SetItemTemplate(InstallmentExtendPaymentList, CreateInstallmentItemTemplate());
