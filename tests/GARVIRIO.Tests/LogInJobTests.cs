@@ -41,7 +41,8 @@ namespace GARVIRIO.Tests
         ""period"": { ""startDate"": ""2098-12-20"", ""endDate"": ""2099-01-19"" }, ""balance"": { ""principal"": 250, ""interest"": 10 } } ] } ],
     ""applications"": [ { ""AppID"": 201, ""Amount"": 400, ""LoanType"": ""Payday"", ""Status"": ""Pending"" } ],
     ""pendingChanges"": [ { ""loanID"": 102, ""changeID"": 301, ""changeType"": ""DueDate"" } ] },
-  { ""email"": ""ben@example.com"", ""password"": ""Ben#12345"", ""phone"": ""5550002"", ""role"": ""client"", ""passwordExpiresOn"": ""2001-01-01"", ""profile"": { ""PowerID"": 12 } } ] }";
+  { ""email"": ""ben@example.com"", ""password"": ""Ben#12345"", ""phone"": ""5550002"", ""role"": ""client"", ""passwordExpiresOn"": ""2001-01-01"", ""profile"": { ""PowerID"": 12 } },
+  { ""email"": ""cara@example.com"", ""password"": ""Cara#12345"", ""phone"": ""5550003"", ""role"": ""application"", ""application"": { ""AppID"": 401, ""Step"": 2 } } ] }";
 
         readonly Process process;
         readonly List<string> output = new List<string>();
@@ -168,6 +169,16 @@ namespace GARVIRIO.Tests
                 Assert.Single(stack.Children);
             }
             Assert.Equal(345, ((BasicLoan)dashboard.FindByName<StackLayout>("caPaydayList").Children[0].BindingContext).TotalBalance);
+        }
+
+        [Fact]
+        public void AnApplicantIsTakenToTheWizardAtTheStepTheApplicationReached()
+        {
+            LogIn("cara@example.com", "Cara#12345");
+
+            Until(() => HeadlessPlatform.CurrentPage is RegistrationWizardView);
+            Assert.Equal(8, HeadlessPlatform.CurrentPage.FindByName<Syncfusion.SfRotator.XForms.SfRotator>("Rotator").SelectedIndex);
+            Assert.Equal(401, Utils.UserModel.AppID);
         }
 
         [Fact]
