@@ -60,6 +60,8 @@ namespace GARVIRIO.Tests
             foreach (var arg in new[] { Path.Combine(AppContext.BaseDirectory, "LenderApi.dll"), "--urls", Url, "--data", data })
                 start.ArgumentList.Add(arg);
             process = Process.Start(start);
+            // Also when the app under test ends the test run with Environment.Exit.
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Dispose();
             process.OutputDataReceived += (s, e) => { lock (output) output.Add(e.Data ?? ""); };
             process.BeginOutputReadLine();
             if (!SpinWait.SpinUntil(() => { lock (output) return output.Any(l => l.Contains("listening")); }, 30000))
@@ -88,8 +90,8 @@ namespace GARVIRIO.Tests
 
         public void Dispose()
         {
-            process.Kill();
-            process.Dispose();
+            if (!process.HasExited)
+                process.Kill();
         }
     }
 
