@@ -56,12 +56,14 @@ public class Lender
 
     #region log in
 
+    // The log-in's refusals read "Msg~<message>", the form the app splits.
+
     /// <summary>A new code for each request, sent to the customer's phone (printed).</summary>
     public IResult RequestCode(string? email)
     {
         var customer = ByEmail(email);
         if (customer == null)
-            return Refuse("No account found for this email address", 404);
+            return Refuse("Msg~No account found for this email address", 404);
         var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
         var code = RandomNumberGenerator.GetInt32(1000000).ToString("D6");
         codes[token] = new Mfa { Email = Str(customer, "email")!, Code = code, Expires = DateTime.UtcNow.AddMinutes(10) };
@@ -72,9 +74,9 @@ public class Lender
     public IResult ValidateCode(string? token, string? code)
     {
         if (token == null || !codes.TryGetValue(token, out var mfa) || mfa.Expires < DateTime.UtcNow)
-            return Refuse("Not a valid token", 400);
+            return Refuse("Msg~Not a valid token", 400);
         if (mfa.Code != code?.Trim())
-            return Refuse("Invalid code, try again", 400);
+            return Refuse("Msg~Invalid code, try again", 400);
         mfa.Validated = true;
         return Results.Text("Code validated");
     }
@@ -83,10 +85,10 @@ public class Lender
     public IResult LogIn(string? email, string? password, string? token)
     {
         if (token == null || !codes.TryGetValue(token, out var mfa) || !mfa.Validated || !string.Equals(mfa.Email, email?.Trim(), StringComparison.OrdinalIgnoreCase))
-            return Refuse("Invalid token", 401);
+            return Refuse("Msg~Invalid token", 401);
         var customer = ByEmail(email)!;
         if (Str(customer, "password") != password)
-            return Refuse("Invalid email or password", 401);
+            return Refuse("Msg~Invalid email or password", 401);
         codes.Remove(token);
         var session = Convert.ToHexString(RandomNumberGenerator.GetBytes(32));
         sessions[session] = customer;

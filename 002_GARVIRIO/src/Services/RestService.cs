@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
@@ -25,8 +26,9 @@ namespace GARVIRIO.Services
     /// The app's back end over HTTP: every member is one request to the addresses in Constants,
     /// with JSON bodies and results. The signed-in session travels as the web view renderer sends
     /// it: the customer key when one is stored, else the access token as a bearer token.
-    /// String results are the reply's text (its status phrase when empty), or "Msg~" and the
-    /// reply's text when the back end refuses; typed results are null when it refuses.
+    /// String results are the reply's text, refusals included; a reply with no text other than a
+    /// plain 200 gives its status phrase ("Created", "No Content"). Typed results are null when
+    /// the back end refuses.
     /// </summary>
     public class RestService : IRestService
     {
@@ -77,9 +79,7 @@ namespace GARVIRIO.Services
             using (var response = await SendAsync(method, url, body))
             {
                 var text = await response.Content.ReadAsStringAsync();
-                if (!response.IsSuccessStatusCode)
-                    return "Msg~" + (text.Length > 0 ? text : response.ReasonPhrase);
-                return text.Length > 0 ? text : response.ReasonPhrase;
+                return text.Length > 0 || response.StatusCode == HttpStatusCode.OK ? text : response.ReasonPhrase;
             }
         }
 
