@@ -6,7 +6,8 @@
 //   Xamarin.Forms.Forms.Init(context, bundle)         installs the platform (Android.App.Activity.Start/StartMainLauncher
 //                                                    start an activity whose OnCreate does this and LoadApplication)
 //   HeadlessPlatform.Load(app)                       what FormsAppCompatActivity.LoadApplication(app) does, for a host
-//                                                    without an activity (after Forms.Init)
+//                                                    without an activity (after Forms.Init); a previous app's pages
+//                                                    disappear, as when the activity is replaced
 //   MainLoop.Run() / MainLoop.Quit()                  pump the main thread until Quit (the host's main)
 //   MainLoop.RunUntil(() => cond, timeout) -> bool   pump until cond holds (true) or the timeout passes (false)
 //   MainLoop.RunUntilIdle()                          drain pending work: pump until nothing ran for 200 ms
@@ -89,6 +90,8 @@ namespace Xamarin.Forms.Platform.Android
                 throw new InvalidOperationException("Call Forms.Init() before LoadApplication()");
             if (s_app != null)
             {
+                // The previous app's activity is replaced: its pages leave the screen.
+                LeaveScreen();
                 s_app.PropertyChanging -= OnAppPropertyChanging;
                 s_app.PropertyChanged -= OnAppPropertyChanged;
                 s_app.DescendantAdded -= OnDescendantAdded;
@@ -135,8 +138,13 @@ namespace Xamarin.Forms.Platform.Android
 
         static void OnAppPropertyChanging(object sender, PropertyChangingEventArgs e)
         {
-            if (e.PropertyName != nameof(Application.MainPage))
-                return;
+            if (e.PropertyName == nameof(Application.MainPage))
+                LeaveScreen();
+        }
+
+        /// <summary>The modal pages and the main page disappear, top first.</summary>
+        static void LeaveScreen()
+        {
             for (int i = s_modals.Count - 1; i >= 0; i--)
                 s_modals[i].SendDisappearing();
             s_modals.Clear();
