@@ -24,7 +24,7 @@ namespace GARVIRIO.Views {
         private void InitializeComponent() {
             viewModel = new PreapprovedViewModel();
             this.SetValue(BindableObject.BindingContextProperty, viewModel);
-            this.Resources.Add("LoanTypeStringConverter", new LoanTypeStringConverter());
+            this.Resources.Add("LoanTypeStringConverter", new GARVIRIO.LoanTypeStringConverter());
             this.Resources.Add("TextToVisibleConverter", new GARVIRIO.TextToVisibleConverter());
             this.Resources.Add("TextInfoOneConverter", new PreapprovedLoanInfoOneTextConverter());
             this.Resources.Add("TextInfoTwoConverter", new PreapprovedLoanInfoTwoTextConverter());
