@@ -157,7 +157,7 @@ namespace GARVIRIO
             if (!(value is PendingApplication application))
                 return string.Empty;
             var type = new LoanTypeStringConverter().Convert(application.LoanType, typeof(string), null, culture);
-            return string.IsNullOrEmpty(application.Status) ? type : $"{type} - {application.Status}";
+            return string.IsNullOrEmpty(application.Status) ? $"{type} Loan" : $"{type} Loan - {application.Status}";
         }
     }
 

@@ -6,7 +6,7 @@ namespace GARVIRIO
 {
     /// <summary>
     /// The back end's loan type ("Payday", "InterestBearing", "LineOfCredit", ...) as the customer
-    /// reads it.
+    /// reads it; callers add " Loan", " Balance :" and the like themselves.
     /// </summary>
     public class LoanTypeStringConverter : IValueConverter
     {
@@ -14,12 +14,9 @@ namespace GARVIRIO
         {
             switch (value?.ToString())
             {
-                case "Payday":
-                    return "Payday Loan";
                 case "InterestBearing":
-                case "Installment":
                 case "PreComputed":
-                    return "Installment Loan";
+                    return "Installment";
                 case "LineOfCredit":
                     return "Line of Credit";
                 default:
