@@ -1,5 +1,6 @@
 // Stand-in for Android.App (Mono.Android): Activity, its [Activity] attribute and the OS step that starts the launcher activity.
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using Android.Content;
@@ -25,6 +26,10 @@ namespace Android.App
         /// <summary>What the OS does to start an activity: creates it and calls OnCreate on the calling (main) thread.</summary>
         public static Activity Start(Type activityType, Bundle savedInstanceState = null)
         {
+            // A device always has a locale; this one is a US phone unless the host names one.
+            if (CultureInfo.CurrentCulture.Name == "")
+                CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture =
+                    CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en-US");
             var activity = (Activity)Activator.CreateInstance(activityType);
             activity.OnCreate(savedInstanceState);
             return activity;

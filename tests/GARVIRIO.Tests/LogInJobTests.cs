@@ -166,6 +166,7 @@ namespace GARVIRIO.Tests
                 ("paymentPlan", 104), ("LOCStackCard", 105), ("PendingApplications", 201), ("PendingChanges", 102) })
             {
                 var stack = dashboard.FindByName<StackLayout>(list);
+                Assert.Contains(stack, All(dashboard.CurrentPage));
                 var shown = Assert.Single(BindableLayout.GetItemsSource(stack).Cast<object>());
                 Assert.Equal(id, shown switch { BasicLoan b => b.LoanID, PtpProposal p => p.loanID, PendingApplication a => a.AppID, _ => ((PendingChange)shown).loanID });
                 Assert.Single(stack.Children);

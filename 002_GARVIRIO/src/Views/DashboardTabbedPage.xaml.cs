@@ -16,8 +16,10 @@ namespace GARVIRIO.Views
 			InitializeComponent ();
 
             // Each loan list declared in the XAML gets the card its piece builds; the past-due card
-            // is the loans tab's ControlTemplate.
-            BindableLayout.SetItemTemplate(pastDue, new DataTemplate(() => loansPage.ControlTemplate.CreateContent()));
+            // is the loans tab's ControlTemplate, replaced on the tab by one that shows its lists.
+            var pastDueCard = loansPage.ControlTemplate;
+            loansPage.ControlTemplate = new ControlTemplate(typeof(ContentPresenter));
+            BindableLayout.SetItemTemplate(pastDue, new DataTemplate(() => pastDueCard.CreateContent()));
             BindableLayout.SetItemTemplate(LOCStackCard, new DataTemplate(LoadLoanCardTemplate));
             BindableLayout.SetItemTemplate(InstallmentExtendPaymentList, CreateInstallmentItemTemplate());
             BindableLayout.SetItemTemplate(TexasPaydayView, new DataTemplate(LoadDataTemplate));
