@@ -28,8 +28,8 @@ void Read(string path, Func<JsonObject, JsonNode> reply) => app.MapGet(path, (Ht
 app.MapPost(Auth + "/mfa/token", async (HttpRequest r) => { var b = await Lender.Body(r); return Open(() => lender.RequestCode(Lender.Str(b, "email"))); });
 app.MapPost(Auth + "/mfa/validate", async (HttpRequest r) => { var b = await Lender.Body(r); return Open(() => lender.ValidateCode(Lender.Str(b, "token"), Lender.Str(b, "code"))); });
 app.MapPost(Auth + "/login", async (HttpRequest r) => { var b = await Lender.Body(r); return Open(() => lender.LogIn(Lender.Str(b, "email"), Lender.Str(b, "password"), Lender.Str(b, "token"))); });
-app.MapGet(Auth + "/roles", (HttpRequest r) => Signed(r, c => Json(new JsonArray(Lender.Str(c, "role")))));
-app.MapGet(Auth + "/me", (HttpRequest r) => Signed(r, c => Json(new JsonObject { ["passwordExpiresOn"] = Lender.Str(c, "passwordExpiresOn") })));
+Read(Auth + "/roles", c => new JsonArray(Lender.Str(c, "role")));
+Read(Auth + "/me", c => new JsonObject { ["passwordExpiresOn"] = Lender.Str(c, "passwordExpiresOn") });
 app.MapPost(Auth + "/password", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.ChangePassword(c, Lender.Str(b, "NewPassword"))); });
 
 app.MapGet(V1 + "/apply", (HttpRequest r) => Signed(r, c => c["application"] is { } a ? Json(a) : Results.NotFound()));
