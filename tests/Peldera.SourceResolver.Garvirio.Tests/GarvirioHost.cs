@@ -2,14 +2,10 @@ using Autofac;
 using Peldera.Logging;
 using Peldera.Logging.Abstractions;
 using Peldera.Logging.Abstractions.Interfaces;
-using Peldera.SourceResolver.CommandExecution;
-using Peldera.SourceResolver.Garvirio;
 using Peldera.SourceResolver.Infrastructure.Diagnostics;
-using Peldera.SourceResolver.Infrastructure.FileSystem;
 using Peldera.SourceResolver.Infrastructure.ScanArgumentsConfiguration;
 using Peldera.SourceResolver.PackageManagersDomain.DependencyResolution;
 using Peldera.SourceResolver.PackageManagersDomain.Models;
-using Peldera.SourceResolver.PackageManagersDomain.Services;
 using Xunit;
 
 // The tests change PATH for the commands they run, so they run one at a time.
@@ -18,7 +14,7 @@ using Xunit;
 namespace Peldera.SourceResolver.Garvirio.Tests;
 
 /// <summary>
-/// The host's part for the tests: the container with the plug-in, and input folders written into
+/// The host's part for the tests: the resolver host's container, and input folders written into
 /// a fresh temporary folder. Every package is a local `file:` package, so nothing needs the registry.
 /// </summary>
 public sealed class GarvirioHost : IDisposable
@@ -33,17 +29,11 @@ public sealed class GarvirioHost : IDisposable
     public GarvirioHost()
     {
         Environment.SetEnvironmentVariable("PATH", StubsPath + Path.PathSeparator + SystemPath);
-        var builder = new ContainerBuilder();
-        builder.RegisterInstance(new TextLogger(LogLevel.Warning)).As<IExtendedLogger>();
-        builder.RegisterInstance(new ScanArgumentsProvider(ScanArguments)).As<IScanArgumentsProvider>();
-        builder.RegisterType<CommandExecutor>().As<ICommandExecutor>();
-        builder.RegisterType<FileSystem>().As<IFileSystem>();
-        builder.RegisterType<JsonFileParser>().As<IJsonFileParser>();
-        builder.RegisterType<ConfigurationFileProvider>().As<IConfigurationFileProvider>();
-        builder.RegisterType<DependencyResolutionService>().As<IDependencyResolutionService>();
-        builder.RegisterModule(new GarvirioRegistrarModule());
-        Container = builder.Build();
+        Container = ResolverHost.Host.BuildContainer(ScanArguments, new TextLogger(LogLevel.Warning));
     }
+
+    public IResolveOptionsAnalyzer Analyzer =>
+        Container.Resolve<IEnumerable<IResolveOptionsAnalyzer>>().OfType<GarvirioResolveOptionsAnalyzer>().Single();
 
     /// <summary>
     /// app depends on liba (which depends on libb) and, for development, on libd; .npmrc makes

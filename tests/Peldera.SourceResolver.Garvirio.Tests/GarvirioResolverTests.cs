@@ -1,6 +1,4 @@
-using Autofac;
 using Peldera.SourceResolver.PackageManagersDomain;
-using Peldera.SourceResolver.PackageManagersDomain.DependencyResolution;
 using Peldera.SourceResolver.PackageManagersDomain.Models;
 using Peldera.SourceResolver.PackageManagersDomain.NewTreeBuilder;
 using Xunit;
@@ -36,9 +34,8 @@ public sealed class GarvirioResolverTests : IDisposable
     {
         _host.WriteLernaRepository();
         _host.ScanArguments.ShouldUseHoistFlagWhenUseLerna = true;
-        var analyzer = _host.Container.Resolve<IResolveOptionsAnalyzer>();
 
-        var configuration = await analyzer.GenerateResolveOptions(
+        var configuration = await _host.Analyzer.GenerateResolveOptions(
             new[] { "packages/two/package.json", "lerna.json", "package.json", "packages/one/package.json" },
             _host.Folder, _host.ScanArguments);
 
@@ -59,7 +56,7 @@ public sealed class GarvirioResolverTests : IDisposable
         _host.WriteApp(App);
         _host.Write("broken/package.json", "{");
 
-        var configuration = await _host.Container.Resolve<IResolveOptionsAnalyzer>()
+        var configuration = await _host.Analyzer
             .GenerateResolveOptions(new[] { "app/package.json", "broken/package.json" }, _host.Folder, _host.ScanArguments);
 
         Assert.Equal("app/package.json", Assert.Single(configuration.FileResolveConfigurations).Key);
