@@ -45,9 +45,10 @@ namespace GARVIRIO.Services
         #region helpers
 
         /// <summary>
-        /// GARVIRIO_API_URL, when set, stands for the lender's host in every address.
+        /// GARVIRIO_API_URL, when set, stands for the lender's host in every address (the web pages
+        /// the app opens on the lender's site too).
         /// </summary>
-        static string Address(string url)
+        internal static string Address(string url)
         {
             var host = Environment.GetEnvironmentVariable("GARVIRIO_API_URL");
             return string.IsNullOrEmpty(host) ? url : url.Replace(Constants.URL, host.TrimEnd('/'));

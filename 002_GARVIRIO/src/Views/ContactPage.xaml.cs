@@ -28,8 +28,7 @@ namespace GARVIRIO.Views
 
         private async void website_Tapped(object sender, EventArgs e)
         {
-            var host = Environment.GetEnvironmentVariable("GARVIRIO_API_URL");
-            await Navigation.PushModalAsync(new WebsiteWebView(string.IsNullOrEmpty(host) ? Constants.URL : host));
+            await Navigation.PushModalAsync(new WebsiteWebView(RestService.Address(Constants.URL)));
         }
 
         // E-mail and message share one row: opening one form closes the other.

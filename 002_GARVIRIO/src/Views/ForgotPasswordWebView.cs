@@ -1,4 +1,3 @@
-using System;
 using GARVIRIO.Services;
 
 namespace GARVIRIO.Views
@@ -9,15 +8,9 @@ namespace GARVIRIO.Views
     /// </summary>
     public class ForgotPasswordWebView : WebsiteWebView
     {
-        public ForgotPasswordWebView() : base(Address())
+        public ForgotPasswordWebView() : base(RestService.Address(Constants.URL + "/Pages/ForgotPassword.aspx"))
         {
             Title = "Forgot Password";
-        }
-
-        static string Address()
-        {
-            var host = Environment.GetEnvironmentVariable("GARVIRIO_API_URL");
-            return (string.IsNullOrEmpty(host) ? Constants.URL : host.TrimEnd('/')) + "/Pages/ForgotPassword.aspx";
         }
     }
 }
