@@ -1,5 +1,5 @@
 // Stand-in for Android.Webkit (Mono.Android): WebView, WebSettings, WebViewClient, IWebResourceRequest, WebResourceError.
-// Headless: the web view records each page it is asked to load with its headers and prints it, then tells its client
+// Headless: the web view prints each page it is asked to load with its headers, then tells its client
 // the page started and finished, on the thread's synchronization context (the main loop) when there is one.
 using System;
 using System.Collections.Generic;
@@ -58,33 +58,12 @@ namespace Android.Webkit
         }
     }
 
-    /// <summary>One page load the web view was asked for.</summary>
-    public class WebViewLoad
-    {
-        public WebViewLoad(string url, IDictionary<string, string> headers)
-        {
-            Url = url;
-            Headers = headers;
-        }
-
-        public string Url { get; }
-
-        public IDictionary<string, string> Headers { get; }
-    }
-
     public class WebView : Android.Views.View
     {
-        static readonly List<WebViewLoad> s_loads = new List<WebViewLoad>();
         WebViewClient _client = new WebViewClient();
 
         public WebView(Context context) : base(context)
         {
-        }
-
-        /// <summary>Every page any web view was asked to load, in order (for hosts and tests).</summary>
-        public static IReadOnlyList<WebViewLoad> Loads
-        {
-            get { lock (s_loads) return s_loads.ToArray(); }
         }
 
         public WebSettings Settings { get; } = new WebSettings();
@@ -92,18 +71,14 @@ namespace Android.Webkit
         /// <summary>Height of the laid-out page content; a headless web view lays out nothing, so it stays 0.</summary>
         public int ContentHeight { get; protected set; }
 
-        public string Url { get; private set; }
-
         public void SetWebViewClient(WebViewClient client) => _client = client ?? new WebViewClient();
 
         public void LoadUrl(string url) => LoadUrl(url, new Dictionary<string, string>());
 
         public void LoadUrl(string url, IDictionary<string, string> additionalHttpHeaders)
         {
-            var headers = new Dictionary<string, string>(additionalHttpHeaders ?? new Dictionary<string, string>());
-            lock (s_loads) s_loads.Add(new WebViewLoad(url, headers));
             Console.WriteLine("[WebView] GET " + url);
-            foreach (var header in headers)
+            foreach (var header in additionalHttpHeaders ?? new Dictionary<string, string>())
                 Console.WriteLine("[WebView]   " + header.Key + ": " + header.Value);
             Show(url);
         }
@@ -112,14 +87,12 @@ namespace Android.Webkit
         public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl)
         {
             var url = string.IsNullOrEmpty(baseUrl) ? "about:blank" : baseUrl;
-            lock (s_loads) s_loads.Add(new WebViewLoad(url, new Dictionary<string, string>()));
             Console.WriteLine("[WebView] " + (mimeType ?? "text/html") + " page at " + url + ", " + (data?.Length ?? 0) + " characters");
             Show(url);
         }
 
         void Show(string url)
         {
-            Url = url;
             var client = _client;
             void Load()
             {
