@@ -54,15 +54,15 @@ public sealed class DependencyResolutionService : IDependencyResolutionService
     {
         var byId = _dependencies.Values.ToDictionary(d => d.Id);
         var childrenById = _links.ToLookup(l => l.Parent, l => byId[l.Child]);
-        return CreateResult(true, DependencyTreeBuilder.Build(_dependencies.Values, childrenById));
+        return CreateResult(DependencyTreeBuilder.Build(_dependencies.Values, childrenById));
     }
 
     public DependencyResolutionResult EndDependencyResolutionOldTree()
     {
-        return CreateResult(false, _dependencies.Values.Select(d => new DependencyNode(d, Array.Empty<DependencyNode>())).ToList());
+        return CreateResult(_dependencies.Values.Select(d => new DependencyNode(d, Array.Empty<DependencyNode>())).ToList());
     }
 
-    private DependencyResolutionResult CreateResult(bool isNewTree, IReadOnlyList<DependencyNode> dependencies)
+    private DependencyResolutionResult CreateResult(IReadOnlyList<DependencyNode> dependencies)
     {
         return new DependencyResolutionResult
         {
@@ -71,7 +71,6 @@ public sealed class DependencyResolutionService : IDependencyResolutionService
             DependencyResolverStatus = _status,
             Message = _message,
             IsPartialResult = _isPartialResult,
-            IsNewTree = isNewTree,
             Dependencies = dependencies
         };
     }

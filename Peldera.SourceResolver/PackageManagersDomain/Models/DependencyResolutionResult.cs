@@ -14,6 +14,5 @@ public sealed class DependencyResolutionResult
     public DependencyResolverStatus DependencyResolverStatus { get; init; }
     public string Message { get; init; }
     public bool IsPartialResult { get; init; }
-    public bool IsNewTree { get; init; }
     public IReadOnlyList<DependencyNode> Dependencies { get; init; } = Array.Empty<DependencyNode>();
 }
