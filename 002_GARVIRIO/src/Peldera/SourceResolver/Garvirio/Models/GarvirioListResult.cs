@@ -6,7 +6,5 @@ namespace Peldera.SourceResolver.Garvirio.Models;
 /// </summary>
 public sealed class GarvirioListResult
 {
-    public string? Name { get; set; }
-    public string? Version { get; set; }
     public Dictionary<string, GarvirioDependency> Dependencies { get; set; } = new();
 }
