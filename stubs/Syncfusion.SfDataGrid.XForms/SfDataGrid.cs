@@ -32,11 +32,18 @@ namespace Syncfusion.SfDataGrid.XForms
 
         private readonly StackLayout rows = new StackLayout { Spacing = 0 };
         private INotifyCollectionChanged observedSource;
+        private bool generatingColumns;
 
         public SfDataGrid()
         {
             Columns = new ObservableCollection<GridColumn>();
-            Columns.CollectionChanged += (s, e) => Refresh();
+            Columns.CollectionChanged += (s, e) =>
+            {
+                if (!generatingColumns)
+                {
+                    Refresh();
+                }
+            };
             GridStyle = new DataGridStyle();
             GridStyle.PropertyChanged += (s, e) => Refresh();
             Content = new ScrollView { Content = rows };
@@ -134,9 +141,18 @@ namespace Syncfusion.SfDataGrid.XForms
                 return;
             }
 
+            // The grid is drawn once below, not again for each generated column added.
             if (AutoGenerateColumns && Columns.Count == 0)
             {
-                GenerateColumns(items);
+                generatingColumns = true;
+                try
+                {
+                    GenerateColumns(items);
+                }
+                finally
+                {
+                    generatingColumns = false;
+                }
             }
 
             var header = NewRow();
