@@ -11,7 +11,7 @@ namespace GARVIRIO
     // button or shows nothing.
 
     /// <summary>
-    /// Base for the one-way converters below.
+    /// Base for the one-way converters below and the app's other one-way converters.
     /// </summary>
     public abstract class OneWayConverter : IValueConverter
     {

@@ -1,22 +1,16 @@
 using System;
 using System.Globalization;
-using Xamarin.Forms;
 
 namespace GARVIRIO
 {
     /// <summary>
     /// A loan's CompletedOn as its status: no completion date means the loan is still open.
     /// </summary>
-    public class LoanStatusConverter : IValueConverter
+    public class LoanStatusConverter : OneWayConverter
     {
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             return value == null || (value is DateTime d && d == default) ? "Open" : "Closed";
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            throw new NotSupportedException();
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using Xamarin.Forms;
 
 namespace GARVIRIO
 {
@@ -8,9 +7,9 @@ namespace GARVIRIO
     /// The back end's loan type ("Payday", "InterestBearing", "LineOfCredit", ...) as the customer
     /// reads it; callers add " Loan", " Balance :" and the like themselves.
     /// </summary>
-    public class LoanTypeStringConverter : IValueConverter
+    public class LoanTypeStringConverter : OneWayConverter
     {
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             switch (value?.ToString())
             {
@@ -22,11 +21,6 @@ namespace GARVIRIO
                 default:
                     return value?.ToString();
             }
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            throw new NotSupportedException();
         }
     }
 }

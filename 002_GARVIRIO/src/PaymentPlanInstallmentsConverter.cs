@@ -1,16 +1,15 @@
 using GARVIRIO.Models;
 using System;
 using System.Globalization;
-using Xamarin.Forms;
 
 namespace GARVIRIO
 {
     /// <summary>
     /// The status of one payment-plan instalment (PTPStatement) for the schedule grid.
     /// </summary>
-    public class PaymentPlanInstallmentsConverter : IValueConverter
+    public class PaymentPlanInstallmentsConverter : OneWayConverter
     {
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (!(value is PTPStatement statement))
                 return string.Empty;
@@ -21,11 +20,6 @@ namespace GARVIRIO
             if (statement.isPending)
                 return "Pending";
             return statement.dueDate.Date < DateTime.Today ? "Past Due" : "Scheduled";
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            throw new NotSupportedException();
         }
     }
 }
