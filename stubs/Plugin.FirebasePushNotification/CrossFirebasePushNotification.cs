@@ -70,24 +70,13 @@ namespace Plugin.FirebasePushNotification
     public class FirebasePushNotificationManager : IFirebasePushNotification
     {
         readonly object _lock = new object();
-        readonly List<string> _topics = new List<string>();
         FirebasePushNotificationTokenEventHandler _onTokenRefresh;
         bool _tokenDelivered;
 
         public string Token { get; private set; }
 
-        public IReadOnlyList<string> SubscribedTopics
-        {
-            get { lock (_lock) return _topics.ToArray(); }
-        }
-
         public void Subscribe(string topic)
         {
-            lock (_lock)
-            {
-                if (!_topics.Contains(topic))
-                    _topics.Add(topic);
-            }
             Console.WriteLine("[Firebase] subscribed to topic " + topic);
             IssueToken();
         }

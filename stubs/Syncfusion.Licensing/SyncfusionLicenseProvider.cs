@@ -8,8 +8,6 @@ namespace Syncfusion.Licensing
     {
         static bool s_noticeShown;
 
-        public static bool IsLicensed => false;
-
         public static void RegisterLicense(string licenseKey)
         {
             if (s_noticeShown)

@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Essentials' Clipboard, Vibration, Launcher, PhoneDialer, Sms, Email and FeatureNotSupportedException:
-// the clipboard is kept in memory; the others print what the device would do or open.
+// each prints what the device would do or open.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,18 +20,11 @@ namespace Xamarin.Essentials
 
     public static class Clipboard
     {
-        static string s_text;
-
-        public static bool HasText => !string.IsNullOrEmpty(s_text);
-
         public static Task SetTextAsync(string text)
         {
-            s_text = text;
             Console.WriteLine("[Clipboard] " + text);
             return Task.CompletedTask;
         }
-
-        public static Task<string> GetTextAsync() => Task.FromResult(s_text);
     }
 
     public static class Vibration

@@ -5,15 +5,14 @@ namespace Xamarin.Essentials
 {
     public static class VersionTracking
     {
-        static bool s_tracked;
-
         /// <summary>The app's assembly (the running Xamarin.Forms application's, else the entry assembly).</summary>
         internal static Assembly AppAssembly =>
             Xamarin.Forms.Application.Current?.GetType().Assembly ?? Assembly.GetEntryAssembly();
 
-        public static void Track() => s_tracked = true;
-
-        public static bool IsTracked => s_tracked;
+        /// <summary>On a device this records the version in the version history; nothing here reads that history.</summary>
+        public static void Track()
+        {
+        }
 
         /// <summary>The version name, e.g. 1.2.0 for assembly version 1.2.0.7.</summary>
         public static string CurrentVersion => AppAssembly.GetName().Version.ToString(3);
