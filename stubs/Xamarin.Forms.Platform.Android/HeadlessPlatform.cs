@@ -21,8 +21,7 @@
 //   HeadlessPlatform.ModalStack                      the modal pages, bottom first
 //   HeadlessPlatform.Sleep() / Resume()              the app goes to the background / comes back (OnSleep / OnResume)
 // For other stand-ins (e.g. a popup stack): HeadlessPlatform.Appear(page) / Disappear(page) raise a page's Appearing /
-// Disappearing as the device would (and print it, create its renderers); HeadlessPlatform.LinkNavigation(page) makes an
-// unparented page's Navigation reach the main page's navigation (PushAsync onto the main NavigationPage, modals).
+// Disappearing as the device would (and print it, create its renderers).
 // A page whose Parent is the application and that is sent Appearing directly (IPageController.SendAppearing) is
 // picked up too (printed, alerts answered, renderers made).
 using System;
@@ -127,14 +126,6 @@ namespace Xamarin.Forms.Platform.Android
 
         /// <summary>Raises the page's Disappearing (and its shown child's) as the device does when it leaves the screen.</summary>
         public static void Disappear(Page page) => page.SendDisappearing();
-
-        /// <summary>Lets an unparented page (a popup) navigate through the navigation of the page on screen beneath it.</summary>
-        public static void LinkNavigation(Page page)
-        {
-            var beneath = CurrentPage;
-            if (beneath != null && beneath != page)
-                page.NavigationProxy.Inner = beneath.Navigation;
-        }
 
         static void OnAppPropertyChanging(object sender, PropertyChangingEventArgs e)
         {
