@@ -143,8 +143,8 @@ namespace GARVIRIO.Views
                 // to the card wins over the same key at application level.
                 foreach (var parent in parentValues)
                 {
-                    // IsResourcesCreated is checked first so that reading Resources does not
-                    // create an empty dictionary on parents that never declared one.
+                    // Forms 5 keeps IsResourcesCreated internal, so reading Resources creates an
+                    // empty dictionary on parents that never declared one.
                     if (parent is VisualElement provider && provider.Resources.TryGetValue(key, out var value))
                         return value;
                 }

@@ -106,9 +106,8 @@ namespace GARVIRIO.Views
                 {
                     foreach (var value in parentValues)
                     {
-                        // IsResourcesCreated is checked first so that a provider with no resource
-                        // dictionary is skipped instead of having one created just for this
-                        // lookup.
+                        // Forms 5 keeps IsResourcesCreated internal, so a provider with no resource
+                        // dictionary gets an empty one created by this lookup.
                         if (value is VisualElement provider && provider.Resources.TryGetValue(key, out var resource))
                             return resource;
                     }
