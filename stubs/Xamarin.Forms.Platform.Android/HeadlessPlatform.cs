@@ -63,11 +63,14 @@ namespace Xamarin.Forms.Platform.Android
 
         public static IReadOnlyList<Page> ModalStack => s_modals.ToArray();
 
+        /// <summary>The top modal page, else the main page.</summary>
+        static Page TopPage => s_modals.Count > 0 ? s_modals[s_modals.Count - 1] : s_app?.MainPage;
+
         public static Page CurrentPage
         {
             get
             {
-                var page = s_modals.Count > 0 ? s_modals[s_modals.Count - 1] : s_app?.MainPage;
+                var page = TopPage;
                 while (page is IPageContainer<Page> container && container.CurrentPage != null)
                     page = container.CurrentPage;
                 return page;
@@ -316,7 +319,7 @@ namespace Xamarin.Forms.Platform.Android
 
             public Task PushModalAsync(Page page, bool animated)
             {
-                var beneath = s_modals.Count > 0 ? s_modals[s_modals.Count - 1] : s_app?.MainPage;
+                var beneath = TopPage;
                 s_modals.Add(page);
                 page.NavigationProxy.Inner = this;
                 beneath?.SendDisappearing();
@@ -333,7 +336,7 @@ namespace Xamarin.Forms.Platform.Android
                 var page = s_modals[s_modals.Count - 1];
                 s_modals.RemoveAt(s_modals.Count - 1);
                 page.SendDisappearing();
-                var beneath = s_modals.Count > 0 ? s_modals[s_modals.Count - 1] : s_app?.MainPage;
+                var beneath = TopPage;
                 if (beneath != null)
                     Appear(beneath);
                 return Task.FromResult(page);
