@@ -103,8 +103,6 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        public static bool RunUntil(Func<bool> condition) => RunUntil(condition, TimeSpan.FromSeconds(30));
-
         /// <summary>
         /// Drains pending work: pumps until nothing has run on the loop for the quiet period (default 200 ms, which lets
         /// answers of background work such as HTTP calls come back), or until the timeout (default 30 s).
@@ -152,10 +150,9 @@ namespace Xamarin.Forms.Platform.Android
             s_signal.Set();
         }
 
-        /// <summary>Runs the queued work and the due timers once; returns how many ran. An exception escapes as a crash would.</summary>
-        static int RunPending()
+        /// <summary>Runs the queued work and the due timers once. An exception escapes as a crash would.</summary>
+        static void RunPending()
         {
-            int ran = 0;
             while (true)
             {
                 Action next = null;
@@ -166,7 +163,6 @@ namespace Xamarin.Forms.Platform.Android
                 }
                 if (next == null)
                     break;
-                ran++;
                 Interlocked.Increment(ref s_runCount);
                 next();
             }
@@ -180,7 +176,6 @@ namespace Xamarin.Forms.Platform.Android
             }
             foreach (var timer in due)
             {
-                ran++;
                 Interlocked.Increment(ref s_runCount);
                 if (timer.Callback())
                 {
@@ -189,7 +184,6 @@ namespace Xamarin.Forms.Platform.Android
                         s_timers.Add(timer);
                 }
             }
-            return ran;
         }
 
         static void Sleep(TimeSpan left)
