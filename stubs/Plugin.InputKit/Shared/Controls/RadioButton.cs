@@ -119,16 +119,14 @@ namespace Plugin.InputKit.Shared.Controls
             return root;
         }
 
-        private void UncheckGroupNameSiblings(Element element)
+        private void UncheckGroupNameSiblings(Element root)
         {
-            if (element is RadioButton radio && radio != this && radio.GroupName == GroupName)
+            foreach (var radio in RadioButtonGroupView.Radios(root))
             {
-                radio.IsChecked = false;
-            }
-
-            foreach (var child in ((IElementController)element).LogicalChildren)
-            {
-                UncheckGroupNameSiblings(child);
+                if (radio != this && radio.GroupName == GroupName)
+                {
+                    radio.IsChecked = false;
+                }
             }
         }
 

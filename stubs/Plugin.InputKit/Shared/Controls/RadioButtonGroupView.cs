@@ -28,7 +28,7 @@ namespace Plugin.InputKit.Shared.Controls
                 return;
             }
 
-            var radios = Radios();
+            var radios = Radios(this);
             var index = radios.IndexOf(radio);
             if (radio.IsChecked)
             {
@@ -64,7 +64,7 @@ namespace Plugin.InputKit.Shared.Controls
             }
             else if (SelectedIndex >= 0)
             {
-                Select(Radios().FindIndex(r => r.IsChecked));
+                Select(Radios(this).FindIndex(r => r.IsChecked));
             }
         }
 
@@ -72,7 +72,7 @@ namespace Plugin.InputKit.Shared.Controls
         {
             if (e.Element is RadioButton)
             {
-                Select(Radios().FindIndex(r => r.IsChecked));
+                Select(Radios(this).FindIndex(r => r.IsChecked));
             }
         }
 
@@ -87,10 +87,11 @@ namespace Plugin.InputKit.Shared.Controls
             SelectedItemChanged?.Invoke(this, EventArgs.Empty);
         }
 
-        private List<RadioButton> Radios()
+        // The radio buttons among the element's descendants, in tree order.
+        internal static List<RadioButton> Radios(Element element)
         {
             var radios = new List<RadioButton>();
-            Collect(this, radios);
+            Collect(element, radios);
             return radios;
         }
 
