@@ -128,9 +128,6 @@ namespace GARVIRIO.Tests
         void SendCode(string email)
         {
             alertsBefore = HeadlessPlatform.Alerts.Count;
-            // The previous test's app leaves the screen, as a closed app's pages do.
-            if (Application.Current?.MainPage != null)
-                HeadlessPlatform.Disappear(Application.Current.MainPage);
             Activity.Start(typeof(MainActivity));
             login = (Login)((NavigationPage)Application.Current.MainPage).CurrentPage;
             vm = (LoginViewModel)login.BindingContext;
