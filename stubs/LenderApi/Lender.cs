@@ -7,7 +7,7 @@ using System.Text.Json.Nodes;
 
 namespace LenderApi;
 
-public class Lender
+public partial class Lender
 {
     static readonly JsonNodeOptions Options = new() { PropertyNameCaseInsensitive = true };
 

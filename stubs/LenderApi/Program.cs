@@ -54,4 +54,18 @@ Read(LM + "/loans", lender.LineOfCreditLoans);
 app.MapGet(LM + "/statements", (HttpRequest r, int? loanId) => Signed(r, c => Json(lender.Statements(c, loanId))));
 app.MapGet(TM + "/ach", (HttpRequest r, int? loanId) => Signed(r, c => Json(lender.AchHistory(c, loanId))));
 
+// Sign-up wizard
+
+// Payday loans: payments, scheduled payments, extensions
+
+// Installment loans, collections and payment plans
+
+// Contracts and documents
+
+// Line of credit
+
+// Profile and survey
+
+// Rewards, referrals and new loans
+
 app.Run();

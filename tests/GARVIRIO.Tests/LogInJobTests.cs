@@ -1,16 +1,5 @@
 using System;
-using System.Collections.Generic;
-using Process = System.Diagnostics.Process;
-using ProcessStartInfo = System.Diagnostics.ProcessStartInfo;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Net.Sockets;
-using System.Threading;
-using Android.App;
-using GARVIRIO.Droid;
 using GARVIRIO.Helpers;
 using GARVIRIO.Models;
 using GARVIRIO.ViewModels;
@@ -23,12 +12,12 @@ using Xunit;
 
 namespace GARVIRIO.Tests
 {
-    /// <summary>
-    /// stubs/LenderApi started on a free loopback port with the data file written here; the app is
-    /// pointed at it with GARVIRIO_API_URL.
-    /// </summary>
-    public sealed class LenderBackEnd : IDisposable
+    public sealed class LogInBackEnd : LenderBackEnd
     {
+        public LogInBackEnd() : base(Data)
+        {
+        }
+
         const string Data = @"{ ""products"": [ { ""LoanType"": ""Payday"", ""MaxAmount"": 500 } ], ""customers"": [
   { ""email"": ""ann@example.com"", ""password"": ""Ann#12345"", ""phone"": ""5550001"", ""role"": ""client"", ""passwordExpiresOn"": ""2099-01-01"",
     ""profile"": { ""FirstName"": ""Ann"", ""PowerID"": 11 }, ""notifications"": { ""token"": ""ann-device"", ""allowMarketing"": false },
@@ -44,114 +33,19 @@ namespace GARVIRIO.Tests
   { ""email"": ""ben@example.com"", ""password"": ""Ben#12345"", ""phone"": ""5550002"", ""role"": ""client"", ""passwordExpiresOn"": ""2001-01-01"", ""profile"": { ""PowerID"": 12 } },
   { ""email"": ""cara@example.com"", ""password"": ""Cara#12345"", ""phone"": ""5550003"", ""role"": ""application"", ""application"": { ""AppID"": 401, ""Step"": 2 } } ] }";
 
-        readonly Process process;
-        readonly List<string> output = new List<string>();
-        public string Url { get; }
-
-        public LenderBackEnd()
-        {
-            var port = new TcpListener(IPAddress.Loopback, 0);
-            port.Start();
-            Url = "http://127.0.0.1:" + ((IPEndPoint)port.LocalEndpoint).Port;
-            port.Stop();
-            var data = Path.GetTempFileName();
-            File.WriteAllText(data, Data);
-            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
-            foreach (var arg in new[] { Path.Combine(AppContext.BaseDirectory, "LenderApi.dll"), "--urls", Url, "--data", data })
-                start.ArgumentList.Add(arg);
-            process = Process.Start(start);
-            // Also when the app under test ends the test run with Environment.Exit.
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => Dispose();
-            process.OutputDataReceived += (s, e) => { lock (output) output.Add(e.Data ?? ""); };
-            process.BeginOutputReadLine();
-            if (!SpinWait.SpinUntil(() => { lock (output) return output.Any(l => l.Contains("listening")); }, 30000))
-                throw new TimeoutException("The lender back end did not start");
-            Environment.SetEnvironmentVariable("GARVIRIO_API_URL", Url);
-            Environment.SetEnvironmentVariable("GARVIRIO_SETTINGS_FILE", data + ".settings");
-        }
-
-        /// <summary>Pumps the app until the back end prints an SMS, and takes its code.</summary>
-        public string Sms()
-        {
-            string line = null;
-            Assert.True(MainLoop.RunUntil(() => { lock (output) return (line = output.FirstOrDefault(l => l.StartsWith("SMS to "))) != null && output.Remove(line); }, TimeSpan.FromSeconds(20)));
-            return line.Substring(line.Length - 6);
-        }
-
-        /// <summary>What the back end now holds, read with the app's session.</summary>
-        public JObject Get(string path)
-        {
-            using (var http = new HttpClient())
-            {
-                http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Utils.AccessToken);
-                return JObject.Parse(MainLoop.Wait(http.GetStringAsync(Url + path)));
-            }
-        }
-
-        public void Dispose()
-        {
-            if (!process.HasExited)
-                process.Kill();
-        }
     }
 
     /// <summary>
     /// Log in with an SMS code and land on the dashboard (issue 7), through MainActivity on the
     /// stand-ins against the lender back end stand-in.
     /// </summary>
-    public class LogInJobTests : IClassFixture<LenderBackEnd>
+    public class LogInJobTests : JobTests, IClassFixture<LogInBackEnd>
     {
-        readonly LenderBackEnd lender;
-        Login login;
-        LoginViewModel vm;
-        int alertsBefore;
-
-        public LogInJobTests(LenderBackEnd lender) => this.lender = lender;
-
-        static void Until(Func<bool> condition) => Assert.True(MainLoop.RunUntil(condition, TimeSpan.FromSeconds(20)));
-
-        static IEnumerable<Element> All(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
-
-        static void Press(Button button) => ((IButtonController)button).SendClicked();
-
-        AlertRecord LastAlert => HeadlessPlatform.Alerts.Skip(alertsBefore).Last();
-
-        void Tap(string button)
+        public LogInJobTests(LogInBackEnd lender) : base(lender)
         {
-            Press(login.FindByName<Button>(button));
-            Until(() => !vm.IsBusy);
         }
 
-        void Enter(string entry, string text) => login.FindByName<Entry>(entry).Text = text;
-
-        /// <summary>Starts the app as Android does; on Login: the e-mail, then "Send Code".</summary>
-        void SendCode(string email)
-        {
-            alertsBefore = HeadlessPlatform.Alerts.Count;
-            Activity.Start(typeof(MainActivity));
-            login = (Login)((NavigationPage)Application.Current.MainPage).CurrentPage;
-            vm = (LoginViewModel)login.BindingContext;
-            MainLoop.RunUntilIdle();
-            Enter("email", email);
-            Tap("btnCode");
-        }
-
-        void LogIn(string email, string password)
-        {
-            SendCode(email);
-            Enter("SmsCode", lender.Sms());
-            Tap("btnCode");
-            Enter("password", password);
-            Tap("Sign_in");
-        }
-
-        DashboardTabbedPage SignedIn()
-        {
-            LogIn("ann@example.com", "Ann#12345");
-            var dashboard = Assert.IsType<DashboardTabbedPage>(((NavigationPage)Application.Current.MainPage).RootPage);
-            Until(() => Utils.IsLoansLoaded);
-            return dashboard;
-        }
+        DashboardTabbedPage SignedIn() => SignedIn("ann@example.com", "Ann#12345");
 
         [Fact]
         public void LogInWithThePrintedCodeShowsTheDataFilesLoansOnTheDashboard()

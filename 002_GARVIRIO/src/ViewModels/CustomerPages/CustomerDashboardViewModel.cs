@@ -65,6 +65,9 @@ namespace GARVIRIO.ViewModels.CustomerPages
         public ICommand RefreshLoansCommand { get; private set; }
         public ICommand NotificationSettingsCommand { get; private set; }
         public ICommand LoanHistoryCommand { get; private set; }
+        public ICommand ProfileCommand { get; private set; }
+        public ICommand RewardsCommand { get; private set; }
+        public ICommand SurveyCommand { get; private set; }
         public ICommand MakeOverduePaymentCommand { get; private set; }
         public ICommand PastDueViewDocumentCommand { get; private set; }
         public ICommand RequestDrawCommand { get; private set; }
@@ -93,6 +96,9 @@ namespace GARVIRIO.ViewModels.CustomerPages
             RefreshLoansCommand = new Command(async () => await ExecuteRefreshLoansCommand());
             NotificationSettingsCommand = new Command(async () => await Navigation.PushAsync(new NotificationSettingsPage()));
             LoanHistoryCommand = new Command(async () => await Navigation.PushAsync(new LoanHistoryPage(JsonConvert.DeserializeObject<List<BasicLoan>>(JsonConvert.SerializeObject(Loans)))));
+            ProfileCommand = new Command(async () => await Navigation.PushAsync(new ProfilePage()));
+            RewardsCommand = new Command(async () => await Navigation.PushAsync(new RewardsPage()));
+            SurveyCommand = new Command(async () => await Navigation.PushAsync(new SurveyPage()));
 
             MakeOverduePaymentCommand = new Command<BasicLoan>(async loan => await Navigation.PushPopupAsync(new RIPaymentPage(loan)));
             PastDueViewDocumentCommand = new Command<BasicLoan>(async loan => await ShowLoanDocument(loan));
