@@ -34,7 +34,8 @@ public partial class Lender
 
     public static string? Str(JsonNode? o, string name) => o?[name] is JsonValue v ? v.ToString() : null;
 
-    static decimal Num(JsonNode? o, string name) => o?[name] is JsonValue v && v.TryGetValue(out decimal d) ? d : 0;
+    // Numbers read from the data file or a request, or set here (of any numeric type).
+    static decimal Num(JsonNode? o, string name) => o?[name] is JsonValue v && decimal.TryParse(v.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : 0;
 
     static DateTime Date(JsonNode? o, string name) => DateTime.TryParse(Str(o, name), CultureInfo.InvariantCulture, DateTimeStyles.None, out var d) ? d : DateTime.MinValue;
 

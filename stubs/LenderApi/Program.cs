@@ -54,6 +54,11 @@ Read(LM + "/loans", lender.LineOfCreditLoans);
 app.MapGet(LM + "/statements", (HttpRequest r, int? loanId) => Signed(r, c => Json(lender.Statements(c, loanId))));
 app.MapGet(TM + "/ach", (HttpRequest r, int? loanId) => Signed(r, c => Json(lender.AchHistory(c, loanId))));
 
+// Cards, military check and card payments, which several jobs call
+app.MapPost(V1 + "/customer/cards", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.SaveCard(c, b)); });
+Read(V1 + "/customer/military-check", lender.MilitaryCheck);
+app.MapPost(V1 + "/loans/{loanType}/{loanId:int}/payments", async (HttpRequest r, int loanId) => { var b = await Lender.Body(r); return Signed(r, c => lender.Pay(c, loanId, b)); });
+
 // Sign-up wizard
 
 // Payday loans: payments, scheduled payments, extensions
