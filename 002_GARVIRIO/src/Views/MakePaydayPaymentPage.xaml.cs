@@ -169,7 +169,7 @@ namespace GARVIRIO.Views
 
                     lblAmount.Text = Convert.ToDouble(viewModel.Amount).ToString("C2");
                     lblPayAmount.Text = minAmt.ToString("C2");
-                    viewModel.SecurityCode = NewCardSecurity.Text;
+                    viewModel.NewCardSecurity = NewCardSecurity.Text;
                     finalPaymentStep.IsVisible = false;
                     NewCardfinalPaymentStep.IsVisible = true;
                     viewModel.NewCardExpiration = expDate.ToString("MM/yy");
@@ -207,9 +207,19 @@ namespace GARVIRIO.Views
 
         private async void SaveCardRadio_CheckChanged(object sender, EventArgs e)
         {
-            // Only checking the box runs the save command. Unchecking does nothing.
+            // Only checking the box runs the save command. Unchecking does nothing. The command
+            // saves the typed card and billing fields, the expiration as MM/yy.
             if (SaveCardRadio.IsChecked)
             {
+                viewModel.NewCardNumber = NewCardNumber.Text;
+                viewModel.NewCardExpiration = NewCardExpiration.Text?.Length == 7 ? NewCardExpiration.Text.Remove(3, 2) : NewCardExpiration.Text;
+                viewModel.NewCardSecurity = NewCardSecurity.Text;
+                viewModel.BillingPortraitFirstName = BillingFirstName.Text;
+                viewModel.BillingPortraitLastName = BillingLastName.Text;
+                viewModel.BillingStreet = BillingStreet.Text;
+                viewModel.BillingCity = BillingCity.Text;
+                viewModel.BillingState = BillingState.Text;
+                viewModel.BillingZip = BillingZip.Text;
                 await viewModel.ExecuteSaveCardCommand();
             }
         }

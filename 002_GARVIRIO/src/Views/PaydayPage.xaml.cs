@@ -29,10 +29,10 @@ namespace GARVIRIO.Views
             _currentduedate = currentduedate;
             _loanId = loanId;
             // The date is passed on as this current-culture text, not as a DateTime, for example
-            // "Tuesday, March,05".
-            firstduedate = _currentduedate.AddDays(1).ToString("dddd, MMMM,dd");
-            secondduedate = _currentduedate.AddDays(2).ToString("dddd, MMMM,dd");
-            thirdduedate = _currentduedate.AddDays(3).ToString("dddd, MMMM,dd");
+            // "Tuesday, March 05, 2024"; with its year it reads back as the same date.
+            firstduedate = _currentduedate.AddDays(1).ToString("dddd, MMMM dd, yyyy");
+            secondduedate = _currentduedate.AddDays(2).ToString("dddd, MMMM dd, yyyy");
+            thirdduedate = _currentduedate.AddDays(3).ToString("dddd, MMMM dd, yyyy");
 
             // Only the first statement option sets the limit. An empty collection throws here.
             var maxExtension = loanOptions.StatementOptions[0].MaxExtension;

@@ -27,8 +27,8 @@ namespace GARVIRIO.ViewModels.CustomerPages
             PhoneNumber = "15555550100";
             SmSNumber = "15555550101";
             Recipient = "customerservice@lender.example";
-            // SMS and mail share this single-entry recipient list, which is built once from
-            // Recipient. Changing Recipient later does not update it.
+            // Mail goes to this single-entry recipient list, which is built once from Recipient.
+            // Changing Recipient later does not update it.
             toAddress = new List<string>();
             toAddress.Add(Recipient);
 
@@ -130,7 +130,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
             {
                 // A null or empty Message still opens the composer, and the user writes the text
                 // there.
-                var message = new SmsMessage(Message, toAddress);
+                var message = new SmsMessage(Message, new[] { SmSNumber });
                 await Sms.ComposeAsync(message);
             }
             catch (FeatureNotSupportedException ex)

@@ -283,9 +283,8 @@ namespace GARVIRIO.ViewModels.CustomerPages
                 card.IsDeleted = false;
 
                 double mAmount = Convert.ToDouble(Amount);
-                // The card built above is not passed here; the call sends Creditcard.
                 string result = await App.ServiceManager.MakeInstallmentPaymentAsync(LoanModel.LoanID, LoanModel.LoanType,
-                                                                                                     Convert.ToDecimal(Amount), Creditcard, mAmount);
+                                                                                                     Convert.ToDecimal(Amount), card, mAmount);
 
                 if (result.Contains("message"))
                 {
@@ -331,8 +330,8 @@ namespace GARVIRIO.ViewModels.CustomerPages
             {
                 if (!string.IsNullOrEmpty(NewCardNumber) && !string.IsNullOrEmpty(NewCardExpiration) && !string.IsNullOrEmpty(NewCardSecurity))
                 {
-                    // Expects NewCardExpiration as four digits MMYY. Example: "0427" becomes
-                    // "04/28/27" and then "04/28/2027", a date fixed on the 28th of the month.
+                    // Expects NewCardExpiration as MM/yy. Example: "04/27" becomes "04/28/27"
+                    // and then "04/28/2027", a date fixed on the 28th of the month.
                     // Input in any other shape makes DateTime.Parse throw, which lands in the
                     // catch.
                     StringBuilder dateBuilder = new StringBuilder(NewCardExpiration);

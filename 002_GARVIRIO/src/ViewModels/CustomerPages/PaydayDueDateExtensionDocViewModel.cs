@@ -29,12 +29,14 @@ namespace GARVIRIO.ViewModels.CustomerPages
         public string Cont { get; set; }
         public bool SignedDocs { get; set; }
         public ICommand SignCommand { get; private set; }
+        public ICommand NudgeFundingCommand { get; private set; }
 
 
         public PaydayDueDateExtensionDocViewModel()
         {
             _customer = new DocumentModel();
             SignCommand = new Command(async () => await ExecuteSignCommand());
+            NudgeFundingCommand = new Command<string>(ExecuteNudgeFundingCommand);
         }
 
         public DocumentModel Customer
