@@ -62,13 +62,14 @@ namespace GARVIRIO
     }
 
     /// <summary>
-    /// A line of credit can be closed once nothing is owed on it.
+    /// A line of credit can be asked to close while no payment is pending; with a balance still
+    /// due the closing popup shows it instead of closing.
     /// </summary>
     public class CloseLoanBtnVisibleConverter : OneWayConverter
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return value is BasicLoan loan && loan.TotalBalance <= 0 && !loan.PendingACH;
+            return value is BasicLoan loan && !loan.PendingACH;
         }
     }
 

@@ -10,6 +10,7 @@ using GARVIRIO.Models.LOC.Transactions;
 using GARVIRIO.Models.Loans;
 using GARVIRIO.Views;
 using GARVIRIO.Views.CustomerPages;
+using GARVIRIO.Views.LOC;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
@@ -37,6 +38,8 @@ namespace GARVIRIO.ViewModels.CustomerPages
         List<PendingApplication> _pendingApplications = new List<PendingApplication>();
         List<PendingChange> _pendingChanges = new List<PendingChange>();
         List<PtpProposal> _proposals = new List<PtpProposal>();
+        // The lines of credit as loan management returns them (their statement history reads these).
+        List<Models.LOC.Loans.LoanModel> _locLoanModels = new List<Models.LOC.Loans.LoanModel>();
         #endregion
 
         #region Property
@@ -116,11 +119,9 @@ namespace GARVIRIO.ViewModels.CustomerPages
             SignDocumentsCommand = new Command<PendingApplication>(async app => await Navigation.PushAsync(new LoanContractsPage(app)));
             CancelApplicationCommand = new Command<PendingApplication>(async app => await Navigation.PushPopupAsync(new CancelLoanNotesPage(app)));
             PaymentPlanCommand = new Command<PtpProposal>(async proposal => await Navigation.PushPopupAsync(new ProposalsPaymentView(proposal)));
-
-            // The line-of-credit draw, statements and closing popups are not part of the app yet.
-            RequestDrawCommand = new Command<BasicLoan>(loan => { });
-            StatementHistoryCommand = new Command<BasicLoan>(loan => { });
-            CloseAccountCommand = new Command<BasicLoan>(loan => { });
+            RequestDrawCommand = new Command<BasicLoan>(async loan => await Navigation.PushPopupAsync(new RequestDrawPage(loan)));
+            StatementHistoryCommand = new Command<BasicLoan>(async loan => await ExecuteStatementHistoryCommand(loan));
+            CloseAccountCommand = new Command<BasicLoan>(async loan => await Navigation.PushPopupAsync(new AccountClosingPage(loan)));
         }
         #endregion
 
@@ -176,7 +177,8 @@ namespace GARVIRIO.ViewModels.CustomerPages
                 SetBalances(loan, scheduled.FirstOrDefault(s => s.LoanID == loan.LoanID));
 
             var locLoans = new List<BasicLoan>();
-            foreach (var locLoan in await App.ServiceManager.GetAllLOCLoans() ?? new List<Models.LOC.Loans.LoanModel>())
+            _locLoanModels = await App.ServiceManager.GetAllLOCLoans() ?? new List<Models.LOC.Loans.LoanModel>();
+            foreach (var locLoan in _locLoanModels)
             {
                 var ach = await App.ServiceManager.GetAchTransactionHistory(locLoan.LoanID) ?? new List<AchTransactionModel>();
                 var statements = await App.ServiceManager.GetStatements(locLoan.LoanID) ?? new List<Models.LOC.Statements.LOCStatement>();
@@ -256,6 +258,15 @@ namespace GARVIRIO.ViewModels.CustomerPages
                 await Navigation.PushPopupAsync(new MakePaydayPaymentPage(loan, loan.ScheduleCreatedOn != null));
             else
                 await Navigation.PushPopupAsync(new MakeInstallmentPaymentPage(loan));
+        }
+
+        /// <summary>
+        /// A line of credit's statements and ACH history open from its loan-management loan.
+        /// </summary>
+        async Task ExecuteStatementHistoryCommand(BasicLoan loan)
+        {
+            if (loan.LoanType == "LineOfCredit")
+                await Navigation.PushPopupAsync(new StatementHistoryPage(_locLoanModels.First(l => l.LoanID == loan.LoanID)));
         }
 
         /// <summary>

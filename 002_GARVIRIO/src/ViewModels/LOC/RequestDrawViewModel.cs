@@ -158,7 +158,7 @@ namespace GARVIRIO.ViewModels.LOC
             {
                 LoanId = LoanModel.LoanID,
                 Amount = Convert.ToDecimal(DrawAmount),
-                TransactionType = TransactionType.Debit
+                TransactionType = TransactionType.Disburse
             });
             // When the response is null, the view stays on the confirm step with no message.
             if (response != null)

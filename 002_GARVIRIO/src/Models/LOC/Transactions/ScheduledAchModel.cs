@@ -12,7 +12,7 @@ namespace GARVIRIO.Models.LOC.Transactions
         /// <summary>
         /// PaymentId, CancelledOn and CancelledBy are nullable; check them for null before use.
         /// </summary>
-        public int? PaymentId { get; }
+        public int? PaymentId { get; set; }
 
         public TransactionType TransactionType { get; }
 
