@@ -68,6 +68,10 @@ app.MapPost(V1 + "/loans/{loanType}/{loanId:int}/payments", async (HttpRequest r
 // Contracts and documents
 
 // Line of credit
+app.MapPost(TM + "/card", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => Json(lender.CardDraw(c, b))); });
+app.MapPost("/api/accounting/v1/scheduled/ach", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.ScheduleAch(c, b)); });
+app.MapGet(LM + "/statements/{id}/billing", (HttpRequest r, string id) => Signed(r, c => lender.BillingStatement(c, id)));
+app.MapPost(LM + "/loans/{loanId:int}/close", async (HttpRequest r, int loanId) => { var b = await Lender.Body(r); return Signed(r, c => lender.CloseLineOfCredit(c, loanId, Lender.Str(b, "notes"))); });
 
 // Profile and survey
 
