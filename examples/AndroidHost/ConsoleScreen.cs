@@ -146,7 +146,7 @@ namespace AndroidHost
         // The position of the item with this text, else of the item with this number (from 1); -1 when none.
         static int Choose(string text, IList<string> items)
         {
-            var index = items.ToList().FindIndex(i => string.Equals(i, text, StringComparison.OrdinalIgnoreCase));
+            var index = items.ToList().FindIndex(i => string.Equals(i, Unquote(text), StringComparison.OrdinalIgnoreCase));
             return index >= 0 ? index : int.TryParse(text, out var number) && number >= 1 && number <= items.Count ? number - 1 : -1;
         }
 
