@@ -198,6 +198,8 @@ namespace AndroidHost
                     return head + " = " + slider.Value + " (" + slider.Minimum + " to " + slider.Maximum + ")";
                 case ImageButton image:
                     return head + Quoted((image.Source as FileImageSource)?.File) + (image.IsEnabled ? "" : " (disabled)");
+                case RefreshView refresh:
+                    return head + (refresh.IsRefreshing ? " refreshing" : " (pull)");
                 case Grid row when GridRow(row):
                     return "Row" + Quoted(string.Join(" | ", row.Children.OfType<Label>().Select(l => l.Text))) + (Tappable(row) ? " (tap)" : "");
                 case Label label:
@@ -284,6 +286,9 @@ namespace AndroidHost
                     break;
                 case CheckBox check when check.IsEnabled:
                     check.IsChecked = !check.IsChecked;
+                    break;
+                case RefreshView refresh when refresh.IsEnabled:
+                    refresh.IsRefreshing = true;
                     break;
                 default:
                     // A tap lands on the view and goes to the nearest one (itself or a parent) with a tap gesture.
