@@ -88,7 +88,7 @@ public partial class Lender
         var id = ach.Select(a => (int)Num(a, "id")).DefaultIfEmpty(7000).Max() + 1;
         ach.Add(new JsonObject { ["id"] = id, ["transactionType"] = "Disburse", ["amount"] = amount, ["createdOn"] = DateTime.Now.ToString("s") });
         Draw(loan, amount);
-        return Results.Text(new JsonObject
+        return Results.Json(new JsonObject
         {
             ["scheduleId"] = id,
             ["loanId"] = loan["loanID"]!.DeepClone(),
@@ -98,7 +98,7 @@ public partial class Lender
             ["createdBy"] = Str(customer, "email"),
             ["amount"] = amount,
             ["scheduledDate"] = DateTime.Today.ToString("s")
-        }.ToJsonString(), "application/json");
+        });
     }
 
     /// <summary>A statement's billing statement as a page: its period, due date, what was billed and what is still owed.</summary>
@@ -134,7 +134,7 @@ public partial class Lender
         loan["status"] = "Closed";
         loan["completedOn"] = DateTime.Now.ToString("s");
         loan["closeNotes"] = notes;
-        return Results.Text(LineOfCreditLoans(customer).First(l => Num(l, "loanID") == loanId)!.ToJsonString(), "application/json");
+        return Results.Json(LineOfCreditLoans(customer).First(l => Num(l, "loanID") == loanId));
     }
 
     #endregion
