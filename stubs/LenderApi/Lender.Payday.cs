@@ -27,7 +27,7 @@ public partial class Lender
     {
         if (LoanOf(customer, loanId) is not { } loan)
             return Refuse("No loan " + loanId, 404);
-        return Results.Text(new JsonObject
+        return Results.Json(new JsonObject
         {
             ["canMakePayment"] = Str(loan, "status") is null or "Open" && Balance(loan) > 0,
             ["statementOptions"] = Array(List(loan, "payables").Select(p => (JsonNode)new JsonObject
@@ -36,7 +36,7 @@ public partial class Lender
                 ["canExtend"] = Extendable(loan, p!),
                 ["maxExtension"] = DueOn(p!).AddDays((double)Num(p, "maxExtension")).ToString("s")
             }))
-        }.ToJsonString(), "application/json");
+        });
     }
 
     #endregion
@@ -79,9 +79,9 @@ public partial class Lender
         var date = Date(asked, "dueDate").Date;
         if (Extension(customer, loanId, date) is not { } payable)
             return Refuse("The due date cannot be moved to " + date.ToString("MMMM dd, yyyy"), 400);
-        return Results.Text(PaydayContract(customer, LoanOf(customer, loanId)!, "Due Date Extension Agreement",
+        return Results.Json(PaydayContract(customer, LoanOf(customer, loanId)!, "Due Date Extension Agreement",
             $"<p>The payment of ${Num(payable, "principal") + Num(payable, "interest") + Num(payable, "cabFee") + Num(payable, "fees"):0.00} due on {DueOn(payable):MMMM dd, yyyy} " +
-            $"is due on {date:MMMM dd, yyyy} instead.</p>").ToJsonString(), "application/json");
+            $"is due on {date:MMMM dd, yyyy} instead.</p>"));
     }
 
     /// <summary>The signed extension moves the due date; the first one is kept as originalDueDate.</summary>
@@ -120,9 +120,9 @@ public partial class Lender
         if (Rollable(customer, null) is not (var loan, var payable) || amount < Fees(payable) || amount > Fees(payable) + Num(payable, "principal"))
             return null;
         var term = Num(List(data, "products").FirstOrDefault(p => Str(p, "LoanType") == "Payday"), "MinLength");
-        return Results.Text(PaydayContract(customer, loan, "Payday Loan Renewal Agreement",
+        return Results.Json(PaydayContract(customer, loan, "Payday Loan Renewal Agreement",
             $"<p>Payment on {DueOn(payable):MMMM dd, yyyy}: ${amount:0.00} (fees ${Fees(payable):0.00}, principal ${amount - Fees(payable):0.00}).</p>" +
-            $"<p>Renewed amount: ${Num(payable, "principal") - amount + Fees(payable):0.00}, due on {DueOn(payable).AddDays((double)term):MMMM dd, yyyy}.</p>").ToJsonString(), "application/json");
+            $"<p>Renewed amount: ${Num(payable, "principal") - amount + Fees(payable):0.00}, due on {DueOn(payable).AddDays((double)term):MMMM dd, yyyy}.</p>"));
     }
 
     /// <summary>
