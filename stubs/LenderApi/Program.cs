@@ -67,5 +67,10 @@ app.MapGet(TM + "/ach", (HttpRequest r, int? loanId) => Signed(r, c => Json(lend
 // Profile and survey
 
 // Rewards, referrals and new loans
+app.MapGet(V1 + "/rewards/{powerId:int}", (HttpRequest r, int powerId) => Signed(r, c => lender.Rewards(c, powerId)));
+app.MapPost(V1 + "/rewards", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.AddReward(c, b)); });
+app.MapPost(V1 + "/promo-codes/check", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.PromoCheck(c, Lender.Str(b, "code"))); });
+app.MapPost(V1 + "/applications/contracts", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.NewLoanContract(c, b)); });
+app.MapPost(V1 + "/applications", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.Apply(c, b)); });
 
 app.Run();

@@ -324,9 +324,9 @@ namespace GARVIRIO.Views
         {
             await viewModel.Initialize();
 
-            // The military question is shown only when the certificate ID renders as an empty
-            // string.
-            if (string.IsNullOrEmpty(viewModel.Military.certificateID.ToString()))
+            // The military question is shown only when there is no military check on file (or its
+            // certificate ID renders as an empty string).
+            if (string.IsNullOrEmpty(viewModel.Military?.certificateID.ToString()))
             {
                 MilitaryStatus.IsVisible = true;
             }
@@ -562,6 +562,10 @@ namespace GARVIRIO.Views
             {
                 SubmitLoan.IsEnabled = true;
                 viewModel.SelectedLoanTypeCommand.Execute(model);
+
+                // The amounts offered are the chosen product's.
+                AmountPicker.ItemsSource = Utils.GetLoanAmountList(Convert.ToInt32(model.maxAmount));
+                AmountPicker.SelectedIndex = 0;
             }
         }
 
@@ -583,6 +587,8 @@ namespace GARVIRIO.Views
                     txtPromo.ErrorText = "Invalid promo";
                     return;
                 }
+                // The contract page sends the promo code kept here.
+                Utils.PromoCode = Promo.Text;
             }
             viewModel.SubmitCommand.Execute(null);
         }

@@ -15,6 +15,13 @@ namespace GARVIRIO.Views
             InitializeComponent();
         }
 
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            // Loaded on each showing, so points spent on a new loan show on the way back.
+            ((RewardsViewModel)BindingContext).InitializeRewards(Helpers.Utils.CustomerInfo);
+        }
+
         DataTemplate EarnPointsInfoTemplate()
         {
             // The factory runs once for each view built from this template, so every caller gets
