@@ -73,7 +73,7 @@ namespace GARVIRIO.Views
             viewModel = new ApplyNewLoanViewModel();
             Style = FromResources<Style>("ContentPageStyle");
             BindingContext = viewModel;
-            Resources.Add("LoanTypeStringConverter", new LoanTypeStringConverter());
+            Resources.Add("LoanTypeStringConverter", new GARVIRIO.LoanTypeStringConverter());
             Resources.Add("TextToVisibleConverter", new GARVIRIO.TextToVisibleConverter());
             Resources.Add("TextInfoOneConverter", new PreapprovedLoanInfoOneTextConverter());
             Resources.Add("TextInfoTwoConverter", new PreapprovedLoanInfoTwoTextConverter());

@@ -361,7 +361,7 @@ namespace GARVIRIO.Views
 
         /// <summary>
         /// Next_Clicked advances from verification. When the military question is visible, an
-        /// answer is required first. When it is hidden, the page goes straight to amount selection.
+        /// answer is required first. When it is hidden, the page goes straight on.
         /// </summary>
         void Next_Clicked(object sender, EventArgs e)
         {
@@ -396,7 +396,15 @@ namespace GARVIRIO.Views
                 Verify.IsVisible = false;
                 lblTitle.Text = "Select Amount";
 
-                SelectAmount.IsVisible = true;
+                // As above, a customer without a card passes through the debit card form first.
+                if (customer.CreditCards.Count >= 1)
+                {
+                    SelectAmount.IsVisible = true;
+                }
+                else
+                {
+                    stackDebitInfo.IsVisible = true;
+                }
 
                 var amount = Utils.GetLoanAmountList((Convert.ToInt32(viewModel.EligList[0].maxAmount)));
                 AmountPicker.ItemsSource = amount;
@@ -540,6 +548,11 @@ namespace GARVIRIO.Views
 
         private void AmountPicker_SelectedIndexChanged(object sender, EventArgs e)
         {
+            // A new list of amounts clears the selection before the first is selected again.
+            if ((sender as Picker).SelectedItem == null)
+            {
+                return;
+            }
             // The first character of the item is dropped before parsing, so an item like "$500"
             // gives 500.
             var s = (sender as Picker).SelectedItem.ToString().Remove(0, 1);
