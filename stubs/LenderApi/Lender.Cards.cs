@@ -17,7 +17,8 @@ public partial class Lender
 
     /// <summary>
     /// A card without a CardID is added to the customer's cards once its number is accepted
-    /// ("Successful"; the app marks every card it adds as deleted, and an added card is on file);
+    /// ("Successful"; the app marks every card it adds as deleted, and an added card is on file;
+    /// a number already on file is not added again);
     /// one with a CardID is that card edited (expiration, names, deleted) ("OK").
     /// </summary>
     public IResult SaveCard(JsonObject customer, JsonObject card)
@@ -36,10 +37,13 @@ public partial class Lender
         var number = Digits(Str(card, "Number"));
         if (!Accepted(number))
             return Refuse("Invalid card number or card declined", 400);
+        if (cards.Any(c => Str(c, "Number") == number && Str(c, "IsDeleted") != "true"))
+            return Results.Text("Successful");
         var added = (JsonObject)card.DeepClone();
         added["Number"] = number;
         added["CardID"] = cards.Select(c => (int)Num(c, "CardID")).DefaultIfEmpty(0).Max() + 1;
-        added["IsNew"] = added["IsDeleted"] = false;
+        added["IsNew"] = false;
+        added["IsDeleted"] = false;
         cards.Add(added);
         return Results.Text("Successful");
     }
