@@ -110,14 +110,16 @@ public partial class Lender
     static decimal Fees(JsonNode payable) => Num(payable, "cabFee") + Num(payable, "projectedInterest");
 
     /// <summary>
-    /// The contract of a rollover (the new-loan contract asked for a Texas payday loan that may
-    /// roll): the amount asked, from the fees up to the balance, is paid on the due date and the
-    /// rest renews for the product's shortest term. Null when the customer has no such loan.
+    /// The contract of a rollover (a payday loan configuration's contract asked by a customer with
+    /// a Texas payday loan that may roll): the amount asked, from the fees up to the balance, is
+    /// paid on the due date and the rest renews for the product's shortest term. Null for any
+    /// other request (a new loan's contract).
     /// </summary>
     public IResult? RolloverContract(JsonObject customer, JsonObject asked)
     {
         var amount = Num(asked, "amount");
-        if (Rollable(customer, null) is not (var loan, var payable) || amount < Fees(payable) || amount > Fees(payable) + Num(payable, "principal"))
+        var config = List(data, "loanConfigs").FirstOrDefault(c => Num(c, "LoanConfigID") == Num(asked, "loanConfigID"));
+        if (Str(config, "LoanType") != "Payday" || Rollable(customer, null) is not (var loan, var payable) || amount < Fees(payable) || amount > Fees(payable) + Num(payable, "principal"))
             return null;
         var term = Num(List(data, "products").FirstOrDefault(p => Str(p, "LoanType") == "Payday"), "MinLength");
         return Results.Json(PaydayContract(customer, loan, "Payday Loan Renewal Agreement",

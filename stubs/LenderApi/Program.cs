@@ -84,7 +84,7 @@ app.MapPost(LM + "/loans/{loanId:int}/close", async (HttpRequest r, int loanId) 
 app.MapGet(V1 + "/rewards/{powerId:int}", (HttpRequest r, int powerId) => Signed(r, c => lender.Rewards(c, powerId)));
 app.MapPost(V1 + "/rewards", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.AddReward(c, b)); });
 app.MapPost(V1 + "/promo-codes/check", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.PromoCheck(c, Lender.Str(b, "code"))); });
-app.MapPost(V1 + "/applications/contracts", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.NewLoanContract(c, b)); });
+app.MapPost(V1 + "/applications/contracts", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.RolloverContract(c, b) ?? lender.NewLoanContract(c, b)); });
 app.MapPost(V1 + "/applications", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.Apply(c, b)); });
 
 app.Run();

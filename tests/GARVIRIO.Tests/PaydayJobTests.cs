@@ -17,7 +17,8 @@ namespace GARVIRIO.Tests
         {
         }
 
-        const string Data = @"{ ""declinedCards"": [ ""4000000000000002"" ], ""products"": [ { ""LoanType"": ""Payday"", ""MaxAmount"": 500, ""MinLength"": 14 } ], ""customers"": [
+        const string Data = @"{ ""declinedCards"": [ ""4000000000000002"" ], ""products"": [ { ""LoanType"": ""Payday"", ""MaxAmount"": 500, ""MinLength"": 14 } ],
+  ""loanConfigs"": [ { ""LoanConfigID"": 701, ""LoanType"": ""Payday"" } ], ""promoCodes"": [ { ""Code"": ""NEWYEAR10"", ""DiscountID"": 21, ""Rate"": 10 } ], ""customers"": [
   { ""email"": ""tess@example.com"", ""password"": ""Tess#12345"", ""phone"": ""5550011"", ""role"": ""client"", ""passwordExpiresOn"": ""2099-01-01"",
     ""profile"": { ""FirstName"": ""Tess"", ""LastName"": ""Garza"", ""PowerID"": 21, ""Location"": ""Texas"", ""Address"": { ""street"": ""31 Pecan St"", ""city"": ""Austin"", ""state"": ""TX"", ""zip"": ""78701"" } },
     ""cards"": [ { ""CardID"": 1, ""Number"": ""5555555555554444"", ""Exp"": ""0329"" }, { ""CardID"": 2, ""Number"": ""4000000000000002"", ""Exp"": ""0528"" } ],
@@ -123,6 +124,7 @@ namespace GARVIRIO.Tests
             SignedIn();
             PressOnCard(303, "SCHEDULE PAYMENT");
             Top.FindByName<Entry>("ExtraAmount").Text = "100";
+            Top.FindByName<Entry>("txtPromo").Text = "NEWYEAR10";
 
             Press("OK");
             Until(() => HeadlessPlatform.CurrentPage is SchedulePaymentContractPage);
