@@ -64,6 +64,19 @@ app.MapPost(V1 + "/loans/{loanType}/{loanId:int}/payments", async (HttpRequest r
 // Payday loans: payments, scheduled payments, extensions
 
 // Installment loans, collections and payment plans
+app.MapGet(V1 + "/loans/{loanType}/{loanId:int}/options", (HttpRequest r, int loanId) => Signed(r, c => Json(lender.LoanOptions(c, loanId))));
+app.MapPost(V1 + "/loans/{loanId:int}/due-date", async (HttpRequest r, int loanId, DateTime originalDate) => { var b = await Lender.Body(r); return Signed(r, c => lender.ChangeDueDate(c, loanId, originalDate, b)); });
+app.MapGet(V1 + "/loans/{loanId:int}/installments", (HttpRequest r, int loanId) => Signed(r, c => Json(lender.Installments(c, loanId))));
+app.MapPost(V1 + "/collections/{loanType}/{loanId:int}/payments", async (HttpRequest r, int loanId) => { var b = await Lender.Body(r); return Signed(r, c => lender.Pay(c, loanId, b)); });
+app.MapPost(V1 + "/proposals/email", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.EmailProposal(c, b)); });
+app.MapPost(V1 + "/payment-plans/contracts", async (HttpRequest r) =>
+{
+    var plans = JsonNode.Parse(await new StreamReader(r.Body).ReadToEndAsync()) as JsonArray ?? new JsonArray();
+    return Signed(r, c => lender.PlanContract(c, plans) is { } contract ? Json(contract) : Results.BadRequest());
+});
+app.MapPost(V1 + "/payment-plans", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.SignPlan(c, b)); });
+app.MapGet(V1 + "/payment-plans/{loanType}/{loanId:int}/installments", (HttpRequest r, int loanId) => Signed(r, c => Json(lender.PlanInstallments(c, loanId))));
+app.MapPost(V1 + "/payment-plans/{loanType}/{loanId:int}/payments", async (HttpRequest r, int loanId) => { var b = await Lender.Body(r); return Signed(r, c => lender.PayPlan(c, loanId, b)); });
 
 // Contracts and documents
 
