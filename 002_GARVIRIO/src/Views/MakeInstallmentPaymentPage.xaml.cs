@@ -278,6 +278,7 @@ namespace GARVIRIO.Views
         {
             if (SaveCardRadio.IsChecked)
             {
+                viewModel.NewCardNumber = Regex.Replace(NewCardNumber.Text ?? "", @"\s", "");
                 await viewModel.ExecuteSaveCardCommand();
             }
         }
