@@ -131,7 +131,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
                     int loadid = this.LoanModel.LoanID;
                     await Application.Current.MainPage.Navigation.PushPopupAsync((Rg.Plugins.Popup.Pages.PopupPage)new GARVIRIO.Views.PaydayPage(date, loadid, c));
                 }
-                else if (des && this.LoanModel.LoanType == "Installment")
+                else if (des && (LoanModel.LoanType == "InterestBearing" || LoanModel.LoanType == "Installment"))
                 {
                     DateTime date = paymentUntildate;
                     int loadid = this.LoanModel.LoanID;
@@ -139,8 +139,6 @@ namespace GARVIRIO.ViewModels.CustomerPages
                 }
                 else
                 {
-                    // An extendable date on an InterestBearing loan falls through to here and
-                    // shows no popup at all.
                     if (!des)
                     {
                         await Application.Current.MainPage.Navigation.PushPopupAsync((Rg.Plugins.Popup.Pages.PopupPage)new CannotChangeDueDatePage(this.LoanModel));
