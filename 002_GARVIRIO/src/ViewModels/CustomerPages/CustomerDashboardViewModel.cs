@@ -117,9 +117,11 @@ namespace GARVIRIO.ViewModels.CustomerPages
             CancelApplicationCommand = new Command<PendingApplication>(async app => await Navigation.PushPopupAsync(new CancelLoanNotesPage(app)));
             PaymentPlanCommand = new Command<PtpProposal>(async proposal => await Navigation.PushPopupAsync(new ProposalsPaymentView(proposal)));
 
+            // An installment loan's statements are its payment schedule.
+            StatementHistoryCommand = new Command<BasicLoan>(async loan => await (loan.LoanType == "LineOfCredit" ? Task.CompletedTask : Navigation.PushAsync(new ViewInstallmentPaymentSchedulePage(new List<BasicLoan> { loan }))));
+
             // The line-of-credit draw, statements and closing popups are not part of the app yet.
             RequestDrawCommand = new Command<BasicLoan>(loan => { });
-            StatementHistoryCommand = new Command<BasicLoan>(loan => { });
             CloseAccountCommand = new Command<BasicLoan>(loan => { });
         }
         #endregion
