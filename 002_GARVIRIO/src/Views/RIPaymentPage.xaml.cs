@@ -39,6 +39,8 @@ namespace GARVIRIO.Views
             optionalRIPymt.Text = $"Any amount up to ${riLoans.TotalBalance} [Min: $20.00]";
             amountRIEntry.Text = "20";
             amountRIEntry.Placeholder=$"($20-${riLoans.TotalBalance})";
+            // The full balance, checked in the XAML, is the amount until another choice is made.
+            RadioButtonGroupView_SelectedItemChanged(paymentRI, EventArgs.Empty);
            
         }
         protected override void OnAppearing()
@@ -130,6 +132,8 @@ namespace GARVIRIO.Views
                 DateTime date = new(Convert.ToInt32(monthYear[1]), Convert.ToInt32(monthYear[0]), 1);
                 // Invariant culture keeps the slashes literal whatever the device locale.
                 viewModel.Expiration = date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                viewModel.NewCardNumber = Regex.Replace(NewCardNumber.Text, @"\s", "");
+                viewModel.SecurityCode = SecurityCode.Text;
 
                 viewModel.NewCardModel.Address =
                      new()

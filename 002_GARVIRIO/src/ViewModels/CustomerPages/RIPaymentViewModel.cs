@@ -122,8 +122,8 @@ namespace GARVIRIO.ViewModels.CustomerPages
         }
 
         /// <summary>
-        /// Builds a card from the entered number, CVV and expiration plus the customer's address.
-        /// The payment call below is still sent with CreditCard, not with newCardModel.
+        /// Builds a card from the entered number, CVV and expiration plus the customer's address,
+        /// and pays with it.
         /// </summary>
         public async Task ExecuteAddCardPayCommand()
         {
@@ -161,7 +161,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
                 decimal _amount = Convert.ToDecimal(Amount.Replace("$", ""));
 
                
-                var res = await App.ServiceManager.MakeCollectionsPayment(RIModel.LoanID, RIModel.LoanType, _amount, CreditCard, RIModel.TotalBalance);
+                var res = await App.ServiceManager.MakeCollectionsPayment(RIModel.LoanID, RIModel.LoanType, _amount, newCardModel, RIModel.TotalBalance);
                 
                 if (res.Contains("message"))
                 {
