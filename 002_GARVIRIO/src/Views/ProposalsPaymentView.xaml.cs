@@ -50,6 +50,8 @@ namespace GARVIRIO.Views
             BindableLayout.SetItemsSource(custom, creditCards);
             inputFName.HelperText = Utils.CustomerInfo.FirstName;
             inputLName.HelperText = Utils.CustomerInfo.LastName;
+            BindableLayout.SetItemTemplate(sectionList, new DataTemplate(CreateProposalItemView));
+            nudgePopup.PopupView.ContentTemplate = new DataTemplate(new FundingChoiceTemplate().LoadDataTemplate);
 
         }
 
@@ -398,13 +400,9 @@ namespace GARVIRIO.Views
                 else
                 {
                     await DisplayAlert("Success!", response, "OK");
-                    // Only a card that was saved successfully becomes SelectedCard, and only then
-                    // does the review-plan panel replace the card list.
-                    SelectedCard = card;
-
-                    CreditCardStack.IsVisible = false;
-                    lablHeader.Text = "Review Payment Plan";
-                    ReviewPlanStack.IsVisible = true;
+                    // Only a card that was saved successfully is taken, as a selected saved card
+                    // is: the review-plan panel replaces the card list and the plan is built on it.
+                    BtnCard_Select_Clicked(new Button { CommandParameter = card }, e);
 
                 }
             }
