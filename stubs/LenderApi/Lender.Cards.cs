@@ -17,7 +17,8 @@ public partial class Lender
 
     /// <summary>
     /// A card without a CardID is added to the customer's cards once its number is accepted
-    /// ("Successful"); one with a CardID is that card edited (expiration, names, deleted) ("OK").
+    /// ("Successful"; the app marks every card it adds as deleted, and an added card is on file);
+    /// one with a CardID is that card edited (expiration, names, deleted) ("OK").
     /// </summary>
     public IResult SaveCard(JsonObject customer, JsonObject card)
     {
@@ -38,7 +39,7 @@ public partial class Lender
         var added = (JsonObject)card.DeepClone();
         added["Number"] = number;
         added["CardID"] = cards.Select(c => (int)Num(c, "CardID")).DefaultIfEmpty(0).Max() + 1;
-        added["IsNew"] = false;
+        added["IsNew"] = added["IsDeleted"] = false;
         cards.Add(added);
         return Results.Text("Successful");
     }

@@ -81,9 +81,18 @@ app.MapPost(V1 + "/payment-plans/{loanType}/{loanId:int}/payments", async (HttpR
 // Contracts and documents
 
 // Line of credit
+app.MapPost(TM + "/card", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => Json(lender.CardDraw(c, b))); });
+app.MapPost("/api/accounting/v1/scheduled/ach", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.ScheduleAch(c, b)); });
+app.MapGet(LM + "/statements/{id}/billing", (HttpRequest r, string id) => Signed(r, c => lender.BillingStatement(c, id)));
+app.MapPost(LM + "/loans/{loanId:int}/close", async (HttpRequest r, int loanId) => { var b = await Lender.Body(r); return Signed(r, c => lender.CloseLineOfCredit(c, loanId, Lender.Str(b, "notes"))); });
 
 // Profile and survey
 
 // Rewards, referrals and new loans
+app.MapGet(V1 + "/rewards/{powerId:int}", (HttpRequest r, int powerId) => Signed(r, c => lender.Rewards(c, powerId)));
+app.MapPost(V1 + "/rewards", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.AddReward(c, b)); });
+app.MapPost(V1 + "/promo-codes/check", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.PromoCheck(c, Lender.Str(b, "code"))); });
+app.MapPost(V1 + "/applications/contracts", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.NewLoanContract(c, b)); });
+app.MapPost(V1 + "/applications", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.Apply(c, b)); });
 
 app.Run();
