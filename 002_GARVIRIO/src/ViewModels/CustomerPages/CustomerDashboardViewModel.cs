@@ -261,12 +261,15 @@ namespace GARVIRIO.ViewModels.CustomerPages
         }
 
         /// <summary>
-        /// A line of credit's statements and ACH history open from its loan-management loan.
+        /// A line of credit's statements and ACH history open from its loan-management loan; an
+        /// installment loan's statements are its payment schedule.
         /// </summary>
         async Task ExecuteStatementHistoryCommand(BasicLoan loan)
         {
             if (loan.LoanType == "LineOfCredit")
                 await Navigation.PushPopupAsync(new StatementHistoryPage(_locLoanModels.First(l => l.LoanID == loan.LoanID)));
+            else
+                await Navigation.PushAsync(new ViewInstallmentPaymentSchedulePage(new List<BasicLoan> { loan }));
         }
 
         /// <summary>
