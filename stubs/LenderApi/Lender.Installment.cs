@@ -13,7 +13,8 @@ public partial class Lender
 
     /// <summary>
     /// Each payable's due date can move once, to at most its maxExtension days after the date
-    /// first set; a date already moved cannot move again.
+    /// first set; a date already moved cannot move again (nor one of a loan not open, with a
+    /// payment scheduled, or a date past: Extendable).
     /// </summary>
     public JsonObject LoanOptions(JsonObject customer, int loanId)
     {
@@ -24,7 +25,7 @@ public partial class Lender
             ["statementOptions"] = Array(List(loan, "payables").Select(p => (JsonNode)new JsonObject
             {
                 ["origDueDate"] = OriginalDue(p).ToString("s"),
-                ["canExtend"] = Num(p, "maxExtension") > 0 && Date(p, "dueDate") == OriginalDue(p),
+                ["canExtend"] = Extendable(loan!, p!),
                 ["maxExtension"] = OriginalDue(p).AddDays((double)Num(p, "maxExtension")).ToString("s")
             }))
         };

@@ -1,46 +1,12 @@
-// Stand-in for the lender's back end: what can be done with a loan (its due dates' extensions), a
-// payday loan's due date moved under a signed extension contract, a Texas payday loan's rollover
-// scheduled under a signed contract, and a scheduled payment cancelled.
+// Stand-in for the lender's back end: a payday loan's due date moved under a signed extension
+// contract (when the loan's options allow it), a Texas payday loan's rollover scheduled under a
+// signed contract, and a scheduled payment cancelled.
 using System.Text.Json.Nodes;
 
 namespace LenderApi;
 
 public partial class Lender
 {
-    #region options
-
-    static DateTime DueOn(JsonNode payable) => Date(payable, "dueDate");
-
-    /// <summary>A payable's due date as first set; an extension keeps it in originalDueDate.</summary>
-    static DateTime FirstDueOn(JsonNode payable) => payable["originalDueDate"] != null ? Date(payable, "originalDueDate") : DueOn(payable);
-
-    /// <summary>
-    /// A due date may be moved once, by up to the payable's maxExtension days, while it is not
-    /// past and the loan is open with no payment scheduled.
-    /// </summary>
-    static bool Extendable(JsonNode loan, JsonNode payable) =>
-        Str(loan, "status") is null or "Open" && loan["scheduled"] == null && Num(payable, "maxExtension") > 0
-        && DueOn(payable) == FirstDueOn(payable) && DueOn(payable) >= DateTime.Today;
-
-    /// <summary>What can be done with the loan: a payment while it owes, and each payable's extension.</summary>
-    public IResult LoanOptions(JsonObject customer, int loanId)
-    {
-        if (LoanOf(customer, loanId) is not { } loan)
-            return Refuse("No loan " + loanId, 404);
-        return Results.Json(new JsonObject
-        {
-            ["canMakePayment"] = Str(loan, "status") is null or "Open" && Balance(loan) > 0,
-            ["statementOptions"] = Array(List(loan, "payables").Select(p => (JsonNode)new JsonObject
-            {
-                ["origDueDate"] = FirstDueOn(p!).ToString("s"),
-                ["canExtend"] = Extendable(loan, p!),
-                ["maxExtension"] = DueOn(p!).AddDays((double)Num(p, "maxExtension")).ToString("s")
-            }))
-        });
-    }
-
-    #endregion
-
     #region contracts
 
     string Borrower(JsonObject customer) => $"{Str(customer["profile"], "FirstName")} {Str(customer["profile"], "LastName")}";
@@ -68,6 +34,16 @@ public partial class Lender
     #endregion
 
     #region extensions
+
+    static DateTime DueOn(JsonNode payable) => Date(payable, "dueDate");
+
+    /// <summary>
+    /// A due date may be moved once, by up to the payable's maxExtension days, while it is not
+    /// past and the loan is open with no payment scheduled (the loan's options).
+    /// </summary>
+    static bool Extendable(JsonNode loan, JsonNode payable) =>
+        Str(loan, "status") is null or "Open" && loan["scheduled"] == null && Num(payable, "maxExtension") > 0
+        && DueOn(payable) == OriginalDue(payable) && DueOn(payable) >= DateTime.Today;
 
     /// <summary>The loan's first payable when its due date may be moved to this date.</summary>
     JsonNode? Extension(JsonObject customer, int loanId, DateTime date) =>

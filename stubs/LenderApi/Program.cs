@@ -62,7 +62,6 @@ app.MapPost(V1 + "/loans/{loanType}/{loanId:int}/payments", async (HttpRequest r
 // Sign-up wizard
 
 // Payday loans: payments, scheduled payments, extensions
-app.MapGet(V1 + "/loans/{loanType}/{loanId:int}/options", (HttpRequest r, int loanId) => Signed(r, c => lender.LoanOptions(c, loanId)));
 app.MapPost(V1 + "/loans/scheduled/cancel", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.CancelScheduled(c, b)); });
 app.MapPost(V1 + "/loans/{loanId:int}/rollover", async (HttpRequest r, int loanId) => { var b = await Lender.Body(r); return Signed(r, c => lender.Rollover(c, loanId, b)); });
 app.MapPost(V1 + "/loans/{loanId:int}/extensions/contract", async (HttpRequest r, int loanId) => { var b = await Lender.Body(r); return Signed(r, c => lender.ExtensionContract(c, loanId, b)); });
