@@ -46,12 +46,12 @@ public partial class Lender
     JsonObject? ByEmail(string? email) =>
         data["customers"]!.AsArray().OfType<JsonObject>().FirstOrDefault(c => string.Equals(Str(c, "email"), email?.Trim(), StringComparison.OrdinalIgnoreCase));
 
-    /// <summary>The customer whose session the request carries (customer key, else bearer token).</summary>
+    /// <summary>The customer whose session the request carries (customer key, else bearer token, else a new applicant's session cookie).</summary>
     public JsonObject? Session(HttpRequest request)
     {
         var key = request.Headers["X-Customer-Key"].ToString();
         var auth = request.Headers.Authorization.ToString();
-        var token = key.Length > 0 ? key : auth.StartsWith("Bearer ") ? auth[7..] : "";
+        var token = key.Length > 0 ? key : auth.StartsWith("Bearer ") ? auth[7..] : request.Cookies[SessionCookie] ?? "";
         return sessions.GetValueOrDefault(token);
     }
 

@@ -60,6 +60,20 @@ Read(V1 + "/customer/military-check", lender.MilitaryCheck);
 app.MapPost(V1 + "/loans/{loanType}/{loanId:int}/payments", async (HttpRequest r, int loanId) => { var b = await Lender.Body(r); return Signed(r, c => lender.Pay(c, loanId, b)); });
 
 // Sign-up wizard
+app.MapPost(V1 + "/mfa/send", async (HttpContext x) => { var b = await Lender.Body(x.Request); return Open(() => lender.SendSignUpCode(x, b)); });
+app.MapPost(V1 + "/mfa/validate", async (HttpRequest r) => { var b = await Lender.Body(r); return Open(() => lender.ValidateSignUpCode(r, Lender.Str(b, "code"))); });
+app.MapPost(V1 + "/apply", async (HttpRequest r) => { var b = await Lender.Body(r); return Open(() => lender.CreateAccount(r, b)); });
+app.MapPost(V1 + "/mfa/auto-verify", async (HttpContext x) => { var b = await Lender.Body(x.Request); return Open(() => lender.AutoVerify(x, Lender.Str(b, "password"))); });
+app.MapPut(V1 + "/apply/{appId:int}", async (HttpRequest r, int appId) => { var b = await Lender.Body(r); return Signed(r, c => lender.SaveApplication(c, appId, b)); });
+app.MapGet(V1 + "/banks/routing/{number}", (HttpRequest r, string number) => Signed(r, c => Json(lender.RoutingNumber(number))));
+app.MapGet(V1 + "/apply/{appId:int}/cards", (HttpRequest r, int appId) => Signed(r, c => lender.ApplicantCards(c, appId)));
+app.MapPost(V1 + "/apply/{appId:int}/cards", async (HttpRequest r, int appId) => { var b = await Lender.Body(r); return Signed(r, c => lender.AddApplicantCard(c, appId, b)); });
+app.MapPost(V1 + "/referral-codes", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => Results.Text(lender.ReferralCode(c, Lender.Str(b, "code")))); });
+app.MapPost(V1 + "/promo-codes", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => Results.Text(lender.PromoCode(Lender.Str(b, "code")))); });
+app.MapPost(V1 + "/apply/{appId:int}/military", (HttpRequest r, int appId) => Signed(r, c => lender.ApplicantMilitaryCheck(c, appId)));
+app.MapGet(V1 + "/apply/{appId:int}/underwriting", (HttpRequest r, int appId) => Signed(r, c => lender.Underwrite(c, appId)));
+app.MapGet(V1 + "/apply/{appId:int}/contract", (HttpRequest r, int appId) => Signed(r, c => lender.Contract(c, appId)));
+app.MapPost(V1 + "/apply/{appId:int}/contract", async (HttpRequest r, int appId) => { var b = await Lender.Body(r); return Signed(r, c => lender.SignContract(c, appId, b)); });
 
 // Payday loans: payments, scheduled payments, extensions
 

@@ -1,5 +1,5 @@
 // Stand-in for Android.Webkit (Mono.Android): WebView, WebSettings, WebViewClient, IWebResourceRequest, WebResourceError.
-// Headless: the web view prints each page it is asked to load with its headers, then tells its client
+// Headless: the web view prints (and records) each page it is asked to load with its headers, then tells its client
 // the page started and finished, on the thread's synchronization context (the main loop) when there is one.
 using System;
 using System.Collections.Generic;
@@ -73,10 +73,14 @@ namespace Android.Webkit
 
         public void SetWebViewClient(WebViewClient client) => _client = client ?? new WebViewClient();
 
+        /// <summary>Each page any web view was asked to load, with its headers, in order.</summary>
+        public static List<(string Url, IDictionary<string, string> Headers)> Loads { get; } = new List<(string, IDictionary<string, string>)>();
+
         public void LoadUrl(string url) => LoadUrl(url, new Dictionary<string, string>());
 
         public void LoadUrl(string url, IDictionary<string, string> additionalHttpHeaders)
         {
+            Loads.Add((url, additionalHttpHeaders ?? new Dictionary<string, string>()));
             Console.WriteLine("[WebView] GET " + url);
             foreach (var header in additionalHttpHeaders ?? new Dictionary<string, string>())
                 Console.WriteLine("[WebView]   " + header.Key + ": " + header.Value);

@@ -1,5 +1,6 @@
 using GARVIRIO.Helpers;
 using GARVIRIO.Models;
+using GARVIRIO.Services;
 using GARVIRIO.Views;
 using System;
 using System.Net.Http;
@@ -117,7 +118,8 @@ namespace GARVIRIO.ViewModels
 
         void OpenPrivacyPolicyBrowser(string url)
         {
-            var _url = $"https://www.lending.example{url}";
+            // A path is a page of the lender's site; a full address (another lender's) opens as it is.
+            var _url = url.StartsWith("http") ? url : RestService.Address(Constants.URL + url);
             App.Current.MainPage.Navigation.PushAsync(new WebsiteWebView(_url));
         }
 

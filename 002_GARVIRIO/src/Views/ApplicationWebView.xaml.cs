@@ -1,3 +1,4 @@
+using GARVIRIO.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -8,8 +9,8 @@ namespace GARVIRIO.Views
     {
         string _contract;
         /// <summary>
-        /// The url argument holds raw HTML, not an address; it is shown as the page body through
-        /// HtmlWebViewSource.
+        /// The url argument is the address of a page on the lender's site (the legal step's policies
+        /// and disclosures); GARVIRIO_API_URL stands for the lender's host as for every address.
         /// </summary>
         public ApplicationWebView(string url)
         {
@@ -18,8 +19,8 @@ namespace GARVIRIO.Views
         }
         protected override void OnAppearing()
         {
-            // Spinner is shown on every appearance because the HTML source is reassigned each
-            // time, so the page loads again.
+            // Spinner is shown on every appearance because the source is reassigned each time, so
+            // the page loads again.
             indicator.IsVisible = true;
             indicator.IsRunning = true;
             DocumentView();
@@ -27,11 +28,11 @@ namespace GARVIRIO.Views
         }
         public void DocumentView()
         {
-            Policy.Source = new HtmlWebViewSource() { Html = _contract };
+            Policy.Source = RestService.Address(_contract);
             Policy.IsVisible = true;
         }
         /// <summary>
-        /// Navigated fires once the HTML finishes loading, which is the only place the spinner is
+        /// Navigated fires once the page finishes loading, which is the only place the spinner is
         /// hidden.
         /// </summary>
         private void Policy_Navigated(object sender, WebNavigatedEventArgs e)

@@ -1,4 +1,5 @@
 using GARVIRIO.Helpers;
+using GARVIRIO.Services;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Threading.Tasks;
@@ -17,8 +18,9 @@ namespace GARVIRIO.Views
             indicator.IsRunning = true;
             var query = "%3FMenu%3Dfalse%3Ftab%3Dibv";
             // The return path and its query are appended unescaped, so only the pre-encoded query
-            // suffix carries %3F and %3D escapes.
-            var url = string.Format("{0}/Pages/Login.aspx?ReturnUrl=/Dashboard/BankVerification/Verify?id={1}", "https://www.lender.example", Utils.PowerId) + query;
+            // suffix carries %3F and %3D escapes. The id is the applicant's during sign-up (the
+            // customer's PowerId is only known once the dashboard has loaded).
+            var url = string.Format("{0}/Pages/Login.aspx?ReturnUrl=/Dashboard/BankVerification/Verify?id={1}", RestService.Address(Constants.URL), Utils.UserModel != null ? Utils.UserModel.AppID : Utils.PowerId) + query;
             MyWebview.Source = url;
         }
         protected override void OnAppearing()

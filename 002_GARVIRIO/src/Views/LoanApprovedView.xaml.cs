@@ -20,9 +20,13 @@ namespace GARVIRIO.Views
             });
         }
 
+        /// <summary>
+        /// The signed contract's statement: the bank verification button shows when the lender asks
+        /// for verification (Ibv).
+        /// </summary>
         private void GetLoadApproveLoanDetails(NewCustStatementModel sModel)
         {
-
+            bankVerifyButton.IsVisible = !string.IsNullOrEmpty(sModel.Ibv);
         }
 
         private async void BankVerifyButton_Clicked(object sender, EventArgs e)

@@ -101,7 +101,7 @@ namespace GARVIRIO.Views
                     AppID = Utils.UserModel.AppID,
                     DiscountCode = string.IsNullOrEmpty(txtPromo.Text) ? "" : txtPromo.Text,
                     ReferralDiscountCode = string.IsNullOrEmpty(txtReferal.Text) ? "" : txtReferal.Text,
-                    Step = 7
+                    Step = Utils.UserModel.Step <= 7 ? 7 : Utils.UserModel.Step
                 };
                 var newCustomerStatus = await App.ServiceManager.NewCustomerPostApply(Utils.UserModel.AppID, request);
                 if (newCustomerStatus == "Success")
