@@ -101,6 +101,19 @@ namespace Syncfusion.SfRotator.XForms
             rotator.ShowSelectedItem();
         }
 
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            for (var element = Parent; element != null; element = element.Parent)
+            {
+                if (element is Page page)
+                {
+                    page.Appearing += (s, e) => ShowSelectedItem();
+                    break;
+                }
+            }
+        }
+
         private static void OnSelectedIndexChanged(BindableObject bindable, object oldValue, object newValue)
         {
             ((SfRotator)bindable).ShowSelectedItem();
@@ -130,11 +143,14 @@ namespace Syncfusion.SfRotator.XForms
                     return;
                 }
 
-                view.BindingContext = item;
                 itemViews[item] = view;
             }
 
+            // Bound each time it is shown: a ContentPresenter's own templated-parent binding,
+            // resolved only once the view is in a page on screen, would otherwise leave it empty.
             Content = view;
+            view.BindingContext = null;
+            view.BindingContext = item;
         }
 
         private object ItemAt(int index)

@@ -113,8 +113,8 @@ namespace GARVIRIO.Tests
 
         protected void Enter(string entry, string text) => login.FindByName<Entry>(entry).Text = text;
 
-        /// <summary>Starts the app as Android does; on Login: the e-mail, then "Send Code".</summary>
-        protected void SendCode(string email)
+        /// <summary>Starts the app as Android does, on Login.</summary>
+        protected void Start()
         {
             alertsBefore = HeadlessPlatform.Alerts.Count;
             Activity.Start(typeof(MainActivity));
@@ -124,6 +124,12 @@ namespace GARVIRIO.Tests
             login = (Login)((NavigationPage)Application.Current.MainPage).CurrentPage;
             vm = (LoginViewModel)login.BindingContext;
             MainLoop.RunUntilIdle();
+        }
+
+        /// <summary>Starts the app; on Login: the e-mail, then "Send Code".</summary>
+        protected void SendCode(string email)
+        {
+            Start();
             Enter("email", email);
             Tap("btnCode");
         }
