@@ -181,15 +181,20 @@ namespace GARVIRIO.Tests
         }
 
         [Fact]
-        public void AWrongSmsCodeIsRefused()
+        public void AWrongSmsCodeIsRefusedAndANewCodeSent()
         {
             CreateAccountUpToTheCode();
+            var code = All(Top).OfType<Entry>().Single(e => e.StyleId == "SmsCode");
 
-            All(Top).OfType<Entry>().Single(e => e.StyleId == "SmsCode").Text = lender.Sms() == "000000" ? "000001" : "000000";
+            code.Text = lender.Sms() == "000000" ? "000001" : "000000";
 
             Until(() => HeadlessPlatform.Alerts.Count > alertsBefore);
             Assert.Equal(("Invalid", "Invalid code, try again"), (LastAlert.Title, LastAlert.Message));
             Assert.Equal(2, Step);
+            var resend = All(Top).OfType<Label>().Single(l => l.Text == "Resend verification code");
+            resend.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(resend);
+            code.Text = lender.Sms();
+            Until(() => Step == 3);
         }
 
         [Fact]

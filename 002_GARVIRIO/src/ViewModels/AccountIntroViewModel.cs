@@ -245,9 +245,12 @@ namespace GARVIRIO.ViewModels
             IsBusy = false;
         }
         
-        void ExecuteReSendCodeCommand()
+        // "Code sent" shows while a new code goes to the phone given on the previous step.
+        async void ExecuteReSendCodeCommand()
         {
             IsCodeRequestVisible = !IsCodeRequestVisible;
+            if (IsCodeRequestVisible)
+                await App.ServiceManager.SendMFAAsync(new SendMFA { ChannelId = 1, UserName = Utils.UserModel.Email, destination = Utils.UserModel.CellPhone, IsAccountCreate = true });
         }
 
         void ExecuteBackCommand(string step)
