@@ -122,9 +122,8 @@ public partial class Lender
     public string ReferralCode(JsonObject customer, string? code) =>
         (!string.IsNullOrWhiteSpace(code) && data["customers"]!.AsArray().Any(c => c != customer && string.Equals(Str(c!["profile"], "ReferralCode"), code.Trim(), StringComparison.OrdinalIgnoreCase))).ToString().ToLower();
 
-    /// <summary>"true" for a promo code the lender runs.</summary>
-    public string PromoCode(string? code) =>
-        List(data, "promoCodes").Any(p => string.Equals(p?.ToString(), code?.Trim(), StringComparison.OrdinalIgnoreCase)).ToString().ToLower();
+    /// <summary>"true" for a promo code the lender runs (as the promo check takes it).</summary>
+    public string PromoCode(JsonObject customer, string? code) => (Promo(customer, code) != null).ToString().ToLower();
 
     /// <summary>The application's military status check, made unconfirmed on the first call; the legal step saves the answer in it.</summary>
     public IResult ApplicantMilitaryCheck(JsonObject customer, int appId)

@@ -69,7 +69,7 @@ app.MapGet(V1 + "/banks/routing/{number}", (HttpRequest r, string number) => Sig
 app.MapGet(V1 + "/apply/{appId:int}/cards", (HttpRequest r, int appId) => Signed(r, c => lender.ApplicantCards(c, appId)));
 app.MapPost(V1 + "/apply/{appId:int}/cards", async (HttpRequest r, int appId) => { var b = await Lender.Body(r); return Signed(r, c => lender.AddApplicantCard(c, appId, b)); });
 app.MapPost(V1 + "/referral-codes", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => Results.Text(lender.ReferralCode(c, Lender.Str(b, "code")))); });
-app.MapPost(V1 + "/promo-codes", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => Results.Text(lender.PromoCode(Lender.Str(b, "code")))); });
+app.MapPost(V1 + "/promo-codes", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => Results.Text(lender.PromoCode(c, Lender.Str(b, "code")))); });
 app.MapPost(V1 + "/apply/{appId:int}/military", (HttpRequest r, int appId) => Signed(r, c => lender.ApplicantMilitaryCheck(c, appId)));
 app.MapGet(V1 + "/apply/{appId:int}/underwriting", (HttpRequest r, int appId) => Signed(r, c => lender.Underwrite(c, appId)));
 app.MapGet(V1 + "/apply/{appId:int}/contract", (HttpRequest r, int appId) => Signed(r, c => lender.Contract(c, appId)));

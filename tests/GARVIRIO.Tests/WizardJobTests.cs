@@ -19,7 +19,7 @@ namespace GARVIRIO.Tests
         {
         }
 
-        const string Data = @"{ ""declinedCards"": [ ""4000000000000002"" ], ""promoCodes"": [ ""WELCOME10"" ], ""routingNumbers"": [ { ""routingNumber"": ""111000025"" } ],
+        const string Data = @"{ ""declinedCards"": [ ""4000000000000002"" ], ""promoCodes"": [ { ""Code"": ""WELCOME10"" } ], ""routingNumbers"": [ { ""routingNumber"": ""111000025"" } ],
   ""products"": [ { ""ConfigID"": 1, ""LoanType"": ""Payday"", ""MinAmount"": 100, ""MaxAmount"": 500, ""APR"": 390 } ], ""customers"": [
   { ""email"": ""eve@example.com"", ""password"": ""Eve#12345"", ""phone"": ""5550011"", ""role"": ""application"",
     ""application"": { ""AppID"": 501, ""FirstName"": ""Eve"", ""LastName"": ""Hart"", ""State"": ""TX"", ""Step"": 0 } },
