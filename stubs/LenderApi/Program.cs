@@ -66,6 +66,23 @@ app.MapPost(V1 + "/loans/{loanType}/{loanId:int}/payments", async (HttpRequest r
 // Installment loans, collections and payment plans
 
 // Contracts and documents
+app.MapGet(V1 + "/queues/{loanType}/{appId:int}", (HttpRequest r, int appId) => Signed(r, c => lender.Queue(c, appId)));
+app.MapPost(V1 + "/queues/contracts", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.QueueContracts(c, b)); });
+app.MapPost(V1 + "/queues/{appId:int}/sign", async (HttpRequest r, int appId) => { var b = await Lender.Body(r); return Signed(r, c => lender.SignApplication(c, appId, b)); });
+app.MapPost(V1 + "/transactions/{appId:int}/sign", async (HttpRequest r, int appId) => { var b = await Lender.Body(r); return Signed(r, c => lender.SignApplication(c, appId, b)); });
+app.MapPost(V1 + "/applications/{appId:int}/cancel", async (HttpRequest r, int appId) => { var b = await Lender.Body(r); return Signed(r, c => lender.CancelApplication(c, appId, Lender.Str(b, "note"))); });
+app.MapGet(V1 + "/payment-plans/{loanType}/{appId:int}/contracts", (HttpRequest r, int appId) => Signed(r, c => lender.PlanContracts(c, appId)));
+app.MapPost(V1 + "/payment-plans/{loanType}/{appId:int}/contracts", async (HttpRequest r, int appId) => { var b = await Lender.Body(r); return Signed(r, c => lender.SignPlan(c, appId, b)); });
+Read(V1 + "/addendums", lender.Addendums);
+app.MapPost(V1 + "/pending-changes/contracts", async (HttpRequest r) =>
+{
+    var asked = JsonNode.Parse(await new StreamReader(r.Body).ReadToEndAsync()) as JsonArray ?? new JsonArray();
+    return Signed(r, c => lender.AddendumContracts(c, asked));
+});
+app.MapPost(V1 + "/addendums", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.SignAddendums(c, b)); });
+app.MapGet(V1 + "/loans/{loanId:int}/skip-payment", (HttpRequest r, int loanId) => Signed(r, c => lender.SkipContract(c, loanId)));
+app.MapPost(V1 + "/loans/{loanId:int}/skip-payment", async (HttpRequest r, int loanId) => { var b = await Lender.Body(r); return Signed(r, c => lender.SignSkip(c, loanId, b)); });
+app.MapGet(V1 + "/documents/{type}/{id:int}", (HttpRequest r, string type, int id) => Signed(r, c => lender.Document(c, type, id)));
 
 // Line of credit
 

@@ -1,3 +1,4 @@
+using GARVIRIO.Models;
 using GARVIRIO.ViewModels.CustomerPages;
 using System;
 using Xamarin.Forms;
@@ -10,12 +11,13 @@ namespace GARVIRIO.Views
     {
         /// <summary>
         /// The view model is created by the XAML, so it exists only after InitializeComponent;
-        /// setting QueueID earlier would hit a null field.
+        /// setting QueueModel earlier would hit a null field. The id is an application's or a
+        /// loan's, asked for under its loan type.
         /// </summary>
-        public DocumentViewPage(int loanID)
+        public DocumentViewPage(int loanID, string loanType)
         {
             InitializeComponent();
-            viewModel.QueueID = loanID;
+            viewModel.QueueModel = new PendingApplication { AppID = loanID, LoanType = loanType };
         }
 
         protected override async void OnAppearing()
@@ -25,7 +27,7 @@ namespace GARVIRIO.Views
             activity3.IsRunning = true;
             // The spinner is driven by hand here, not bound to IsBusy, so it is hidden after
             // loading ends even though the WebView follows IsBusy.
-            await viewModel.InitializeView();
+            await viewModel.InitializePageView();
             activity3.IsVisible = false;
             activity3.IsRunning = false;
         }

@@ -112,7 +112,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
             MakePtpPaymentCommand = new Command<BasicLoan>(async loan => await Navigation.PushPopupAsync(new SelectPtpPaymentPage(loan)));
             PaymentScheduleCommand = new Command<BasicLoan>(async loan => await Navigation.PushPopupAsync(new ViewPaymentSchedulePage(loan.LoanID, loan.LoanType)));
             PendingChangesSignCommand = new Command<PendingChange>(async change => await Navigation.PushAsync(new PendingAuthorizationsPage(change)));
-            ViewApplicationDocumentsCommand = new Command<PendingApplication>(async app => await Navigation.PushAsync(new DocumentViewPage(app.AppID)));
+            ViewApplicationDocumentsCommand = new Command<PendingApplication>(async app => await Navigation.PushAsync(new DocumentViewPage(app.AppID, app.LoanType)));
             SignDocumentsCommand = new Command<PendingApplication>(async app => await Navigation.PushAsync(new LoanContractsPage(app)));
             CancelApplicationCommand = new Command<PendingApplication>(async app => await Navigation.PushPopupAsync(new CancelLoanNotesPage(app)));
             PaymentPlanCommand = new Command<PtpProposal>(async proposal => await Navigation.PushPopupAsync(new ProposalsPaymentView(proposal)));
@@ -267,7 +267,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
             if (loan.LoanType == "Payday")
                 await Navigation.PushAsync(new PayDayDocumentViewPage(loan.LoanID, loan.LoanType));
             else
-                await Navigation.PushAsync(new DocumentViewPage(loan.LoanID));
+                await Navigation.PushAsync(new DocumentViewPage(loan.LoanID, loan.LoanType));
         }
 
         /// <summary>

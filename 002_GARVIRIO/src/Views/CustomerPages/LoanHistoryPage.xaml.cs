@@ -62,9 +62,9 @@ namespace GARVIRIO.Views.CustomerPages
                 BasicLoan selectedItem = e.AddedItems[0] as BasicLoan;
                 int id = selectedItem.LoanID;
                 string loanType = selectedItem.LoanType;
-                if (loanType == "Installment" || loanType == "InterestBearing" || loanType == "LineOfCredit")
+                if (loanType == "Installment" || loanType == "InterestBearing" || loanType == "PreComputed" || loanType == "LineOfCredit")
                 {
-                    Navigation.PushAsync(new DocumentViewPage(id));
+                    Navigation.PushAsync(new DocumentViewPage(id, loanType));
                 }
                 else if (loanType == "Payday")
                 {
