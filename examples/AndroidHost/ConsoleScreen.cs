@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Net;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
@@ -20,7 +22,8 @@ namespace AndroidHost
     /// The device's touch screen and keyboard on the console: each line read from standard input runs on the main loop.
     ///   screen              the page on top (a popup, else the shown page): its title, tabs, toolbar items and its visible
     ///                       entries, buttons, switches, check boxes, radio buttons, pickers (with their items), date/time
-    ///                       pickers, sliders, combo boxes, segmented controls, grid rows, labels, tappable and named views, numbered
+    ///                       pickers, sliders, combo boxes, segmented controls, grid rows, labels, web views (their page's text),
+    ///                       tappable and named views, numbered
     ///   type VIEW TEXT      types the text into an entry (it takes focus, gets the text a key at a time, done, loses focus);
     ///                       chooses the item with this text or number in a picker, combo box, segmented control or radio
     ///                       button group; sets a date picker (2027-01-05), time picker (14:30) or slider (7)
@@ -202,6 +205,9 @@ namespace AndroidHost
                     return head + (refresh.IsRefreshing ? " refreshing" : " (pull)");
                 case Grid row when GridRow(row):
                     return "Row" + Quoted(string.Join(" | ", row.Children.OfType<Label>().Select(l => l.Text))) + (Tappable(row) ? " (tap)" : "");
+                case WebView web:
+                    // The page as read: an HTML source's text, else the address loaded.
+                    return head + Quoted(web.Source is HtmlWebViewSource html ? WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(html.Html ?? "", "<[^>]*>", " "), @"\s+", " ")).Trim() : (web.Source as UrlWebViewSource)?.Url);
                 case Label label:
                     var shown = label.FormattedText?.ToString() ?? label.Text;
                     return string.IsNullOrEmpty(shown) && !Tappable(label) ? null : head + Quoted(shown) + (Tappable(label) ? " (tap)" : "");

@@ -41,7 +41,7 @@ public partial class Lender
         : sections is not JsonArray list || list.Count == 0 || list.Any(s => Str(s, "isChecked") != "true") ? "Every document must be read and ticked"
         : null;
 
-    static string Table(IEnumerable<JsonNode?> payables) =>
+    static string Table(IEnumerable<JsonNode?> payables) => !payables.Any() ? "" :
         "<table><tr><th>Due</th><th>Principal</th><th>Interest and fees</th><th>Payment</th></tr>"
         + string.Concat(payables.Select(p =>
         {
