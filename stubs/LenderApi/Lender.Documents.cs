@@ -172,7 +172,7 @@ public partial class Lender
     #region payment-plan applications
 
     /// <summary>A pending payment-plan application and its loan in collections.</summary>
-    (JsonNode App, JsonNode Loan)? Plan(JsonObject customer, int appId) =>
+    (JsonNode App, JsonNode Loan)? PlanApplication(JsonObject customer, int appId) =>
         Pending(customer, appId) is { } app && Str(app, "ApplicationType") == "PaymentPlan" && LoanOf(customer, (int)Num(app, "LoanID")) is { } loan && Str(loan, "status") == "Collections"
             ? (app, loan) : null;
 
@@ -199,13 +199,13 @@ public partial class Lender
         return new[] { Section(1, "Payment Plan Agreement", agreement) };
     }
 
-    public IResult PlanContracts(JsonObject customer, int appId) =>
-        Plan(customer, appId) is var (app, loan) ? Results.Json(Contract(PlanSections(customer, app, loan))) : Refuse("No pending payment plan " + appId, 404);
+    public IResult PlanApplicationContract(JsonObject customer, int appId) =>
+        PlanApplication(customer, appId) is var (app, loan) ? Results.Json(Contract(PlanSections(customer, app, loan))) : Refuse("No pending payment plan " + appId, 404);
 
     /// <summary>The plan signed: its loan's payables become the plan's payments and the loan is on the plan.</summary>
-    public IResult SignPlan(JsonObject customer, int appId, JsonObject signed)
+    public IResult SignPlanApplication(JsonObject customer, int appId, JsonObject signed)
     {
-        if (Plan(customer, appId) is not var (app, loan))
+        if (PlanApplication(customer, appId) is not var (app, loan))
             return Refuse("No pending payment plan " + appId, 404);
         if (Unsigned(customer, Str(signed, "signature"), signed["sections"]) is { } refused)
             return Refuse(refused, 400);
@@ -350,7 +350,7 @@ public partial class Lender
         else if (app != null && Str(app, "Status") == "Pending")
         {
             var product = Product(p => Str(p, "LoanType") == Str(app, "LoanType"));
-            var sections = Str(app, "ApplicationType") == "PaymentPlan" ? Plan(customer, id) is var (a, l) ? PlanSections(customer, a, l) : System.Array.Empty<JsonObject>()
+            var sections = Str(app, "ApplicationType") == "PaymentPlan" ? PlanApplication(customer, id) is var (a, l) ? PlanSections(customer, a, l) : System.Array.Empty<JsonObject>()
                 : product != null ? LoanSections(customer, product, Num(app, "Amount")) : System.Array.Empty<JsonObject>();
             html += string.Concat(sections.Select(s => Str(s, "contract")));
         }

@@ -64,6 +64,19 @@ app.MapPost(V1 + "/loans/{loanType}/{loanId:int}/payments", async (HttpRequest r
 // Payday loans: payments, scheduled payments, extensions
 
 // Installment loans, collections and payment plans
+app.MapGet(V1 + "/loans/{loanType}/{loanId:int}/options", (HttpRequest r, int loanId) => Signed(r, c => Json(lender.LoanOptions(c, loanId))));
+app.MapPost(V1 + "/loans/{loanId:int}/due-date", async (HttpRequest r, int loanId, DateTime originalDate) => { var b = await Lender.Body(r); return Signed(r, c => lender.ChangeDueDate(c, loanId, originalDate, b)); });
+app.MapGet(V1 + "/loans/{loanId:int}/installments", (HttpRequest r, int loanId) => Signed(r, c => Json(lender.Installments(c, loanId))));
+app.MapPost(V1 + "/collections/{loanType}/{loanId:int}/payments", async (HttpRequest r, int loanId) => { var b = await Lender.Body(r); return Signed(r, c => lender.Pay(c, loanId, b)); });
+app.MapPost(V1 + "/proposals/email", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.EmailProposal(c, b)); });
+app.MapPost(V1 + "/payment-plans/contracts", async (HttpRequest r) =>
+{
+    var plans = JsonNode.Parse(await new StreamReader(r.Body).ReadToEndAsync()) as JsonArray ?? new JsonArray();
+    return Signed(r, c => lender.PlanContract(c, plans) is { } contract ? Json(contract) : Results.BadRequest());
+});
+app.MapPost(V1 + "/payment-plans", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.SignPlan(c, b)); });
+app.MapGet(V1 + "/payment-plans/{loanType}/{loanId:int}/installments", (HttpRequest r, int loanId) => Signed(r, c => Json(lender.PlanInstallments(c, loanId))));
+app.MapPost(V1 + "/payment-plans/{loanType}/{loanId:int}/payments", async (HttpRequest r, int loanId) => { var b = await Lender.Body(r); return Signed(r, c => lender.PayPlan(c, loanId, b)); });
 
 // Contracts and documents
 app.MapGet(V1 + "/queues/{loanType}/{appId:int}", (HttpRequest r, int appId) => Signed(r, c => lender.Queue(c, appId)));
@@ -71,8 +84,8 @@ app.MapPost(V1 + "/queues/contracts", async (HttpRequest r) => { var b = await L
 app.MapPost(V1 + "/queues/{appId:int}/sign", async (HttpRequest r, int appId) => { var b = await Lender.Body(r); return Signed(r, c => lender.SignApplication(c, appId, b)); });
 app.MapPost(V1 + "/transactions/{appId:int}/sign", async (HttpRequest r, int appId) => { var b = await Lender.Body(r); return Signed(r, c => lender.SignApplication(c, appId, b)); });
 app.MapPost(V1 + "/applications/{appId:int}/cancel", async (HttpRequest r, int appId) => { var b = await Lender.Body(r); return Signed(r, c => lender.CancelApplication(c, appId, Lender.Str(b, "note"))); });
-app.MapGet(V1 + "/payment-plans/{loanType}/{appId:int}/contracts", (HttpRequest r, int appId) => Signed(r, c => lender.PlanContracts(c, appId)));
-app.MapPost(V1 + "/payment-plans/{loanType}/{appId:int}/contracts", async (HttpRequest r, int appId) => { var b = await Lender.Body(r); return Signed(r, c => lender.SignPlan(c, appId, b)); });
+app.MapGet(V1 + "/payment-plans/{loanType}/{appId:int}/contracts", (HttpRequest r, int appId) => Signed(r, c => lender.PlanApplicationContract(c, appId)));
+app.MapPost(V1 + "/payment-plans/{loanType}/{appId:int}/contracts", async (HttpRequest r, int appId) => { var b = await Lender.Body(r); return Signed(r, c => lender.SignPlanApplication(c, appId, b)); });
 Read(V1 + "/addendums", lender.Addendums);
 app.MapPost(V1 + "/pending-changes/contracts", async (HttpRequest r) =>
 {
