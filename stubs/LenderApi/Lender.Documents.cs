@@ -1,6 +1,6 @@
 // Stand-in for the lender's back end: contracts and documents. A pending application's contract
 // (its amount on its loan product, with the military status declaration) signed makes its loan; a
-// payment-plan application's plan contract signed puts its loan in collections on the plan; pending
+// payment-plan application's plan contract signed puts its loan (in collections) on the plan; pending
 // changes, one addendum per loan, are applied once signed (a due-date change on an installment loan
 // through the skip-payment disclosure); a loan's or an application's documents are HTML built from it.
 using System.Globalization;
