@@ -82,13 +82,14 @@ public partial class Lender
 
     #region application
 
-    JsonObject? Application(JsonObject customer, int appId) =>
+    // The applicant's own application (the sign-up), not a signed-in customer's pending ones.
+    JsonObject? SignUp(JsonObject customer, int appId) =>
         customer["application"] is JsonObject a && (int)Num(a, "AppID") == appId ? a : null;
 
     /// <summary>Saves what the step sends (the fields it leaves empty stay as they were), and the step it reached.</summary>
     public IResult SaveApplication(JsonObject customer, int appId, JsonObject form)
     {
-        if (Application(customer, appId) is not { } application)
+        if (SignUp(customer, appId) is not { } application)
             return Refuse("No such application", 404);
         foreach (var (name, value) in form.ToList())
             if (value != null && name != "AppID")
@@ -100,12 +101,12 @@ public partial class Lender
         new() { ["valid"] = List(data, "routingNumbers").Any(r => Str(r, "routingNumber") == number) };
 
     public IResult ApplicantCards(JsonObject customer, int appId) =>
-        Application(customer, appId) is { } application ? Results.Text(List(application, "cards").ToJsonString(), "application/json") : Refuse("No such application", 404);
+        SignUp(customer, appId) is { } application ? Results.Text(List(application, "cards").ToJsonString(), "application/json") : Refuse("No such application", 404);
 
     /// <summary>The applicant's debit card, kept on the application once its number is accepted.</summary>
     public IResult AddApplicantCard(JsonObject customer, int appId, JsonObject card)
     {
-        if (Application(customer, appId) is not { } application)
+        if (SignUp(customer, appId) is not { } application)
             return Refuse("No such application", 404);
         var number = Digits(Str(card, "Number"));
         if (!Accepted(number))
@@ -128,7 +129,7 @@ public partial class Lender
     /// <summary>The application's military status check, made unconfirmed on the first call; the legal step saves the answer in it.</summary>
     public IResult ApplicantMilitaryCheck(JsonObject customer, int appId)
     {
-        if (Application(customer, appId) is not { } application)
+        if (SignUp(customer, appId) is not { } application)
             return Refuse("No such application", 404);
         application["Military"] ??= new JsonObject { ["militaryCheckID"] = 90000 + appId, ["createdOn"] = DateTime.Now.ToString("s"), ["militaryStatus"] = 3, ["contractText"] = null };
         return Results.Text(application["Military"]!.ToJsonString(), "application/json");
@@ -146,7 +147,7 @@ public partial class Lender
     /// </summary>
     public IResult Underwrite(JsonObject customer, int appId)
     {
-        if (Application(customer, appId) is not { } application)
+        if (SignUp(customer, appId) is not { } application)
             return Refuse("No such application", 404);
         var pay = Math.Floor(Num(application, "NetIncome") / 50) * 50;
         var covered = (int)Num(application["Military"], "militaryStatus") is 1 or 2;
@@ -174,7 +175,7 @@ public partial class Lender
     /// <summary>The loan agreement and the payment authorization for the product and amount chosen.</summary>
     public IResult Contract(JsonObject customer, int appId)
     {
-        if (Application(customer, appId) is not { } application || Offer(application) is not { } offer)
+        if (SignUp(customer, appId) is not { } application || Offer(application) is not { } offer)
             return Refuse("No loan chosen on this application", 404);
         var name = $"{Str(application, "FirstName")} {Str(application, "LastName")}";
         JsonObject Section(int id, string title, string text) => new()
@@ -196,7 +197,7 @@ public partial class Lender
     /// </summary>
     public IResult SignContract(JsonObject customer, int appId, JsonObject signed)
     {
-        if (Application(customer, appId) is not { } application || Offer(application) is not { } offer)
+        if (SignUp(customer, appId) is not { } application || Offer(application) is not { } offer)
             return Refuse("No loan chosen on this application", 404);
         if (!string.Equals(Str(signed, "signature")?.Trim(), $"{Str(application, "FirstName")} {Str(application, "LastName")}", StringComparison.OrdinalIgnoreCase))
             return Refuse("The signature does not match the applicant's name", 400);
