@@ -66,8 +66,8 @@ namespace GARVIRIO.Views
             MessagingCenter.Unsubscribe<object>(this, "GetLoadLoans");
             MessagingCenter.Subscribe<object>(this, "GetLoadLoans", OnGetLoadLoans);
 
-            // The flag is set after either branch, so on later appearances the expired-password
-            // check and the loan load are skipped until something clears it.
+            // Only the loan load sets the flag, so while the password stays expired each appearance
+            // asks for the change again; later appearances skip both until something clears it.
             if (!Utils.IsLoansLoaded)
             {
                 var auth = await App.ServiceManager.GetUserInfoAsync();
@@ -75,9 +75,10 @@ namespace GARVIRIO.Views
                 if (auth != null && auth.PasswordExpiresOn < DateTime.Now)
                     await Navigation.PushAsync(new PasswordExpiredPage());
                 else
+                {
                     await viewModel.GetLoadUserLoanDataAsync();
-
-                Utils.IsLoansLoaded = true;
+                    Utils.IsLoansLoaded = true;
+                }
             }
             else
             {
