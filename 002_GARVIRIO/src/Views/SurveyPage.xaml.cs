@@ -56,7 +56,7 @@ namespace GARVIRIO.Views
             int ResponseOne = SurveyOneRadio.SelectedIndex + 1;
             SendSurveyQuestionModel Response = new SendSurveyQuestionModel
             {
-                questionID = 1,
+                questionID = MyList[0].questionID,
                 rating = ResponseOne,
             };
 
@@ -76,7 +76,7 @@ namespace GARVIRIO.Views
             int ResponseTwo = SurveyTwoRadio.SelectedIndex + 1; 
             SendSurveyQuestionModel Response = new SendSurveyQuestionModel
             {
-                questionID = 2,
+                questionID = MyList[1].questionID,
                 rating = ResponseTwo,
             };
 
@@ -94,7 +94,7 @@ namespace GARVIRIO.Views
             int ResponseThree = SurveyThreeRadio.SelectedIndex + 1;
             SendSurveyQuestionModel Response = new SendSurveyQuestionModel
             {
-                questionID = 3,
+                questionID = MyList[2].questionID,
                 rating = ResponseThree,
             };
 
@@ -113,7 +113,7 @@ namespace GARVIRIO.Views
             int ResponseFour = SurveyFourRadio.SelectedIndex + 1;
             SendSurveyQuestionModel Response = new SendSurveyQuestionModel
             {
-                questionID = 4,
+                questionID = MyList[3].questionID,
                 rating = ResponseFour,
             };
 
@@ -135,7 +135,7 @@ namespace GARVIRIO.Views
             int SurveyOneAnswer = Convert.ToInt32(servaySlider.Value);
             SendSurveyQuestionModel Response = new SendSurveyQuestionModel
             {
-                questionID = 5,
+                questionID = MyList[4].questionID,
                 rating = SurveyOneAnswer,
             };
 
