@@ -16,9 +16,12 @@ namespace GARVIRIO.Views
         {
             InitializeComponent();
 
-            // This fills the form when the dashboard sends the customer under "UserInfo". Address
-            // must be non-null, and the subscription is never removed in this class.
-            MessagingCenter.Subscribe<DashboardTabbedPage, Customer>(this, "UserInfo", (sender, arg) =>
+            BindableLayout.SetItemTemplate(cardList, CreateCardItemTemplate());
+
+            // This fills the form with the signed-in customer the view model starts with, and again
+            // when the dashboard sends the customer under "UserInfo". Address must be non-null, and
+            // the subscription is never removed in this class.
+            Action<DashboardTabbedPage, Customer> fill = (sender, arg) =>
             {
                 // Distinct is skipped for zero or one card. It compares CreditCard by whatever
                 // equality that type defines. A null list still throws at Count before the
@@ -34,7 +37,10 @@ namespace GARVIRIO.Views
                 txtBillinZip.Text = viewModel.CustomerInfo.Address.zip;
                 flName.Text = viewModel.CustomerInfo.FirstName + " " + viewModel.CustomerInfo.LastName;
 
-            });
+            };
+            MessagingCenter.Subscribe(this, "UserInfo", fill);
+            if (viewModel.CustomerInfo != null)
+                fill(null, viewModel.CustomerInfo);
 
             // iOS shows the build number and other platforms show the version string.
             if (DeviceInfo.Platform == DevicePlatform.iOS)

@@ -96,7 +96,8 @@ namespace GARVIRIO.ViewModels.CustomerPages
             RefreshLoansCommand = new Command(async () => await ExecuteRefreshLoansCommand());
             NotificationSettingsCommand = new Command(async () => await Navigation.PushAsync(new NotificationSettingsPage()));
             LoanHistoryCommand = new Command(async () => await Navigation.PushAsync(new LoanHistoryPage(JsonConvert.DeserializeObject<List<BasicLoan>>(JsonConvert.SerializeObject(Loans)))));
-            ProfileCommand = new Command(async () => await Navigation.PushAsync(new ProfilePage()));
+            // The profile opens on the customer as the back end now holds it (a card added there shows next time).
+            ProfileCommand = new Command(async () => { await GetLoadUserLoanDataAsync(); await Navigation.PushAsync(new ProfilePage()); });
             RewardsCommand = new Command(async () => await Navigation.PushAsync(new RewardsPage()));
             SurveyCommand = new Command(async () => await Navigation.PushAsync(new SurveyPage()));
 
@@ -140,7 +141,8 @@ namespace GARVIRIO.ViewModels.CustomerPages
                 {
                     Utils.CustomerInfo = CustomerInfo;
                     Utils.PowerId = CustomerInfo.PowerID;
-                    Utils.StaticAddress = CustomerInfo.Address;
+                    // A copy: the profile's entries edit CustomerInfo.Address and compare it with this saved one.
+                    Utils.StaticAddress = JsonConvert.DeserializeObject<Address>(JsonConvert.SerializeObject(CustomerInfo.Address));
                     Utils.StaticCellPhone = CustomerInfo.CellPhone;
                     Utils.StaticHomePhone = CustomerInfo.HomePhone;
                     Utils.StaticDLNumber = CustomerInfo.DLNumber;

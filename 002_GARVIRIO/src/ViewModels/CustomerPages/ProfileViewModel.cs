@@ -53,13 +53,13 @@ namespace GARVIRIO.ViewModels.CustomerPages
                 return;
             IsBusy = true;
             // Street, city, state, zip, cell phone and licence number are required. Home phone is
-            // not checked, yet the line after the next strips it, which throws if it is null.
+            // not checked; a missing one is stripped as empty.
             if (!string.IsNullOrEmpty(CustomerInfo.Address.street) && !string.IsNullOrEmpty(CustomerInfo.Address.city) && !string.IsNullOrEmpty(CustomerInfo.Address.state) && !string.IsNullOrEmpty(CustomerInfo.Address.zip) && !string.IsNullOrEmpty(CustomerInfo.CellPhone) && !string.IsNullOrEmpty(CustomerInfo.DLNumber))
             {
                 // Phones keep digits only, e.g. "(555) 123-4567" becomes "5551234567", so they
                 // compare equal to the stored digit-only values.
                 CustomerInfo.CellPhone = System.Text.RegularExpressions.Regex.Replace(CustomerInfo.CellPhone, @"[^0-9]", "");
-                CustomerInfo.HomePhone = System.Text.RegularExpressions.Regex.Replace(CustomerInfo.HomePhone, @"[^0-9]", "");
+                CustomerInfo.HomePhone = System.Text.RegularExpressions.Regex.Replace(CustomerInfo.HomePhone ?? "", @"[^0-9]", "");
                 bool result = false;
 
                 // The address is compared as serialized JSON against the last saved copy, so any
@@ -182,7 +182,8 @@ namespace GARVIRIO.ViewModels.CustomerPages
                 ChangePasswordModel changePasswordModel = new ChangePasswordModel() { NewPassword = NewPassword.Trim() };
                 var resultChangePassword = await App.ServiceManager.PostChangePassword(changePasswordModel);
 
-                if (resultChangePassword == "OK")
+                // The back end replies 204, read as "No Content" (as on the expired-password page).
+                if (resultChangePassword == "No Content")
                 {
                     await Application.Current.MainPage.DisplayAlert("Message", "Password Changed Successfully", "OK");
                     NewPassword = "";
