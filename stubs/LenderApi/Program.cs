@@ -65,6 +65,13 @@ app.MapGet(TM + "/ach", (HttpRequest r, int? loanId) => Signed(r, c => Json(lend
 // Line of credit
 
 // Profile and survey
+app.MapPut(V1 + "/customer/address", async (HttpRequest r, bool mailing) => { var b = await Lender.Body(r); return Signed(r, c => lender.EditAddress(c, b, mailing)); });
+app.MapPut(V1 + "/customer/phones", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.EditPhones(c, b)); });
+app.MapPut(V1 + "/customer/dl", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.EditLicence(c, b)); });
+app.MapPut(V1 + "/customer/employment", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.EditEmployment(c, b)); });
+app.MapGet(V1 + "/surveys", (HttpRequest r) => Signed(r, lender.Survey));
+app.MapPut(V1 + "/surveys/{id}/questions", async (HttpRequest r, int id) => { var b = await Lender.Body(r); return Signed(r, c => lender.AnswerSurvey(c, id, b)); });
+app.MapPut(V1 + "/surveys/{id}/comments", async (HttpRequest r, int id) => { var b = await Lender.Body(r); return Signed(r, c => lender.CommentSurvey(c, id, b)); });
 
 // Rewards, referrals and new loans
 
