@@ -39,6 +39,8 @@ public partial class Lender
         added["Number"] = number;
         added["CardID"] = cards.Select(c => (int)Num(c, "CardID")).DefaultIfEmpty(0).Max() + 1;
         added["IsNew"] = false;
+        // The app sends every new card with IsDeleted set; AutoSave says whether it stays on file.
+        added["IsDeleted"] = Str(card, "AutoSave") != "true";
         cards.Add(added);
         return Results.Text("Successful");
     }

@@ -123,7 +123,7 @@ namespace GARVIRIO.Tests
             Press(button);
 
             Shown("Success, Card Expiration Edited");
-            Assert.StartsWith("2030-03", (string)lender.Get("/api/v1/customer")["CreditCards"][0]["Expiration"]);
+            Assert.Equal(new DateTime(2030, 3, 1), (DateTime)lender.Get("/api/v1/customer")["CreditCards"][0]["Expiration"]);
             Assert.Equal("03/2030", All(OpenProfile().FindByName<StackLayout>("cardList").Children[0]).OfType<Entry>().Single().Text);
         }
 
