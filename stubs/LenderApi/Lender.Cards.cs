@@ -30,6 +30,9 @@ public partial class Lender
             foreach (var name in new[] { "Exp", "Expiration", "FirstName", "LastName", "Address", "IsDeleted" })
                 if (card[name] != null)
                     saved[name] = card[name]!.DeepClone();
+            // The profile edits the expiration date; the MMYY the payment pages show follows it.
+            if (Date(card, "Expiration") is var expires && expires > DateTime.MinValue)
+                saved["Exp"] = expires.ToString("MMyy");
             return Results.Text("OK");
         }
         var number = Digits(Str(card, "Number"));
