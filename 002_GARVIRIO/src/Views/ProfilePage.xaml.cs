@@ -19,8 +19,8 @@ namespace GARVIRIO.Views
             BindableLayout.SetItemTemplate(cardList, CreateCardItemTemplate());
 
             // This fills the form with the signed-in customer the view model starts with, and again
-            // when the dashboard sends the customer under "UserInfo". Address must be non-null, and
-            // the subscription is never removed in this class.
+            // when the dashboard sends the customer under "UserInfo". Address must be non-null; the
+            // subscription ends when the page disappears.
             Action<DashboardTabbedPage, Customer> fill = (sender, arg) =>
             {
                 // Distinct is skipped for zero or one card. It compares CreditCard by whatever
@@ -47,6 +47,13 @@ namespace GARVIRIO.Views
                 lblAppVersion.Text = "App Version : " + VersionTracking.CurrentBuild;
             else
                 lblAppVersion.Text = "App Version : " + VersionTracking.CurrentVersion;
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            // Else a closed profile page would still be filled with the next customer the dashboard sends.
+            MessagingCenter.Unsubscribe<DashboardTabbedPage, Customer>(this, "UserInfo");
         }
 
         private void PasswordChange_Click(object sender, EventArgs e)
