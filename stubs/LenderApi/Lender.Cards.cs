@@ -17,7 +17,8 @@ public partial class Lender
 
     /// <summary>
     /// A card without a CardID is added to the customer's cards once its number is accepted
-    /// ("Successful"); one with a CardID is that card edited (expiration, names, deleted) ("OK").
+    /// ("Successful"; the app marks every card it adds as deleted, and an added card is on file);
+    /// one with a CardID is that card edited (expiration, names, deleted) ("OK").
     /// </summary>
     public IResult SaveCard(JsonObject customer, JsonObject card)
     {
@@ -30,9 +31,6 @@ public partial class Lender
             foreach (var name in new[] { "Exp", "Expiration", "FirstName", "LastName", "Address", "IsDeleted" })
                 if (card[name] != null)
                     saved[name] = card[name]!.DeepClone();
-            // The profile edits the expiration date; the MMYY the payment pages show follows it.
-            if (Date(card, "Expiration") is var expires && expires > DateTime.MinValue)
-                saved["Exp"] = expires.ToString("MMyy");
             return Results.Text("OK");
         }
         var number = Digits(Str(card, "Number"));
@@ -41,9 +39,7 @@ public partial class Lender
         var added = (JsonObject)card.DeepClone();
         added["Number"] = number;
         added["CardID"] = cards.Select(c => (int)Num(c, "CardID")).DefaultIfEmpty(0).Max() + 1;
-        added["IsNew"] = false;
-        // The app sends every new card with IsDeleted set; AutoSave says whether it stays on file.
-        added["IsDeleted"] = Str(card, "AutoSave") != "true";
+        added["IsNew"] = added["IsDeleted"] = false;
         cards.Add(added);
         return Results.Text("Successful");
     }

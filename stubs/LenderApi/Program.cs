@@ -64,10 +64,27 @@ app.MapPost(V1 + "/loans/{loanType}/{loanId:int}/payments", async (HttpRequest r
 // Payday loans: payments, scheduled payments, extensions
 
 // Installment loans, collections and payment plans
+app.MapGet(V1 + "/loans/{loanType}/{loanId:int}/options", (HttpRequest r, int loanId) => Signed(r, c => Json(lender.LoanOptions(c, loanId))));
+app.MapPost(V1 + "/loans/{loanId:int}/due-date", async (HttpRequest r, int loanId, DateTime originalDate) => { var b = await Lender.Body(r); return Signed(r, c => lender.ChangeDueDate(c, loanId, originalDate, b)); });
+app.MapGet(V1 + "/loans/{loanId:int}/installments", (HttpRequest r, int loanId) => Signed(r, c => Json(lender.Installments(c, loanId))));
+app.MapPost(V1 + "/collections/{loanType}/{loanId:int}/payments", async (HttpRequest r, int loanId) => { var b = await Lender.Body(r); return Signed(r, c => lender.Pay(c, loanId, b)); });
+app.MapPost(V1 + "/proposals/email", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.EmailProposal(c, b)); });
+app.MapPost(V1 + "/payment-plans/contracts", async (HttpRequest r) =>
+{
+    var plans = JsonNode.Parse(await new StreamReader(r.Body).ReadToEndAsync()) as JsonArray ?? new JsonArray();
+    return Signed(r, c => lender.PlanContract(c, plans) is { } contract ? Json(contract) : Results.BadRequest());
+});
+app.MapPost(V1 + "/payment-plans", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.SignPlan(c, b)); });
+app.MapGet(V1 + "/payment-plans/{loanType}/{loanId:int}/installments", (HttpRequest r, int loanId) => Signed(r, c => Json(lender.PlanInstallments(c, loanId))));
+app.MapPost(V1 + "/payment-plans/{loanType}/{loanId:int}/payments", async (HttpRequest r, int loanId) => { var b = await Lender.Body(r); return Signed(r, c => lender.PayPlan(c, loanId, b)); });
 
 // Contracts and documents
 
 // Line of credit
+app.MapPost(TM + "/card", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => Json(lender.CardDraw(c, b))); });
+app.MapPost("/api/accounting/v1/scheduled/ach", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.ScheduleAch(c, b)); });
+app.MapGet(LM + "/statements/{id}/billing", (HttpRequest r, string id) => Signed(r, c => lender.BillingStatement(c, id)));
+app.MapPost(LM + "/loans/{loanId:int}/close", async (HttpRequest r, int loanId) => { var b = await Lender.Body(r); return Signed(r, c => lender.CloseLineOfCredit(c, loanId, Lender.Str(b, "notes"))); });
 
 // Profile and survey
 app.MapPut(V1 + "/customer/address", async (HttpRequest r, bool mailing) => { var b = await Lender.Body(r); return Signed(r, c => lender.EditAddress(c, b, mailing)); });
@@ -79,5 +96,10 @@ app.MapPut(V1 + "/surveys/{id}/questions", async (HttpRequest r, int id) => { va
 app.MapPut(V1 + "/surveys/{id}/comments", async (HttpRequest r, int id) => { var b = await Lender.Body(r); return Signed(r, c => lender.CommentSurvey(c, id, b)); });
 
 // Rewards, referrals and new loans
+app.MapGet(V1 + "/rewards/{powerId:int}", (HttpRequest r, int powerId) => Signed(r, c => lender.Rewards(c, powerId)));
+app.MapPost(V1 + "/rewards", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.AddReward(c, b)); });
+app.MapPost(V1 + "/promo-codes/check", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.PromoCheck(c, Lender.Str(b, "code"))); });
+app.MapPost(V1 + "/applications/contracts", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.NewLoanContract(c, b)); });
+app.MapPost(V1 + "/applications", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.Apply(c, b)); });
 
 app.Run();
