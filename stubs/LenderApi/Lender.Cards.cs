@@ -31,6 +31,9 @@ public partial class Lender
             foreach (var name in new[] { "Exp", "Expiration", "FirstName", "LastName", "Address", "IsDeleted" })
                 if (card[name] != null)
                     saved[name] = card[name]!.DeepClone();
+            // The profile edits the expiration date; the MMYY the payment pages show follows it.
+            if (Date(card, "Expiration") is var expires && expires > DateTime.MinValue)
+                saved["Exp"] = expires.ToString("MMyy");
             return Results.Text("OK");
         }
         var number = Digits(Str(card, "Number"));
@@ -39,7 +42,9 @@ public partial class Lender
         var added = (JsonObject)card.DeepClone();
         added["Number"] = number;
         added["CardID"] = cards.Select(c => (int)Num(c, "CardID")).DefaultIfEmpty(0).Max() + 1;
-        added["IsNew"] = added["IsDeleted"] = false;
+        // Two nodes: one JSON value cannot have two parents.
+        added["IsNew"] = false;
+        added["IsDeleted"] = false;
         cards.Add(added);
         return Results.Text("Successful");
     }
