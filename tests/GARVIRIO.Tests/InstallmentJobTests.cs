@@ -226,7 +226,7 @@ namespace GARVIRIO.Tests
 
             Touch(Named<View>("paymentrb"));
             Press("NEXT");
-            Press(All(Top).OfType<Button>().Where(b => b.Text == "Select").Last());
+            Press(All(Top).OfType<Button>().First(b => b.Text == "Select" && (b.BindingContext as CreditCard)?.Number == "4000000000000002"));
             Press("PAY");
 
             Alerted("Declined!");
