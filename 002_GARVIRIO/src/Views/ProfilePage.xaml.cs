@@ -16,9 +16,12 @@ namespace GARVIRIO.Views
         {
             InitializeComponent();
 
-            // This fills the form when the dashboard sends the customer under "UserInfo". Address
-            // must be non-null, and the subscription is never removed in this class.
-            MessagingCenter.Subscribe<DashboardTabbedPage, Customer>(this, "UserInfo", (sender, arg) =>
+            BindableLayout.SetItemTemplate(cardList, CreateCardItemTemplate());
+
+            // This fills the form with the signed-in customer the view model starts with, and again
+            // when the dashboard sends the customer under "UserInfo". Address must be non-null; the
+            // subscription ends when the page disappears.
+            Action<DashboardTabbedPage, Customer> fill = (sender, arg) =>
             {
                 // Distinct is skipped for zero or one card. It compares CreditCard by whatever
                 // equality that type defines. A null list still throws at Count before the
@@ -34,13 +37,23 @@ namespace GARVIRIO.Views
                 txtBillinZip.Text = viewModel.CustomerInfo.Address.zip;
                 flName.Text = viewModel.CustomerInfo.FirstName + " " + viewModel.CustomerInfo.LastName;
 
-            });
+            };
+            MessagingCenter.Subscribe(this, "UserInfo", fill);
+            if (viewModel.CustomerInfo != null)
+                fill(null, viewModel.CustomerInfo);
 
             // iOS shows the build number and other platforms show the version string.
             if (DeviceInfo.Platform == DevicePlatform.iOS)
                 lblAppVersion.Text = "App Version : " + VersionTracking.CurrentBuild;
             else
                 lblAppVersion.Text = "App Version : " + VersionTracking.CurrentVersion;
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            // Else a closed profile page would still be filled with the next customer the dashboard sends.
+            MessagingCenter.Unsubscribe<DashboardTabbedPage, Customer>(this, "UserInfo");
         }
 
         private void PasswordChange_Click(object sender, EventArgs e)
