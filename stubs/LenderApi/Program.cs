@@ -60,6 +60,20 @@ Read(V1 + "/customer/military-check", lender.MilitaryCheck);
 app.MapPost(V1 + "/loans/{loanType}/{loanId:int}/payments", async (HttpRequest r, int loanId) => { var b = await Lender.Body(r); return Signed(r, c => lender.Pay(c, loanId, b)); });
 
 // Sign-up wizard
+app.MapPost(V1 + "/mfa/send", async (HttpContext x) => { var b = await Lender.Body(x.Request); return Open(() => lender.SendSignUpCode(x, b)); });
+app.MapPost(V1 + "/mfa/validate", async (HttpRequest r) => { var b = await Lender.Body(r); return Open(() => lender.ValidateSignUpCode(r, Lender.Str(b, "code"))); });
+app.MapPost(V1 + "/apply", async (HttpRequest r) => { var b = await Lender.Body(r); return Open(() => lender.CreateAccount(r, b)); });
+app.MapPost(V1 + "/mfa/auto-verify", async (HttpContext x) => { var b = await Lender.Body(x.Request); return Open(() => lender.AutoVerify(x, Lender.Str(b, "password"))); });
+app.MapPut(V1 + "/apply/{appId:int}", async (HttpRequest r, int appId) => { var b = await Lender.Body(r); return Signed(r, c => lender.SaveApplication(c, appId, b)); });
+app.MapGet(V1 + "/banks/routing/{number}", (HttpRequest r, string number) => Signed(r, c => Json(lender.RoutingNumber(number))));
+app.MapGet(V1 + "/apply/{appId:int}/cards", (HttpRequest r, int appId) => Signed(r, c => lender.ApplicantCards(c, appId)));
+app.MapPost(V1 + "/apply/{appId:int}/cards", async (HttpRequest r, int appId) => { var b = await Lender.Body(r); return Signed(r, c => lender.AddApplicantCard(c, appId, b)); });
+app.MapPost(V1 + "/referral-codes", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => Results.Text(lender.ReferralCode(c, Lender.Str(b, "code")))); });
+app.MapPost(V1 + "/promo-codes", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => Results.Text(lender.PromoCode(c, Lender.Str(b, "code")))); });
+app.MapPost(V1 + "/apply/{appId:int}/military", (HttpRequest r, int appId) => Signed(r, c => lender.ApplicantMilitaryCheck(c, appId)));
+app.MapGet(V1 + "/apply/{appId:int}/underwriting", (HttpRequest r, int appId) => Signed(r, c => lender.Underwrite(c, appId)));
+app.MapGet(V1 + "/apply/{appId:int}/contract", (HttpRequest r, int appId) => Signed(r, c => lender.Contract(c, appId)));
+app.MapPost(V1 + "/apply/{appId:int}/contract", async (HttpRequest r, int appId) => { var b = await Lender.Body(r); return Signed(r, c => lender.SignContract(c, appId, b)); });
 
 // Payday loans: payments, scheduled payments, extensions
 app.MapPost(V1 + "/loans/scheduled/cancel", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.CancelScheduled(c, b)); });
@@ -83,6 +97,23 @@ app.MapGet(V1 + "/payment-plans/{loanType}/{loanId:int}/installments", (HttpRequ
 app.MapPost(V1 + "/payment-plans/{loanType}/{loanId:int}/payments", async (HttpRequest r, int loanId) => { var b = await Lender.Body(r); return Signed(r, c => lender.PayPlan(c, loanId, b)); });
 
 // Contracts and documents
+app.MapGet(V1 + "/queues/{loanType}/{appId:int}", (HttpRequest r, int appId) => Signed(r, c => lender.Queue(c, appId)));
+app.MapPost(V1 + "/queues/contracts", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.QueueContracts(c, b)); });
+app.MapPost(V1 + "/queues/{appId:int}/sign", async (HttpRequest r, int appId) => { var b = await Lender.Body(r); return Signed(r, c => lender.SignApplication(c, appId, b)); });
+app.MapPost(V1 + "/transactions/{appId:int}/sign", async (HttpRequest r, int appId) => { var b = await Lender.Body(r); return Signed(r, c => lender.SignApplication(c, appId, b)); });
+app.MapPost(V1 + "/applications/{appId:int}/cancel", async (HttpRequest r, int appId) => { var b = await Lender.Body(r); return Signed(r, c => lender.CancelApplication(c, appId, Lender.Str(b, "note"))); });
+app.MapGet(V1 + "/payment-plans/{loanType}/{appId:int}/contracts", (HttpRequest r, int appId) => Signed(r, c => lender.PlanApplicationContract(c, appId)));
+app.MapPost(V1 + "/payment-plans/{loanType}/{appId:int}/contracts", async (HttpRequest r, int appId) => { var b = await Lender.Body(r); return Signed(r, c => lender.SignPlanApplication(c, appId, b)); });
+Read(V1 + "/addendums", lender.Addendums);
+app.MapPost(V1 + "/pending-changes/contracts", async (HttpRequest r) =>
+{
+    var asked = JsonNode.Parse(await new StreamReader(r.Body).ReadToEndAsync()) as JsonArray ?? new JsonArray();
+    return Signed(r, c => lender.AddendumContracts(c, asked));
+});
+app.MapPost(V1 + "/addendums", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.SignAddendums(c, b)); });
+app.MapGet(V1 + "/loans/{loanId:int}/skip-payment", (HttpRequest r, int loanId) => Signed(r, c => lender.SkipContract(c, loanId)));
+app.MapPost(V1 + "/loans/{loanId:int}/skip-payment", async (HttpRequest r, int loanId) => { var b = await Lender.Body(r); return Signed(r, c => lender.SignSkip(c, loanId, b)); });
+app.MapGet(V1 + "/documents/{type}/{id:int}", (HttpRequest r, string type, int id) => Signed(r, c => lender.Document(c, type, id)));
 
 // Line of credit
 app.MapPost(TM + "/card", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => Json(lender.CardDraw(c, b))); });
@@ -91,6 +122,13 @@ app.MapGet(LM + "/statements/{id}/billing", (HttpRequest r, string id) => Signed
 app.MapPost(LM + "/loans/{loanId:int}/close", async (HttpRequest r, int loanId) => { var b = await Lender.Body(r); return Signed(r, c => lender.CloseLineOfCredit(c, loanId, Lender.Str(b, "notes"))); });
 
 // Profile and survey
+app.MapPut(V1 + "/customer/address", async (HttpRequest r, bool mailing) => { var b = await Lender.Body(r); return Signed(r, c => lender.EditAddress(c, b, mailing)); });
+app.MapPut(V1 + "/customer/phones", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.EditPhones(c, b)); });
+app.MapPut(V1 + "/customer/dl", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.EditLicence(c, b)); });
+app.MapPut(V1 + "/customer/employment", async (HttpRequest r) => { var b = await Lender.Body(r); return Signed(r, c => lender.EditEmployment(c, b)); });
+app.MapGet(V1 + "/surveys", (HttpRequest r) => Signed(r, lender.Survey));
+app.MapPut(V1 + "/surveys/{id}/questions", async (HttpRequest r, int id) => { var b = await Lender.Body(r); return Signed(r, c => lender.AnswerSurvey(c, id, b)); });
+app.MapPut(V1 + "/surveys/{id}/comments", async (HttpRequest r, int id) => { var b = await Lender.Body(r); return Signed(r, c => lender.CommentSurvey(c, id, b)); });
 
 // Rewards, referrals and new loans
 app.MapGet(V1 + "/rewards/{powerId:int}", (HttpRequest r, int powerId) => Signed(r, c => lender.Rewards(c, powerId)));

@@ -99,7 +99,8 @@ namespace GARVIRIO.ViewModels.CustomerPages
             RefreshLoansCommand = new Command(async () => await ExecuteRefreshLoansCommand());
             NotificationSettingsCommand = new Command(async () => await Navigation.PushAsync(new NotificationSettingsPage()));
             LoanHistoryCommand = new Command(async () => await Navigation.PushAsync(new LoanHistoryPage(JsonConvert.DeserializeObject<List<BasicLoan>>(JsonConvert.SerializeObject(Loans)))));
-            ProfileCommand = new Command(async () => await Navigation.PushAsync(new ProfilePage()));
+            // The profile opens on the customer as the back end now holds it (a card added there shows next time).
+            ProfileCommand = new Command(async () => { await GetLoadUserLoanDataAsync(); await Navigation.PushAsync(new ProfilePage()); });
             RewardsCommand = new Command(async () => await Navigation.PushAsync(new RewardsPage()));
             SurveyCommand = new Command(async () => await Navigation.PushAsync(new SurveyPage()));
 
@@ -115,7 +116,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
             MakePtpPaymentCommand = new Command<BasicLoan>(async loan => await Navigation.PushPopupAsync(new SelectPtpPaymentPage(loan)));
             PaymentScheduleCommand = new Command<BasicLoan>(async loan => await Navigation.PushPopupAsync(new ViewPaymentSchedulePage(loan.LoanID, loan.LoanType)));
             PendingChangesSignCommand = new Command<PendingChange>(async change => await Navigation.PushAsync(new PendingAuthorizationsPage(change)));
-            ViewApplicationDocumentsCommand = new Command<PendingApplication>(async app => await Navigation.PushAsync(new DocumentViewPage(app.AppID)));
+            ViewApplicationDocumentsCommand = new Command<PendingApplication>(async app => await Navigation.PushAsync(new DocumentViewPage(app.AppID, app.LoanType)));
             SignDocumentsCommand = new Command<PendingApplication>(async app => await Navigation.PushAsync(new LoanContractsPage(app)));
             CancelApplicationCommand = new Command<PendingApplication>(async app => await Navigation.PushPopupAsync(new CancelLoanNotesPage(app)));
             PaymentPlanCommand = new Command<PtpProposal>(async proposal => await Navigation.PushPopupAsync(new ProposalsPaymentView(proposal)));
@@ -141,7 +142,8 @@ namespace GARVIRIO.ViewModels.CustomerPages
                 {
                     Utils.CustomerInfo = CustomerInfo;
                     Utils.PowerId = CustomerInfo.PowerID;
-                    Utils.StaticAddress = CustomerInfo.Address;
+                    // A copy: the profile's entries edit CustomerInfo.Address and compare it with this saved one.
+                    Utils.StaticAddress = JsonConvert.DeserializeObject<Address>(JsonConvert.SerializeObject(CustomerInfo.Address));
                     Utils.StaticCellPhone = CustomerInfo.CellPhone;
                     Utils.StaticHomePhone = CustomerInfo.HomePhone;
                     Utils.StaticDLNumber = CustomerInfo.DLNumber;
@@ -281,7 +283,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
             if (loan.LoanType == "Payday")
                 await Navigation.PushAsync(new PayDayDocumentViewPage(loan.LoanID, loan.LoanType));
             else
-                await Navigation.PushAsync(new DocumentViewPage(loan.LoanID));
+                await Navigation.PushAsync(new DocumentViewPage(loan.LoanID, loan.LoanType));
         }
 
         /// <summary>
