@@ -1,6 +1,6 @@
 // Stand-in for the lender's back end: rewards (points earned and redeemed), promo codes and a
 // returning customer's new loan (contract built from the loan configuration asked, signed
-// contract -> a new pending application).
+// contract -> a new application in review).
 using System.Text.Json.Nodes;
 
 namespace LenderApi;
@@ -106,7 +106,8 @@ public partial class Lender
 
     /// <summary>
     /// A signed contract (every section ticked, signed with the customer's name) for a loan the
-    /// customer may take becomes a pending application; a rewards promo code spends its points.
+    /// customer may take becomes an application in review (not "Pending", which asks for a
+    /// signature on the dashboard); a rewards promo code spends its points.
     /// </summary>
     public IResult Apply(JsonObject customer, JsonObject signed)
     {
@@ -131,7 +132,7 @@ public partial class Lender
         customer["applications"]!.AsArray().Add(new JsonObject
         {
             ["AppID"] = data["customers"]!.AsArray().SelectMany(c => List(c, "applications")).Select(a => (int)Num(a, "AppID")).DefaultIfEmpty(7000).Max() + 1,
-            ["Amount"] = amount, ["ApplicationType"] = "New", ["LoanType"] = type, ["Status"] = "Pending", ["PromoCode"] = Str(promo, "Code")
+            ["Amount"] = amount, ["ApplicationType"] = "New", ["LoanType"] = type, ["Status"] = "In Review", ["PromoCode"] = Str(promo, "Code")
         });
         return Results.Text("OK");
     }

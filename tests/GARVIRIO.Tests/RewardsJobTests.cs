@@ -129,7 +129,7 @@ namespace GARVIRIO.Tests
             var pending = ((NavigationPage)Application.Current.MainPage).RootPage.FindByName<StackLayout>("PendingApplications");
             Until(() => BindableLayout.GetItemsSource(pending)?.Cast<object>().Any() == true);
             var application = Assert.IsType<PendingApplication>(Assert.Single(BindableLayout.GetItemsSource(pending).Cast<object>()));
-            Assert.Equal(("Payday", 500d, "Pending"), (application.LoanType, application.Amount, application.Status));
+            Assert.Equal(("Payday", 500d, "In Review"), (application.LoanType, application.Amount, application.Status));
         }
 
         [Fact]
