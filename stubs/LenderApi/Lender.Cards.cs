@@ -48,6 +48,9 @@ public partial class Lender
         // Two nodes: one JSON value cannot have two parents.
         added["IsNew"] = false;
         added["IsDeleted"] = false;
+        // The payment pages show the MMYY of the expiration date the app sends.
+        if (Date(card, "Expiration") is var expiration && expiration > DateTime.MinValue)
+            added["Exp"] = expiration.ToString("MMyy");
         cards.Add(added);
         return Results.Text("Successful");
     }
