@@ -24,7 +24,7 @@ namespace GARVIRIO.Tests
       { ""loanID"": 102, ""loanType"": ""InterestBearing"", ""loanAmount"": 900, ""payables"": [
         { ""statementID"": 1, ""dueDate"": ""2099-01-15"", ""principal"": 150, ""interest"": 40 }, { ""statementID"": 2, ""dueDate"": ""2099-02-15"", ""principal"": 150, ""interest"": 30 } ] },
       { ""loanID"": 105, ""loanType"": ""InterestBearing"", ""loanAmount"": 600, ""payables"": [
-        { ""statementID"": 1, ""dueDate"": """ + DateTime.Today.AddDays(2).ToString("s") + @""", ""maxExtension"": 3, ""principal"": 100, ""interest"": 20 } ] },
+        { ""statementID"": 1, ""dueDate"": ""2099-12-30"", ""maxExtension"": 3, ""principal"": 100, ""interest"": 20 } ] },
       { ""loanID"": 106, ""loanType"": ""InterestBearing"", ""loanAmount"": 700, ""payables"": [
         { ""statementID"": 1, ""dueDate"": ""2099-01-20"", ""principal"": 110, ""interest"": 25 }, { ""statementID"": 2, ""dueDate"": ""2099-02-20"", ""principal"": 110, ""interest"": 15 } ] },
       { ""loanID"": 103, ""loanType"": ""Payday"", ""status"": ""Collections"", ""payables"": [ { ""dueDate"": ""2020-01-01"", ""principal"": 200, ""fees"": 25 } ] },
@@ -95,7 +95,6 @@ namespace GARVIRIO.Tests
         public void AnInstallmentsDueDateIsChanged()
         {
             SignedIn();
-            var due = DateTime.Today.AddDays(2);
             PressIn(Card("InstallmentExtendPaymentList", 105), "EXTEND DUE DATE");
             var page = Opened<InstallmentPage>();
             Assert.False(page.FindByName<Label>("FourthDate").IsVisible);
@@ -104,7 +103,8 @@ namespace GARVIRIO.Tests
             Press("Change Date");
 
             Alerted("Thank You");
-            Until(() => Loan("InstallmentExtendPaymentList", 105).Payables[0].DueDate == due.AddDays(3));
+            // Into the next year: the date picked reads back with its year.
+            Until(() => Loan("InstallmentExtendPaymentList", 105).Payables[0].DueDate == new DateTime(2100, 1, 2));
         }
 
         [Fact]

@@ -45,12 +45,13 @@ namespace GARVIRIO.Views
 
                 // These strings are both the label text and the value later parsed into the new
                 // due date, so changing the format changes both. Example: a due date of Monday 4
-                // March gives "Tuesday, March,05" for the first row.
-                firstduedate = _currentduedate.AddDays(1).ToString("dddd, MMMM,dd");
-                secondduedate = _currentduedate.AddDays(2).ToString("dddd, MMMM,dd");
-                thirdduedate = _currentduedate.AddDays(3).ToString("dddd, MMMM,dd");
-                fourthduedate = _currentduedate.AddDays(4).ToString("dddd, MMMM,dd");
-                fifthduedate = _currentduedate.AddDays(5).ToString("dddd, MMMM,dd");
+                // March 2024 gives "Tuesday, March 05, 2024" for the first row; with its year it
+                // reads back as the same date.
+                firstduedate = _currentduedate.AddDays(1).ToString("dddd, MMMM dd, yyyy");
+                secondduedate = _currentduedate.AddDays(2).ToString("dddd, MMMM dd, yyyy");
+                thirdduedate = _currentduedate.AddDays(3).ToString("dddd, MMMM dd, yyyy");
+                fourthduedate = _currentduedate.AddDays(4).ToString("dddd, MMMM dd, yyyy");
+                fifthduedate = _currentduedate.AddDays(5).ToString("dddd, MMMM dd, yyyy");
 
                 // Each statement option can only turn rows on, never off, so the option reaching
                 // furthest decides how many dates are offered.
