@@ -194,7 +194,7 @@ public partial class Lender
     {
         var payables = PlanSchedule(loan, Math.Max(1, (int)Num(app, "Payments")));
         var agreement = $"<h2>Payment Plan Agreement</h2><p>Borrower: {Html(Name(customer))}</p>"
-            + $"<p>The {Money(payables.Sum(p => Num(p, "principal") + Num(p, "interest") + Num(p, "cabFee") + Num(p, "fees")))} owed on loan {Num(loan, "loanID")} is paid in {payables.Count} payments:</p>"
+            + $"<p>The {Money(payables.Sum(p => Owes(p)))} owed on loan {Num(loan, "loanID")} is paid in {payables.Count} payments:</p>"
             + Table(payables);
         return new[] { Section(1, "Payment Plan Agreement", agreement) };
     }

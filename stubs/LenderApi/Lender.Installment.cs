@@ -200,7 +200,7 @@ public partial class Lender
         var amount = 0m;
         foreach (var payable in chosen)
         {
-            amount += Num(payable, "principal") + Num(payable, "interest") + Num(payable, "cabFee") + Num(payable, "fees");
+            amount += Owes(payable);
             ((JsonArray)loan["payables"]!).Remove(payable);
             if (List(plan, "statements").FirstOrDefault(s => Num(s, "statementID") == Num(payable, "statementID")) is JsonObject paid)
             {

@@ -56,7 +56,7 @@ public partial class Lender
         if (Extension(customer, loanId, date) is not { } payable)
             return Refuse("The due date cannot be moved to " + date.ToString("MMMM dd, yyyy"), 400);
         return Results.Json(PaydayContract(customer, LoanOf(customer, loanId)!, "Due Date Extension Agreement",
-            $"<p>The payment of ${Num(payable, "principal") + Num(payable, "interest") + Num(payable, "cabFee") + Num(payable, "fees"):0.00} due on {DueOn(payable):MMMM dd, yyyy} " +
+            $"<p>The payment of ${Owes(payable):0.00} due on {DueOn(payable):MMMM dd, yyyy} " +
             $"is due on {date:MMMM dd, yyyy} instead.</p>"));
     }
 

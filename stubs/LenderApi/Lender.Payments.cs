@@ -36,7 +36,7 @@ public partial class Lender
             }
         }
         if (loan["payables"] is JsonArray payables)
-            foreach (var done in payables.Where(p => Num(p, "principal") + Num(p, "interest") + Num(p, "cabFee") + Num(p, "fees") == 0).ToList())
+            foreach (var done in payables.Where(p => Owes(p) == 0).ToList())
                 payables.Remove(done);
         if (Balance(loan) == 0 && Str(loan, "loanType") != "LineOfCredit")
         {

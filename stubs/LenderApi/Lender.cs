@@ -172,6 +172,9 @@ public partial class Lender
 
     #region loans
 
+    /// <summary>What a payable still owes: the sum of its parts.</summary>
+    static decimal Owes(JsonNode? payable) => Num(payable, "principal") + Num(payable, "interest") + Num(payable, "cabFee") + Num(payable, "fees");
+
     /// <summary>
     /// A loan as the app reads it: each payable's balance is the sum of its parts, and an ACH
     /// not yet settled or returned makes the loan's payment pending.
@@ -181,7 +184,7 @@ public partial class Lender
         var loan = stored!.DeepClone();
         foreach (var payable in List(loan, "payables"))
         {
-            payable!["balance"] = Num(payable, "principal") + Num(payable, "interest") + Num(payable, "cabFee") + Num(payable, "fees");
+            payable!["balance"] = Owes(payable);
             payable["originalDueDate"] ??= payable["dueDate"]?.DeepClone();
         }
         loan["pendingACH"] = List(loan, "ach").Any(a => Str(a, "statusDate") == null && Str(a, "returnCode") == null);
