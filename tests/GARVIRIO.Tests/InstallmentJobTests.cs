@@ -155,6 +155,8 @@ namespace GARVIRIO.Tests
             Named<Entry>("NewCardSecurity").Text = "123";
             Press("NEXT");
             Alerted("Success!");
+            // The card is taken once the alert is answered: the plan's review replaces the card list.
+            Until(() => Named<StackLayout>("ReviewPlanStack").IsVisible);
             Press("CONTINUE TO E-SIGN");
             Until(() => All(Named<StackLayout>("sectionList")).OfType<Plugin.InputKit.Shared.Controls.CheckBox>().Count(c => c.IsVisible) == 2);
             var sections = Named<StackLayout>("sectionList");

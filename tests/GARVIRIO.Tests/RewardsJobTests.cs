@@ -111,7 +111,8 @@ namespace GARVIRIO.Tests
             Field("Exp (MM/YY)").Text = "12/30";
             Field("Security code").Text = "123";
             Click("Next");
-            Until(() => HeadlessPlatform.Alerts.Skip(alertsBefore).Any(a => a.Title == "Success!"));
+            // The products show once the card's "Success!" alert is answered.
+            Until(() => HeadlessPlatform.Alerts.Skip(alertsBefore).Any(a => a.Title == "Success!") && Shown<Frame>().Any());
             TapOn(Shown<Frame>().First(f => ((Eligibility)f.BindingContext).loanProduct.LoanType == Models.LOC.Enums.LoanType.Payday));
             Click("Next");
             Until(() => HeadlessPlatform.CurrentPage is CustomerNewLoanContractsPage && Shown<RadioButton>().Count() == 2);
