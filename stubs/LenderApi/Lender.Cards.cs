@@ -18,7 +18,8 @@ public partial class Lender
     /// <summary>
     /// A card without a CardID is added to the customer's cards once its number is accepted
     /// ("Successful"; the app marks every card it adds as deleted, and an added card is on file;
-    /// a number already on file is not added again);
+    /// a number already on file is not added again; one sent with AutoSave false is only checked,
+    /// not kept);
     /// one with a CardID is that card edited (expiration, names, deleted) ("OK").
     /// </summary>
     public IResult SaveCard(JsonObject customer, JsonObject card)
@@ -40,7 +41,7 @@ public partial class Lender
         var number = Digits(Str(card, "Number"));
         if (!Accepted(number))
             return Refuse("Invalid card number or card declined", 400);
-        if (cards.Any(c => Str(c, "Number") == number && Str(c, "IsDeleted") != "true"))
+        if (Str(card, "AutoSave") == "false" || cards.Any(c => Str(c, "Number") == number && Str(c, "IsDeleted") != "true"))
             return Results.Text("Successful");
         var added = (JsonObject)card.DeepClone();
         added["Number"] = number;

@@ -97,9 +97,9 @@ public partial class Lender
         return Results.Text(new JsonObject
         {
             ["Sections"] = new JsonArray(
-                Section(1, $"{(type == "InterestBearing" ? "Installment" : type)} Loan Agreement", $"<p>Borrower: {name}</p><p>Amount financed: {amount:C}</p><p>APR: {Num(product, "APR")}%</p>" +
-                    $"<p>Finance charge: {charge:C}</p><p>Total of payments: {amount + charge:C}</p><p>Term: {Num(product, "MinLength")} days</p>"),
-                Section(2, "Payment Authorization", $"<p>{name} authorizes the lender to debit the account or card on file for {amount + charge:C}.</p>")),
+                Section(1, $"{(type == "InterestBearing" ? "Installment" : type)} Loan Agreement", $"<p>Borrower: {name}</p><p>Amount financed: {Money(amount)}</p><p>APR: {Num(product, "APR")}%</p>" +
+                    $"<p>Finance charge: {Money(charge)}</p><p>Total of payments: {Money(amount + charge)}</p><p>Term: {Num(product, "MinLength")} days</p>"),
+                Section(2, "Payment Authorization", $"<p>{name} authorizes the lender to debit the account or card on file for {Money(amount + charge)}.</p>")),
             ["isSigned"] = false
         }.ToJsonString(), "application/json");
     }

@@ -29,7 +29,8 @@ namespace GARVIRIO.Tests
       { ""loanID"": 304, ""loanType"": ""Payday"", ""payables"": [ { ""dueDate"": ""2099-07-02"", ""principal"": 200, ""cabFee"": 30 } ],
         ""scheduled"": { ""amount"": 80, ""createdOn"": ""2099-01-01"", ""scheduledDate"": ""2099-07-02"" } },
       { ""loanID"": 305, ""loanType"": ""Payday"", ""payables"": [ { ""dueDate"": ""2099-12-31"", ""maxExtension"": 3, ""principal"": 200, ""cabFee"": 30 } ] },
-      { ""loanID"": 306, ""loanType"": ""Payday"", ""payables"": [ { ""dueDate"": ""2099-12-22"", ""originalDueDate"": ""2099-12-20"", ""maxExtension"": 3, ""principal"": 200, ""cabFee"": 30 } ] } ] } ] }";
+      { ""loanID"": 306, ""loanType"": ""Payday"", ""payables"": [ { ""dueDate"": ""2099-12-22"", ""originalDueDate"": ""2099-12-20"", ""maxExtension"": 3, ""principal"": 200, ""cabFee"": 30 } ] },
+      { ""loanID"": 307, ""loanType"": ""Payday"", ""payables"": [ { ""dueDate"": ""2099-06-03"", ""principal"": 100, ""cabFee"": 15 } ] } ] } ] }";
     }
 
     /// <summary>
@@ -116,6 +117,27 @@ namespace GARVIRIO.Tests
             Assert.Equal("Card added successfully", HeadlessPlatform.Alerts.Skip(alertsBefore).First(a => a.Title == "Card").Message);
             Until(() => Loan(302).CompletedOn != null);
             Assert.Single(lender.Get("/api/v1/customer")["CreditCards"], c => (string)c["Number"] == "4242424242424242");
+        }
+
+        [Fact]
+        public void ANewCardNotToBeSavedPaysAndIsNotKept()
+        {
+            SignedIn();
+            var cards = lender.Get("/api/v1/customer")["CreditCards"].ToString();
+            PressOnCard(307, "MAKE PAYMENT");
+            PressShown("NEXT");
+            PressShown("ADD NEW CARD");
+            Top.FindByName<Entry>("NewCardNumber").Text = "378282246310005";
+            Top.FindByName<Entry>("NewCardExpiration").Text = "082031";
+            Top.FindByName<Entry>("NewCardSecurity").Text = "4321";
+
+            PressShown("NEXT");
+            UntilAlert("Success!");
+            PressShown("PAY");
+
+            UntilAlert("Approved!");
+            Until(() => Loan(307).CompletedOn != null);
+            Assert.Equal(cards, lender.Get("/api/v1/customer")["CreditCards"].ToString());
         }
 
         [Fact]
