@@ -84,6 +84,17 @@ namespace GARVIRIO.Tests
             PressShown("PAY");
         }
 
+        /// <summary>Opens the loan's payment with a new card and types the card in.</summary>
+        void EnterNewCard(int loanId, string number, string expiration, string security)
+        {
+            PressOnCard(loanId, "MAKE PAYMENT");
+            PressShown("NEXT");
+            PressShown("ADD NEW CARD");
+            Top.FindByName<Entry>("NewCardNumber").Text = number;
+            Top.FindByName<Entry>("NewCardExpiration").Text = expiration;
+            Top.FindByName<Entry>("NewCardSecurity").Text = security;
+        }
+
         [Fact]
         public void PayingWithASavedCardPaysTheLoanOff()
         {
@@ -100,12 +111,7 @@ namespace GARVIRIO.Tests
         public void ANewCardIsSavedAndPays()
         {
             SignedIn();
-            PressOnCard(302, "MAKE PAYMENT");
-            PressShown("NEXT");
-            PressShown("ADD NEW CARD");
-            Top.FindByName<Entry>("NewCardNumber").Text = "4242424242424242";
-            Top.FindByName<Entry>("NewCardExpiration").Text = "092029";
-            Top.FindByName<Entry>("NewCardSecurity").Text = "123";
+            EnterNewCard(302, "4242424242424242", "092029", "123");
 
             TapOn(Top.FindByName<View>("SaveCardRadio"));
             UntilAlert("Card");
@@ -124,12 +130,7 @@ namespace GARVIRIO.Tests
         {
             SignedIn();
             var cards = lender.Get("/api/v1/customer")["CreditCards"].ToString();
-            PressOnCard(307, "MAKE PAYMENT");
-            PressShown("NEXT");
-            PressShown("ADD NEW CARD");
-            Top.FindByName<Entry>("NewCardNumber").Text = "378282246310005";
-            Top.FindByName<Entry>("NewCardExpiration").Text = "082031";
-            Top.FindByName<Entry>("NewCardSecurity").Text = "4321";
+            EnterNewCard(307, "378282246310005", "082031", "4321");
 
             PressShown("NEXT");
             UntilAlert("Success!");
