@@ -84,6 +84,12 @@ namespace Peldera.SourceResolver.Gradle.Fallback.Parser
                 }
             }
 
+            var valueForEndOfInput = FormatString(curString);
+            if (!string.IsNullOrEmpty(valueForEndOfInput))
+            {
+                currentNode.AppendChildNode(new GradleNode(valueForEndOfInput, currentNode));
+            }
+
             return root;
         }
 
