@@ -222,7 +222,7 @@ namespace Peldera.SourceResolver.Gradle.Fallback.Templates
 
         /// <summary>
         /// Only lines with exactly one '=' become pairs. For example, "a = 'x'" gives a → 'x',
-        /// while "a = b == c" is skipped. Dictionary.Add throws if the same name appears twice.
+        /// while "a = b == c" is skipped. If the same name appears twice, the last value is kept.
         /// </summary>
         private IDictionary<string, string> GenerateVariablesPairs(IEnumerable<string> extVars, IEnumerable<string> defVars)
         {
@@ -235,7 +235,7 @@ namespace Peldera.SourceResolver.Gradle.Fallback.Templates
                 var parts = allVar.Split('=');
                 if (parts.Length == 2)
                 {
-                    variables.Add(parts[0].Trim(), parts[1].Trim());
+                    variables[parts[0].Trim()] = parts[1].Trim();
                 }
             }
             return variables;
