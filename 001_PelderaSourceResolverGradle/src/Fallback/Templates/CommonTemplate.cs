@@ -82,7 +82,7 @@ namespace Peldera.SourceResolver.Gradle.Fallback.Templates
                     ExtractDependencies(gradleNode, dependencies, DefaultTab);
                     continue;
                 }
-                else if (gradleNode.Name.Contains("ext"))
+                else if (gradleNode.Name.Contains("ext") && !gradleNode.Name.Contains("apply plugin:"))
                 {
                     ExtractExtVariables(gradleNode, extVars, DefaultTab);
                     continue;
@@ -207,7 +207,7 @@ namespace Peldera.SourceResolver.Gradle.Fallback.Templates
 
         /// <summary>
         /// Lines with exactly one '=' become pairs, with "def " removed from the key, so "def v =
-        /// '1'" gives v → '1'. A duplicate name makes Dictionary.Add throw.
+        /// '1'" gives v → '1'. A later duplicate name replaces the earlier value.
         /// </summary>
         private IDictionary<string, string> GenerateVariablesPairs(IEnumerable<string> extVars, IEnumerable<string> defVars)
         {
@@ -224,7 +224,7 @@ namespace Peldera.SourceResolver.Gradle.Fallback.Templates
                     {
                         parts[0] = parts[0].Replace("def ", string.Empty);
                     }
-                    variables.Add(parts[0].Trim(), parts[1].Trim());
+                    variables[parts[0].Trim()] = parts[1].Trim();
                 }
             }
             return variables;
