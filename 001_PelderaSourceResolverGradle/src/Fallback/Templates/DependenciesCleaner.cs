@@ -11,10 +11,10 @@ namespace Peldera.SourceResolver.Gradle.Fallback.Templates
     public sealed class DependenciesCleaner : IDependenciesCleaner
     {
         // Get ${somethingHere}
-        private const string DependencyVariablePattern = "\\$\\{?(?<var>(.*?)+)[\\'\\\"\\}]";
+        private const string DependencyVariablePattern = "\\$\\{?(?<var>.*?)[\\'\\\"\\}]";
 
         // Get matching curly brackets ${somethingHere}
-        private const string DependencyVariableWithBracketsPattern = @"\$\{(?<var>(.*?)+)\}";
+        private const string DependencyVariableWithBracketsPattern = @"\$\{(?<var>.*?)\}";
 
         public IEnumerable<string> RemoveDependenciesWithUndefinedVariables(IEnumerable<string> dependencies, IDictionary<string, string> variables)
         {
