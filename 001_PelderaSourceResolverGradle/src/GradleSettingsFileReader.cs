@@ -46,7 +46,7 @@ namespace Peldera.SourceResolver.Gradle
                 (from line in settingsFileContent
                  where line.Contains(moduleName) && line.Contains(buildFileNameKey)
                  select line.Split("=", StringSplitOptions.None).LastOrDefault()).FirstOrDefault();
-            return buildFileName?.Replace('\'', ' ').Trim() ?? string.Empty;
+            return buildFileName?.Replace('\'', ' ').Replace('"', ' ').Trim() ?? string.Empty;
         }
     }
 }
