@@ -10,10 +10,10 @@ namespace Peldera.SourceResolver.Gradle
     public static class GradleUtils
     {
         /// <summary>
-        /// Expects a quoted version with at least three dot-separated parts, such as version
-        /// "17.0.2".
+        /// Expects a quoted version such as version "17.0.2" or version "17"; the secondary
+        /// part is optional.
         /// </summary>
-        private static readonly Lazy<Regex> LazyJavaVersionRegex = new(() => new Regex(".+ version \"(?<Version>\\d+)\\.(?<SecondaryVersion>\\d+)\\..+\""));
+        private static readonly Lazy<Regex> LazyJavaVersionRegex = new(() => new Regex(".+ version \"(?<Version>\\d+)(?:\\.(?<SecondaryVersion>\\d+))?[^\"]*\""));
 
         public static string GetGradleExecutionModule(bool useWrapper)
         {
@@ -34,7 +34,7 @@ namespace Peldera.SourceResolver.Gradle
 
             if (match?.Success != true ||
                 !match.Groups["Version"].Success ||
-                !match.Groups["SecondaryVersion"].Success)
+                (match.Groups["Version"].Value == "1" && !match.Groups["SecondaryVersion"].Success))
             {
                 throw new PrerequisiteException($"Could not evaluate the Java version from output: {result.Error}", ResolvingModuleType.Gradle);
             }
