@@ -88,9 +88,9 @@ namespace Peldera.SourceResolver.Gradle
                         // the names "a" and "b".
                         foreach (var name in innerMatches.First().Value.Replace("\"", string.Empty).Trim('\'').TrimStart(':').Trim(' ').Split(',').Select(c => c.Trim(" ':'".ToCharArray())).ToList())
                         {
-                            // A findProject line that mentions the name replaces it with the alias
+                            // A findProject line whose project path is the name replaces it with the alias
                             // path, joining the parent path and alias with ':'.
-                            var matchValue = Regex.Match(findProjectLines.FirstOrDefault(line => line.Contains(name)) ?? string.Empty, RegexModuleAliasExtractor);
+                            var matchValue = Regex.Match(findProjectLines.FirstOrDefault(line => Regex.IsMatch(line, @"findProject\(':*" + Regex.Escape(name) + @"'\)")) ?? string.Empty, RegexModuleAliasExtractor);
                             if (matchValue.Success)
                             {
                                 var currName = matchValue.Groups[1].Value.IsNullOrEmpty() ? matchValue.Groups[2].Value ?? "" : matchValue.Groups[1].Value + ":" + matchValue.Groups[2].Value;
@@ -174,9 +174,8 @@ namespace Peldera.SourceResolver.Gradle
 
             var regexModuleAliasExtractorString = string.Format(RegexModulePathExtractorByAliasTemplate, Regex.Escape(findProjectKey));
             var regexModuleAliasExtractor = new Regex(regexModuleAliasExtractorString, RegexOptions.Compiled);
-            // Only the first findProject line is tested, so the alias is found only when that line
-            // matches.
-            var match = findProjectLines.Select(line => regexModuleAliasExtractor.Match(line)).FirstOrDefault();
+            // The first findProject line that matches the alias gives the project path.
+            var match = findProjectLines.Select(line => regexModuleAliasExtractor.Match(line)).FirstOrDefault(m => m.Success);
             if (match != null && match.Success)
             {
                 module = match.Groups["path"].Value;
