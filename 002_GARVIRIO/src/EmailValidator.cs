@@ -27,7 +27,7 @@ namespace GARVIRIO
             bool isValid = false;
             // If matching exceeds 250 ms, RegexMatchTimeoutException is thrown. It is not caught
             // here.
-            isValid = Regex.IsMatch(e.NewTextValue, emailRegex, RegexOptions.IgnoreCase, TimeSpan.FromMilliseconds(250));
+            isValid = Regex.IsMatch(e.NewTextValue ?? string.Empty, emailRegex, RegexOptions.IgnoreCase, TimeSpan.FromMilliseconds(250));
             // change color when it is not valid email
             ((Entry)sender).TextColor = isValid ? Application.Current.RequestedTheme == OSAppTheme.Dark ? Color.White : Color.Black : Color.Red;
         }
