@@ -9,9 +9,9 @@ namespace GARVIRIO.Models
         public decimal Interest { get; set; }
         public int LoanID { get; set; }
         /// <summary>
-        /// Has no setter, so only the type's own code can assign it.
+        /// Has a setter, so a deserializer can assign it.
         /// </summary>
-        public decimal Balance { get; }
+        public decimal Balance { get; set; }
     }
 
 }
