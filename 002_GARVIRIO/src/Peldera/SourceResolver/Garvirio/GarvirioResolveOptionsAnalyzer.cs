@@ -89,12 +89,12 @@ public sealed class GarvirioResolveOptionsAnalyzer : IResolveOptionsAnalyzer
                 // - In garvirio workspaces: because garvirio install resolves at root level
                 if (useLerna && useHoist || yarnWorkspacesProject)
                 {
-                    // Prefix match on directory text: a sibling like "app2" also matches root
+                    // Match on whole directory segments: a sibling like "app2" is not claimed by root
                     // "app", and an empty root directory claims every remaining file.
                     var linkedPackageJsons = packageJsons.Where(x => !x.EqualsIgnoreCase(currentPackageJson))
-                        .Where(x =>
-                            (Path.GetDirectoryName(x) ?? string.Empty)
-                            .StartsWith(Path.GetDirectoryName(currentPackageJson) ?? string.Empty)).ToList();
+                        .Where(x => IsUnderDirectory(
+                            Path.GetDirectoryName(x) ?? string.Empty,
+                            Path.GetDirectoryName(currentPackageJson) ?? string.Empty)).ToList();
                     dependencyResolutionConfiguration.IgnoreFiles.AddRange(linkedPackageJsons);
                     foreach (var linkedPackageJson in linkedPackageJsons)
                     {
@@ -115,6 +115,18 @@ public sealed class GarvirioResolveOptionsAnalyzer : IResolveOptionsAnalyzer
         }
 
         return dependencyResolutionConfiguration;
+    }
+
+    private static bool IsUnderDirectory(string directory, string rootDirectory)
+    {
+        if (rootDirectory.Length == 0)
+        {
+            return true;
+        }
+
+        return directory == rootDirectory ||
+               directory.StartsWith(rootDirectory + Path.DirectorySeparatorChar) ||
+               directory.StartsWith(rootDirectory + Path.AltDirectorySeparatorChar);
     }
 
     /// <summary>
