@@ -309,9 +309,14 @@ namespace GARVIRIO.ViewModels
                         await Application.Current.MainPage.DisplayAlert("Invalid", verifyResult, "OK");
                     }
                 }
+                else
+                {
+                    await Application.Current.MainPage.DisplayAlert("Invalid", applyResult, "OK");
+                }
             }
             catch (Exception)
             {
+                await Application.Current.MainPage.DisplayAlert("Error", "Unable to create your account. Please try again", "OK");
             }
 
             IsBusy = false;
