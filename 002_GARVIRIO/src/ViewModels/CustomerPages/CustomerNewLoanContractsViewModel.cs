@@ -226,6 +226,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
             catch (Exception e1)
             {
                 IsBusy = false;
+                await Application.Current.MainPage.DisplayAlert("Failed", "The loan contract could not be loaded. Please try again.", "OK");
             }
         }
 
@@ -360,6 +361,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
             catch (Exception e1)
             {
                 IsBusy = false;
+                await Application.Current.MainPage.DisplayAlert("Failed", "Your loan documents could not be signed. Please try again.", "OK");
             }
         }
         #endregion
