@@ -103,8 +103,8 @@ namespace GARVIRIO.ViewModels.CustomerPages
         /// <summary>
         /// Loads the military check, the queue entry for CustLoan, and then the contract built from
         /// that queue entry's amount and loan config, always with no discount. CustLoan must be set
-        /// before this is called. Any failure is swallowed, which leaves Contract and SectionList
-        /// unset.
+        /// before this is called. Any failure is shown to the user in an alert and leaves Contract
+        /// and SectionList unset.
         /// </summary>
         public async Task Initialize()
         {
@@ -143,6 +143,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
             }
             catch (Exception ex)
             {
+                await Application.Current.MainPage.DisplayAlert("Failed", "The contract could not be loaded. Please try again later.", "OK");
             }
         }
 
