@@ -63,7 +63,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
             await PopupNavigation.Instance.PopAsync(true);
             // A reply beginning "That loan has no scheduled payment" leaves the loan list alone,
             // so no reload is triggered.
-            if (!res.StartsWith("That loan has no scheduled payment"))
+            if (res == null || !res.StartsWith("That loan has no scheduled payment"))
             {
                 Utils.IsLoansLoaded = false;
                 MessagingCenter.Send<object>(this, "GetLoadLoans");
