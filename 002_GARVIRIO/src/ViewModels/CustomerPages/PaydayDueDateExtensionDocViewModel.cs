@@ -253,6 +253,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
 
                 SignedDocs = false;
                 IsBusy = false;
+                await Application.Current.MainPage.DisplayAlert("Failed", "There was a problem changing the due date", "OK");
             }
         }
     }
