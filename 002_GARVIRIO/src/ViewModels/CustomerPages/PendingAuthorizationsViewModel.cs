@@ -199,9 +199,9 @@ namespace GARVIRIO.ViewModels.CustomerPages
                 {
                     result[i].isChecked = true;
                 }
-                // This repeats the test from Initialize without the null check on changes, so both
+                // This repeats the test from Initialize, including the null check on changes, so both
                 // places must agree on which endpoint is used.
-                if (AddendumList[0].loanType == "InterestBearing" && AddendumList[0].changes.ContainsKey(Models.PendingChangeType.DueDate))
+                if (AddendumList[0].loanType == "InterestBearing" && AddendumList[0].changes != null && AddendumList[0].changes.ContainsKey(Models.PendingChangeType.DueDate))
                 {
                     var modelSkip = new TilaPackageModel()
                     {
