@@ -141,7 +141,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
                 IsNudgeOpened = false;
 
                 // Loan ID and type come from the first plan, and the whole list is sent as
-                // statements. An empty list throws here and the catch only clears IsBusy.
+                // statements. An empty list throws here and the catch clears IsBusy and shows an alert.
                 PTPPaymentPlan NewFixedPaymentPlanDTO = new PTPPaymentPlan() { AllowCollections = false, Contract = ContractsModel, LoanID = PaymentPlanList[0].LoanID, LoanType = PaymentPlanList[0].LoanType, PowerID = Utils.PowerId, Signature = Utils.CustomerInfo.FirstName + " " + Utils.CustomerInfo.LastName, Source = SelectedProposal, Statements = PaymentPlanList, Status = "Active", WaiveFee = 0 };
                 var result = await App.ServiceManager.GetSignPaymentPlansContract(NewFixedPaymentPlanDTO);
                 // This endpoint reports success with an empty or null string; any other text is
@@ -165,6 +165,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
             catch (Exception)
             {
                 IsBusy = false;
+                await Application.Current.MainPage.DisplayAlert("Failed", "The payment plan could not be signed. Please try again.", "OK");
             }
 
         }
