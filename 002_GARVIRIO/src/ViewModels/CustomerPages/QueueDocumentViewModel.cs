@@ -54,8 +54,8 @@ namespace GARVIRIO.ViewModels.CustomerPages
                 // through as the document type.
                 var loanType = QueueModel.LoanType == "Payday" ? "Queues" : QueueModel.LoanType;
                 var result = await App.ServiceManager.GetDocumentForViewAsync(appId, loanType);
-                // An empty reply keeps the previous source. An exception is swallowed and leaves
-                // IsBusy set to true.
+                // An empty reply keeps the previous source. An exception is swallowed and clears
+                // IsBusy.
                 if (!string.IsNullOrEmpty(result))
                 {
                     WebViewSource = result;
@@ -64,6 +64,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
             }
             catch (Exception)
             {
+                IsBusy = false;
             }
         }
         #endregion
