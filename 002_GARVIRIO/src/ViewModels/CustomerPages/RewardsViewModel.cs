@@ -238,7 +238,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
 
                         if (LoanType == LoanType.InterestBearing)
                         {
-                            string message = data.ineligibleReason;
+                            string message = String.IsNullOrEmpty(data.ineligibleReason) ? "You are not eligible for new loan" : data.ineligibleReason;
                             var charToSplit = message.IndexOf('<');
                             if (charToSplit >= 0)
                             {
@@ -247,12 +247,12 @@ namespace GARVIRIO.ViewModels.CustomerPages
                             } 
                             else
                             {
-                                await App.Current.MainPage.DisplayAlert("Sorry!", data.ineligibleReason, "OK");
+                                await App.Current.MainPage.DisplayAlert("Sorry!", message, "OK");
                             }
                         }
                         else
                         {
-                            string message = data.ineligibleReason;
+                            string message = String.IsNullOrEmpty(data.ineligibleReason) ? "You are not eligible for new loan" : data.ineligibleReason;
                             var charToSplit = message.IndexOf('<');
                             if (charToSplit >= 0)
                             {
@@ -269,6 +269,10 @@ namespace GARVIRIO.ViewModels.CustomerPages
                                 }
                                 else
                                     await App.Current.MainPage.DisplayAlert("Sorry!", splittedMessage, "OK");
+                            }
+                            else
+                            {
+                                await App.Current.MainPage.DisplayAlert("Sorry!", message, "OK");
                             }
                         }
                     }
@@ -305,7 +309,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
                         }
                         else
                         {
-                            string message = !String.IsNullOrEmpty(data1.ineligibleReason) ? data1.ineligibleReason : data2.ineligibleReason;
+                            string message = !String.IsNullOrEmpty(data1.ineligibleReason) ? data1.ineligibleReason : !String.IsNullOrEmpty(data2.ineligibleReason) ? data2.ineligibleReason : "You are not eligible for new loan";
                             var charToSplit = message.IndexOf('<');
                             if (charToSplit >= 0)
                             {
