@@ -2,6 +2,7 @@ using GARVIRIO.Helpers;
 using GARVIRIO.Models;
 using GARVIRIO.Models.User;
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Windows.Input;
 using Xamarin.Forms;
@@ -188,7 +189,7 @@ namespace GARVIRIO.ViewModels
                 string myvalue = CardExpiry;
                 myvalue = myvalue.Insert(3, "20");
                 myvalue = myvalue.Insert(2, "/28");
-                expDate = Convert.ToDateTime(myvalue);
+                expDate = Convert.ToDateTime(myvalue, CultureInfo.InvariantCulture);
 
                 if (expDate < DateTime.Now || expDate >= DateTime.Now.AddYears(10))
                 {
@@ -211,8 +212,8 @@ namespace GARVIRIO.ViewModels
 
             CardDTO card = new CardDTO
             {
-                FirstName = Utils.UserModel.FirstName,
-                LastName = Utils.UserModel.LastName,
+                FirstName = (AddConfirmIndex == 1) ? FirstName : Utils.UserModel.FirstName,
+                LastName = (AddConfirmIndex == 1) ? LastName : Utils.UserModel.LastName,
                 Number = cardNumber,
                 CVV = CardCVV,
                 Expiration = finalExpDate,
