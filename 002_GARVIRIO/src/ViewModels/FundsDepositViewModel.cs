@@ -80,6 +80,8 @@ namespace GARVIRIO.ViewModels
                 return;
 
             IsBusy = true;
+            try
+            {
 
             // The routing number is checked by the service before anything is saved; a failed
             // check resets IsBusy and leaves the step.
@@ -119,7 +121,14 @@ namespace GARVIRIO.ViewModels
 
                 MessagingCenter.Send<FundsDepositViewModel, int>(this, "SignupSteps", 11);
             }
-            IsBusy = false;
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
 
         private void ExecuteBackCommand(string step)
