@@ -353,11 +353,10 @@ namespace GARVIRIO.ViewModels
                         if (!isThisWeek)
                         {
                             // This pushes the date forward a week only when both its day and its
-                            // month are lower than today's. Across a year end, a January date
-                            // against today's December passes the month test.
+                            // month are lower than today's. A date in a later year is never moved.
                             if (nextPaydate.Day < DateTime.Now.Day)
                             {
-                                if (nextPaydate.Month < DateTime.Now.Month)
+                                if (nextPaydate.Month < DateTime.Now.Month && nextPaydate.Year <= DateTime.Now.Year)
                                 {
                                     nextPaydate = nextPaydate.AddDays(7);
                                     secondPaydate = secondPaydate.AddDays(7);
@@ -433,10 +432,11 @@ namespace GARVIRIO.ViewModels
                             }
                             catch (Exception ex)
                             {
-                                // An invalid second day shows a month-specific alert, but the
-                                // method still returns true, so the secondPaydate from an earlier
-                                // run can be posted.
+                                // An invalid second day shows a month-specific alert and the
+                                // method returns false.
                                 ShowRelivantError(now, convSecondPaydateValue);
+                                IsBusy = false;
+                                return false;
                             }                            
                         }
 
@@ -470,8 +470,7 @@ namespace GARVIRIO.ViewModels
                             try
                             {
                                 // A day past the end of this month throws; the catch shows an
-                                // alert but the branch goes on and returns true, leaving the old
-                                // paydates in place.
+                                // alert and the method returns false.
                                 var tempDateTime = new DateTime(firstDate.Year, firstDate.Month, tempDate);
 
                                 // A day already passed starts next month: on the 20th with the
@@ -491,6 +490,8 @@ namespace GARVIRIO.ViewModels
                             catch (Exception ex)
                             {
                                 ShowRelivantError(firstDate, tempDate);
+                                IsBusy = false;
+                                return false;
                             }
 
                             sameDate = true;
