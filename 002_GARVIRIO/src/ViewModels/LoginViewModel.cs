@@ -290,7 +290,8 @@ namespace GARVIRIO.ViewModels
                     }
                     else
                     {
-                        var msg = result.Split('~')[1];
+                        var parts = result.Split('~');
+                        var msg = parts.Length > 1 ? parts[1] : "Login failed";
                         if (msg =="Not a valid token" || msg=="Invalid token")
                         {
                             IsPasswordVisible = false;
@@ -307,6 +308,7 @@ namespace GARVIRIO.ViewModels
                 }
                 catch (WebException ex)
                 {
+                    if (ex.Response != null)
                     using (var response = ex.Response)
                     {
                         var httpResponse = (HttpWebResponse)response;
