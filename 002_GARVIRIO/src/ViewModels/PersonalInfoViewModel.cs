@@ -254,6 +254,8 @@ namespace GARVIRIO.ViewModels
             if (IsBusy) return;
             IsBusy = true;
 
+            try
+            {
             var userModel = new UserModel
             {
                 AppID = Utils.UserModel.AppID,
@@ -280,8 +282,15 @@ namespace GARVIRIO.ViewModels
                 var signupStep = (int)SignupStepsEnums.Verification;
                 MessagingCenter.Send(this, "SignupSteps", signupStep);
             }
-
-            IsBusy = false;
+            }
+            catch (Exception)
+            {
+                await Application.Current.MainPage.DisplayAlert("Failed", "Enter all required fields with valid values", "OK");
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
     }
 }
