@@ -153,7 +153,7 @@ namespace GARVIRIO.ViewModels
 
                     // Drops the first character, assuming a one-character leading currency symbol,
                     // e.g. "$1,500.00" becomes 1500.00. Other cultures' formats can throw here,
-                    // which the empty catch swallows.
+                    // which the catch reports.
                     var amtReq = Convert.ToDecimal(SelectedLoanAmount.Substring(1, SelectedLoanAmount.Length - 1));
 
                     // Amount and AmountRequested are both set to the chosen value; Step is raised
@@ -185,6 +185,7 @@ namespace GARVIRIO.ViewModels
             }
             catch(Exception e)
             {
+                await Application.Current.MainPage.DisplayAlert("Error", "Unable to save your loan selection. Please try again.", "OK");
             }
 
             IsBusy = false;
