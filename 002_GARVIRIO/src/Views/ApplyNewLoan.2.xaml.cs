@@ -115,7 +115,7 @@ namespace GARVIRIO.Views
                     {
                         new Span { Text = "•", TextColor = Color.Gray, FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)) },
                         new Span { Text = "  Your pay date may " },
-                        new Span { Text = "you", TextDecorations = TextDecorations.Underline },
+                        new Span { Text = "not", TextDecorations = TextDecorations.Underline },
                         new Span { Text = " be your loan due date. View the loan documents at the end of the application to verify the date your loan will be due." }
                     }
                 }
