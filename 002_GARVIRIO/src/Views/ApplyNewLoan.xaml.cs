@@ -88,6 +88,18 @@ namespace GARVIRIO.Views
                                 secondPay = payDate2.Subtract(TimeSpan.FromDays(3));
                             }
                         }
+                        else
+                        {
+                            bool IsPubHoliday = DateSystem.IsPublicHoliday(payDate2, CountryCode.US);
+                            if (IsPubHoliday == true)
+                            {
+                                secondPay = payDate2.Subtract(TimeSpan.FromDays(1));
+                            }
+                            else
+                            {
+                                secondPay = payDate2.Subtract(TimeSpan.FromDays(0));
+                            }
+                        }
                     }
                     else
                     {
@@ -208,6 +220,18 @@ namespace GARVIRIO.Views
                                 secondPay = payDate2.Subtract(TimeSpan.FromDays(3));
                             }
                         }
+                        else
+                        {
+                            bool IsPubHoliday = DateSystem.IsPublicHoliday(payDate2, CountryCode.US);
+                            if (IsPubHoliday == true)
+                            {
+                                secondPay = payDate2.Subtract(TimeSpan.FromDays(1));
+                            }
+                            else
+                            {
+                                secondPay = payDate2.Subtract(TimeSpan.FromDays(0));
+                            }
+                        }
                     }
                     else if (DateSystem.IsPublicHoliday(payDate1, CountryCode.US) && payDayofWeek1 == DayOfWeek.Monday)
                     {
@@ -237,6 +261,18 @@ namespace GARVIRIO.Views
                             else
                             {
                                 secondPay = payDate2.Subtract(TimeSpan.FromDays(3));
+                            }
+                        }
+                        else
+                        {
+                            bool IsPubHoliday = DateSystem.IsPublicHoliday(payDate2, CountryCode.US);
+                            if (IsPubHoliday == true)
+                            {
+                                secondPay = payDate2.Subtract(TimeSpan.FromDays(1));
+                            }
+                            else
+                            {
+                                secondPay = payDate2.Subtract(TimeSpan.FromDays(0));
                             }
                         }
                     }
