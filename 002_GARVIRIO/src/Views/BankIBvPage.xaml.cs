@@ -16,9 +16,9 @@ namespace GARVIRIO.Views
             InitializeComponent();
             indicator.IsVisible = true;
             indicator.IsRunning = true;
-            var query = "%3FMenu%3Dfalse%3Ftab%3Dibv";
+            var query = "%26Menu%3Dfalse%26tab%3Dibv";
             // The return path and its query are appended unescaped, so only the pre-encoded query
-            // suffix carries %3F and %3D escapes. The id is the applicant's during sign-up (the
+            // suffix carries %26 and %3D escapes. The id is the applicant's during sign-up (the
             // customer's PowerId is only known once the dashboard has loaded).
             var url = string.Format("{0}/Pages/Login.aspx?ReturnUrl=/Dashboard/BankVerification/Verify?id={1}", RestService.Address(Constants.URL), Utils.UserModel != null ? Utils.UserModel.AppID : Utils.PowerId) + query;
             MyWebview.Source = url;
@@ -29,7 +29,8 @@ namespace GARVIRIO.Views
             // re-appearing does not stack handlers.
             MessagingCenter.Subscribe<App>(this, "ApplicationRestart", async (sender) =>
             {
-                await PopupNavigation.Instance.PopAsync();
+                if (PopupNavigation.Instance.PopupStack.Count > 0)
+                    await PopupNavigation.Instance.PopAsync();
             });
             base.OnAppearing();
             // Spinner hides after a fixed ten seconds regardless of whether the page has finished

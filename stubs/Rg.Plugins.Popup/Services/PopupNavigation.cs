@@ -1,6 +1,6 @@
 // Stand-in for Rg.Plugins.Popup.Services.PopupNavigation (Rg.Plugins.Popup): the stack of popups shown over
 // the application's main page. A pushed popup appears and navigates through the main page; popping removes
-// the top popup, which disappears; popping an empty stack does nothing.
+// the top popup, which disappears; popping an empty stack does nothing. PopupStack lists the popups shown.
 namespace Rg.Plugins.Popup.Services
 {
     using System.Collections.Generic;
@@ -18,6 +18,8 @@ namespace Rg.Plugins.Popup.Services
         }
 
         public static PopupNavigation Instance { get; } = new PopupNavigation();
+
+        public IReadOnlyList<PopupPage> PopupStack => popupStack;
 
         public Task PushAsync(PopupPage page, bool animate = true)
         {
