@@ -68,11 +68,12 @@ namespace GARVIRIO.Views
                     viewModel.BtnChecked = btn.IsChecked.ToString();
                     viewModel.SelectedList.Add(btn.IsChecked.ToString());
                     // Signing counts as complete only when the ticks recorded equal the number of
-                    // sections; unticking only clears the flag.
+                    // sections; unticking drops one recorded tick and clears the flag.
                     viewModel.SignedDocs = viewModel.SelectedList.Count == viewModel.Contract.Sections.Count;
                 }
                 else
                 {
+                    viewModel.SelectedList.Remove(true.ToString());
                     viewModel.SignedDocs = false;
                 }
 
