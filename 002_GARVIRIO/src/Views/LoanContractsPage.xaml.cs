@@ -67,6 +67,7 @@ namespace GARVIRIO.Views
 				}
 				else
 				{
+					viewModel.SelectedList.Remove(bool.TrueString);
 					viewModel.SignedDocs = false;
 				}
 				var com = myelement.CommandParameter;
