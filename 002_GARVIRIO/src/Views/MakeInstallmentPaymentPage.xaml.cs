@@ -3,6 +3,7 @@ using Plugin.InputKit.Shared.Controls;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xamarin.Forms;
@@ -234,9 +235,16 @@ namespace GARVIRIO.Views
                 viewModel.NewCardNumber = Regex.Replace(NewCardNumber.Text, @"\s", "");
 
                 // Expects "MM/YY". Inserting at 3 first keeps index 2 in place: "08/27" becomes
-                // "08/2027", then "08/28/2027". Day 28 exists in every month. Shorter text throws,
-                // and nothing here catches it.
-                DateTime date = Convert.ToDateTime(NewCardExpiration.Text.Insert(3, "20").Insert(2, "/28"));
+                // "08/2027", then "08/28/2027". Day 28 exists in every month. Text that does not
+                // parse shows an alert and returns to the card step.
+                DateTime date;
+                var expText = NewCardExpiration.Text;
+                if (expText.Length < 3 || !DateTime.TryParseExact(expText.Insert(3, "20").Insert(2, "/28"), "MM/dd/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+                {
+                    CreditCardStack.IsVisible = true;
+                    _ = DisplayAlert("Invalid expiration", "Please enter the expiration as MM/YY", "OK");
+                    return;
+                }
 
                 viewModel.Expiration = date;
 
