@@ -4,6 +4,7 @@ using GARVIRIO.ViewModels.CustomerPages;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xamarin.Forms;
@@ -124,7 +125,7 @@ namespace GARVIRIO.Views
                     string[] expiration = NewCardExpiration.Text.Split('/');
                     // The first part is taken as the month and the second as the year. The date is
                     // pinned to the first day of that month.
-                    DateTime expDate = new DateTime(Convert.ToInt32(expiration[1]), Convert.ToInt32(expiration[0]), 1);
+                    DateTime expDate = new DateTime(CultureInfo.InvariantCulture.Calendar.ToFourDigitYear(Convert.ToInt32(expiration[1])), Convert.ToInt32(expiration[0]), 1);
                     CreditCard card = new CreditCard
                     {
                         Address = new Address
@@ -173,9 +174,9 @@ namespace GARVIRIO.Views
                     finalPaymentStep.IsVisible = false;
                     NewCardfinalPaymentStep.IsVisible = true;
                     viewModel.NewCardExpiration = expDate.ToString("MM/yy");
-                    // Takes the fourth space-separated group of the typed number. For example,
+                    // Takes the last four digits of the typed number. For example,
                     // "xxxx xxxx xxxx 1234" shows "1234".
-                    NewSelctdCardNumber.Text = "Ending in " + NewCardNumber.Text.Split(' ')[3] + ", Exp. " + expDate.ToString("MM/yy");
+                    NewSelctdCardNumber.Text = "Ending in " + card.Number.Substring(Math.Max(0, card.Number.Length - 4)) + ", Exp. " + expDate.ToString("MM/yy");
                     lblPopTitle.Text = "Review Payment";
                 }
                 else
