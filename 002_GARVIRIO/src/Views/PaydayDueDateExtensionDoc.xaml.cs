@@ -64,6 +64,7 @@ namespace GARVIRIO.Views
                  }
                  else
                  {
+                    selectedList.Remove(true.ToString());
                     viewModel.SignedDocs = false;
                  }
              var ticker = radioButton.CommandParameter;
