@@ -76,13 +76,13 @@ namespace GARVIRIO.Views
                 {
                     selectedList.Add(button.IsChecked.ToString());
                     // SignedDocs is true only once the count of check events equals the section
-                    // count. Unchecking does not remove an entry, so re-ticking a box adds a
-                    // second one, and the count can reach the total before every section is
-                    // ticked.
+                    // count. Unchecking removes an entry, so the count follows the sections
+                    // that are currently ticked.
                     viewModel.SignedDocs = selectedList.Count == viewModel.ContractsModel.Sections.Count;
                 }
                 else
                 {
+                    selectedList.Remove(bool.TrueString);
                     viewModel.SignedDocs = false;
                 }
 
