@@ -120,7 +120,7 @@ namespace GARVIRIO.Views
 
             // Whole years belong in YearsResidence, so months above 11 are marked as an error:
             // "11" passes and "12" fails.
-            if (Convert.ToInt32(MonthsResidence.Text) > 11)
+            if (!int.TryParse(MonthsResidence.Text, out int months) || months > 11)
             {
                 MonthsContainer.ErrorColor = Color.Red;
                 MonthsContainer.HasError = true;
