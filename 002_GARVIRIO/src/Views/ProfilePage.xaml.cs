@@ -87,7 +87,18 @@ namespace GARVIRIO.Views
             // year, so "07/26" becomes "07/28/2026", day 28 of that month. Convert.ToDateTime uses
             // the current culture, so the month-first order only holds where that culture reads
             // it.
-            var temp = Convert.ToDateTime(txtExpiration.Text.Insert(3, "28/").Insert(6,"20"));
+            DateTime temp;
+            try
+            {
+                temp = Convert.ToDateTime(txtExpiration.Text.Insert(3, "28/").Insert(6,"20"));
+            }
+            catch (Exception ex) when (ex is FormatException || ex is ArgumentOutOfRangeException)
+            {
+                viewModel.IsBusy = false;
+
+                await DisplayAlert("Invalid expiration", "Please enter the expiration as MM/YY", "OK");
+                return;
+            }
             CreditCard card = new()
             {
                 Address = new()
