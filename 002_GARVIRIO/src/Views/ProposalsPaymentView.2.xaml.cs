@@ -24,6 +24,7 @@ namespace GARVIRIO.Views
             CreditCardStack.IsVisible = false;
             ReviewPlanStack.IsVisible = true;
 
+            stackProposals.Children.Clear();
             stackProposals.Children.Add(new Label
             {
                 Text = ("Setup "+viewModel.SelectedProposal.ToString()+" Payment of:"),
@@ -135,6 +136,7 @@ namespace GARVIRIO.Views
                 else
                 {
                     // Unchecking any option clears the signed flag.
+                    viewModel.SelectedList.Remove(true.ToString());
                     viewModel.SignedDocs = false;
                 }
 
