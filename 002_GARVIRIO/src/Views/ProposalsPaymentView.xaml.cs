@@ -36,10 +36,10 @@ namespace GARVIRIO.Views
 
             lblOwedAmount.Text = praposal.owed.ToString("C2");
 
-            // matrix[0] is read with no null or count check, so a proposal with a null or empty
-            // matrix throws here before the popup is shown, even though the decline handlers do
-            // check matrix.
-            lblDueDate.Text = praposal.matrix[0].ToString("MMM dd, yyyy");
+            // matrix[0] is read only when matrix has at least one date, as the decline handlers
+            // also check matrix.
+            if (praposal.matrix != null && praposal.matrix.Count > 0)
+                lblDueDate.Text = praposal.matrix[0].ToString("MMM dd, yyyy");
             dpDate.MinimumDate = DateTime.Now;
 
             // Distinct is applied only when there are two or more cards; with zero or one card the
@@ -360,11 +360,14 @@ namespace GARVIRIO.Views
                 }
 
 
-                // Expiration is read as "MM/yy…" split on '/'. The year part goes straight into
-                // DateTime, so a two-digit year such as "27" becomes year 27. The day is always 1.
+                // Expiration is read as "MM/yy…" split on '/'. A two-digit year such as "27" is
+                // placed in the current century. The day is always 1.
                 var expData = NewCardExpiration.Text.Split('/');
 
-                var date = new DateTime(Convert.ToInt32(expData[1]), Convert.ToInt32(expData[0]), 1);
+                var expYear = Convert.ToInt32(expData[1]);
+                if (expYear < 100)
+                    expYear += DateTime.Now.Year / 100 * 100;
+                var date = new DateTime(expYear, Convert.ToInt32(expData[0]), 1);
 
                 var card = new CreditCard
                 {
