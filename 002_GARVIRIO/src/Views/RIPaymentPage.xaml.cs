@@ -57,8 +57,8 @@ namespace GARVIRIO.Views
             if (optionalRIPymt.IsChecked)
             {
                 var amount=amountRIEntry.Text;
-                // Empty text goes to the alert; non-numeric text makes Convert.ToDecimal throw.
-                if (!string.IsNullOrEmpty(amount) && Convert.ToDecimal(amount) >= 20)
+                // Empty, non-numeric or out-of-range text goes to the alert.
+                if (decimal.TryParse(amount, out var enteredAmount) && enteredAmount >= 20 && enteredAmount <= Convert.ToDecimal(viewModel.RIModel.TotalBalance))
                 {
                     txtSelectedAmount.Text = viewModel.RIModel.TotalBalance.ToString("C2");
                     txtPayAmount.Text = Convert.ToDecimal(amount).ToString("C2");
@@ -158,10 +158,9 @@ namespace GARVIRIO.Views
 
                 RIPaymentStack.IsVisible = false;
                 CreditCardStack.IsVisible = false;
-                // The card number is taken as typed, in space-separated groups; "4111 1111 1111
-                // 1234" shows "1234". Fewer than four groups throws, the empty catch swallows it,
-                // and the review step never appears.
-                AddedCardNumber.Text = "Ending in " + NewCardNumber.Text.Split(' ')[3] + ", Exp." + date.ToString("MM/yy");
+                // The last four digits of the card number are shown; "4111 1111 1111
+                // 1234" shows "1234".
+                AddedCardNumber.Text = "Ending in " + viewModel.NewCardModel.Number.Substring(viewModel.NewCardModel.Number.Length - 4) + ", Exp." + date.ToString("MM/yy");
                 lblAmount.Text= viewModel.RIModel.TotalBalance.ToString("C2");
                 // When no amount has been set, the full balance is shown as the payment.
                 lblPayAmount.Text = string.IsNullOrEmpty(viewModel.Amount) ? viewModel.RIModel.TotalBalance.ToString("C2"):decimal.Parse(viewModel.Amount, System.Globalization.NumberStyles.Currency).ToString("C2");
@@ -170,6 +169,7 @@ namespace GARVIRIO.Views
             }
             catch (Exception)
             {
+                await DisplayAlert("Card Details", "Unable to save the card, please check the details and try again", "OK");
             }
             // Reached after the catch as well, so a failed save still clears the busy flag.
             viewModel.IsBusy = false;
