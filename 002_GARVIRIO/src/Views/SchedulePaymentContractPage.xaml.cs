@@ -99,14 +99,13 @@ namespace GARVIRIO.Views
                 if (rbutton.IsChecked)
                 {
                     selectedList.Add(rbutton.IsChecked.ToString());
-                    // SignedDocs counts check events, not distinct sections, and entries are never
-                    // removed on uncheck. Checking, unchecking and rechecking one section adds it
-                    // twice, so the count can reach the section total while another section is
-                    // still unticked.
+                    // SignedDocs counts ticked sections: an entry is added on check and removed
+                    // on uncheck, so the count reaches the section total only when all are ticked.
                     SignedDocs = (selectedList.Count == viewModel.Contract.Sections.Count);
                 }
                 else
                 {
+                    selectedList.Remove(true.ToString());
                     SignedDocs = false;
                 }
 
