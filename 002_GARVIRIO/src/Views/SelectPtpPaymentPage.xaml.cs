@@ -4,6 +4,7 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -203,7 +204,12 @@ namespace GARVIRIO.Views
                     expDate.Insert(2, "/28");
                     expDate.Insert(6, "20");
 
-                    var expiration = DateTime.Parse(expDate.ToString());
+                    DateTime expiration;
+                    if (!DateTime.TryParseExact(expDate.ToString(), "MM/dd/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out expiration))
+                    {
+                        DisplayAlert("Invalid", "Please enter the expiration as MM/YY", "OK");
+                        return;
+                    }
                     CreditCard card = new CreditCard
                     {
                         Address = new Address
@@ -251,9 +257,9 @@ namespace GARVIRIO.Views
                 }
 
             }
-            // Expects a card number of at least 16 digits after whitespace removal, and shows
-            // digits 13 to 16.
-            lblMethod.Text = "Ending in " + SelectedCreditCard.Number.Substring(12, 4) + ", Exp. " + SelectedCreditCard.Exp;
+            // Expects a card number of at least 4 digits after whitespace removal, and shows
+            // the last four digits.
+            lblMethod.Text = "Ending in " + SelectedCreditCard.Number.Substring(SelectedCreditCard.Number.Length - 4) + ", Exp. " + SelectedCreditCard.Exp;
             lblBalance.Text = payLoan.TotalBalance.ToString("C2");
             lblPayable.Text = PriceAllContent.ToString("C2");
         }
@@ -271,6 +277,9 @@ namespace GARVIRIO.Views
 
         private async void SubmitPayment_Clicked(object sender, EventArgs e)
         {
+            if (IsBusy)
+                return;
+            IsBusy = true;
             var response = await App.ServiceManager.MakePaymentPlansPayment(payLoan, SelectedCreditCard, statementIDs);
             // Any body containing "message" is treated as an error reply. Only other bodies are
             // parsed as a payment result.
@@ -301,6 +310,7 @@ namespace GARVIRIO.Views
                     await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Declined!", payModel.returnMessage, "OK");
                 }
             }
+            IsBusy = false;
         }
 
         /// <summary>
