@@ -79,6 +79,11 @@ namespace GARVIRIO.Views
 
     void Mi_TextChanged(object sender, TextChangedEventArgs e)
     {
+      if (!SW.IsToggled)
+      {
+        mNameContainer.HasError = false;
+        return;
+      }
       // MaxLength is 1, so the middle initial has no minimum-length rule; only emptiness and the
       // allowed characters are checked.
       var textHasError = string.IsNullOrEmpty(middleName.Text)
