@@ -46,7 +46,10 @@ namespace GARVIRIO.Views
                     viewModel.SignedDocs = viewModel.SelectedList.Count == viewModel.Contracts.Sections.Count;
                 }
                 else
+                {
+                    viewModel.SelectedList.Remove(bool.TrueString);
                     viewModel.SignedDocs = false;
+                }
 
                 var section = radioButton.CommandParameter as Section;
 
