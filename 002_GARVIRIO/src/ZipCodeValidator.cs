@@ -21,7 +21,7 @@ namespace GARVIRIO
         void HandleTextChanged(object sender, TextChangedEventArgs e)
         {
             bool isValid = false;
-            isValid = Regex.IsMatch(e.NewTextValue, ZipCodeRegex);
+            isValid = Regex.IsMatch(e.NewTextValue ?? string.Empty, ZipCodeRegex);
             ((Entry)sender).TextColor = isValid ? Application.Current.RequestedTheme == OSAppTheme.Dark ? Color.White : Color.Black : Color.Red;
         }
 
