@@ -20,6 +20,9 @@ namespace Android.Views
 
         public Context Context { get; }
 
+        /// <summary>The view that holds this one (a renderer holds its native control); null until it is added.</summary>
+        public View Parent { get; set; }
+
         public virtual ScrollbarStyles ScrollBarStyle { get; set; }
 
         public bool ScrollbarFadingEnabled { get; set; } = true;

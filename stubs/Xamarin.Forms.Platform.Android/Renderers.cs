@@ -68,6 +68,10 @@ namespace Xamarin.Forms.Platform.Android
 
         public TNativeView Control { get; private set; }
 
-        protected void SetNativeControl(TNativeView control) => Control = control;
+        protected void SetNativeControl(TNativeView control)
+        {
+            Control = control;
+            control.Parent = this;
+        }
     }
 }

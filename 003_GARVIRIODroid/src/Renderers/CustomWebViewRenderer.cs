@@ -79,10 +79,11 @@ namespace GARVIRIO.Droid.Renderers
                     // Only UrlWebViewSource is handled. If the source is any other kind, or
                     // missing, source is null and reading source.Url throws.
                     var source = (Element as Xamarin.Forms.WebView)?.Source as UrlWebViewSource;
-                    Myurl = source.Url;
+                    Myurl = source?.Url;
                     // The headers go only on this first request; later navigations inside the page
                     // are loaded without them.
-                    webView.LoadUrl(url: source.Url, additionalHttpHeaders: requestHeaders);
+                    if (source != null)
+                        webView.LoadUrl(url: source.Url, additionalHttpHeaders: requestHeaders);
                 }
                 else if (Utils.AccessToken != null && Utils.AccessToken.Length > 0)
                 {
@@ -97,8 +98,9 @@ namespace GARVIRIO.Droid.Renderers
                     webView.SetWebViewClient(new CustomWebViewClient(requestHeaders));
 
                     var source = (Element as Xamarin.Forms.WebView)?.Source as UrlWebViewSource;
-                    Myurl = source.Url;
-                    webView.LoadUrl(url: source.Url, additionalHttpHeaders: requestHeaders);
+                    Myurl = source?.Url;
+                    if (source != null)
+                        webView.LoadUrl(url: source.Url, additionalHttpHeaders: requestHeaders);
                 }
                 else
                 {
@@ -109,8 +111,9 @@ namespace GARVIRIO.Droid.Renderers
                     webView.ScrollbarFadingEnabled = false;
 
                     var source = (Element as Xamarin.Forms.WebView)?.Source as UrlWebViewSource;
-                    Myurl = source.Url;
-                    webView.LoadUrl(source.Url);
+                    Myurl = source?.Url;
+                    if (source != null)
+                        webView.LoadUrl(source.Url);
                 }
                 
             }
@@ -153,7 +156,7 @@ namespace GARVIRIO.Droid.Renderers
             {
                 base.OnPageFinished(view, url);
 
-                if(_xwebView != null)
+                if (view.Parent is CustomWebViewRenderer)
                 {
                     // Polls until the page reports a non-zero height: at most 10 waits of 100 ms,
                     // so about one second. If it is still 0 after that, HeightRequest is set to 0.
@@ -163,9 +166,11 @@ namespace GARVIRIO.Droid.Renderers
                         await Task.Delay(100);
                     }
 
-                    // HeightRequest goes to the static _xwebView, which is the most recently
-                    // attached element, not necessarily the element that owns this view.
-                    _xwebView.HeightRequest = view.ContentHeight;
+                    // HeightRequest goes to the element currently attached to the renderer that
+                    // owns this view.
+                    var owner = (view.Parent as CustomWebViewRenderer)?.Element;
+                    if (owner != null)
+                        owner.HeightRequest = view.ContentHeight;
                 }
 
                 base.OnPageFinished(view, url);
