@@ -483,8 +483,8 @@ namespace GARVIRIO.Views
                     {
                         // The expiry is turned into a full date on day 28 of the month. For
                         // example, "12/25" becomes "12/2025" and then "12/28/2025".
-                        // Convert.ToDateTime then parses this as month/day/year under the current
-                        // culture.
+                        // Convert.ToDateTime then parses this as month/day/year whatever the
+                        // device's culture.
                         _exp = _exp.Insert(3, "20");
                         _exp = _exp.Insert(2, "/28");
 
@@ -500,7 +500,7 @@ namespace GARVIRIO.Views
                             FirstName = Utils.CustomerInfo.FirstName,
                             LastName = Utils.CustomerInfo.LastName,
                             Exp = _exp,
-                            Expiration = Convert.ToDateTime(_exp),
+                            Expiration = Convert.ToDateTime(_exp, System.Globalization.CultureInfo.InvariantCulture),
                             Address = new Address
                             {
                                 street = txtBillingAddress.Text,

@@ -84,13 +84,12 @@ namespace GARVIRIO.Views
             }
 
             // Expiration text is taken as MM/YY: "28/" goes in after the month and "20" before the
-            // year, so "07/26" becomes "07/28/2026", day 28 of that month. Convert.ToDateTime uses
-            // the current culture, so the month-first order only holds where that culture reads
-            // it.
+            // year, so "07/26" becomes "07/28/2026", day 28 of that month, read month first
+            // whatever the device's culture.
             DateTime temp;
             try
             {
-                temp = Convert.ToDateTime(txtExpiration.Text.Insert(3, "28/").Insert(6,"20"));
+                temp = Convert.ToDateTime(txtExpiration.Text.Insert(3, "28/").Insert(6,"20"), System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (Exception ex) when (ex is FormatException || ex is ArgumentOutOfRangeException)
             {

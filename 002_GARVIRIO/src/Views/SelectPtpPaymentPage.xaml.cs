@@ -145,7 +145,7 @@ namespace GARVIRIO.Views
                         expDate.Insert(2, "/28");
                         expDate.Insert(6, "20");
 
-                        var expiration = DateTime.Parse(expDate.ToString());
+                        var expiration = DateTime.Parse(expDate.ToString(), CultureInfo.InvariantCulture);
 
                         CreditCard card = new CreditCard
                         {

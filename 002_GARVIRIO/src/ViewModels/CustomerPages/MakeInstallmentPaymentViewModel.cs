@@ -198,7 +198,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
 
         /// <summary>
         /// Expects the expiry typed without a slash, e.g. "0527": inserting "/28" gives "05/2827",
-        /// then inserting "20" gives "05/28/2027". The result is parsed with the current culture.
+        /// then inserting "20" gives "05/28/2027". The result is read month first whatever the culture.
         /// On failure or empty fields the save checkbox is cleared, but an exception leaves it as
         /// it was.
         /// </summary>
@@ -211,7 +211,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
                     StringBuilder sb = new StringBuilder(NewCardExpiration);
                     sb.Insert(2, "/28");
                     sb.Insert(6, "20");
-                    var myExpiration = DateTime.Parse(sb.ToString());
+                    var myExpiration = DateTime.Parse(sb.ToString(), CultureInfo.InvariantCulture);
                     var customer = Utils.CustomerInfo;
                     var newCard = new CreditCard()
                     {

@@ -338,7 +338,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
                     dateBuilder.Insert(2, "/28");
                     dateBuilder.Insert(6, "20");
 
-                    var datetime = DateTime.Parse(dateBuilder.ToString());
+                    var datetime = DateTime.Parse(dateBuilder.ToString(), System.Globalization.CultureInfo.InvariantCulture);
                     CreditCard card = new CreditCard()
                     {
                         Number = NewCardNumber,

@@ -153,9 +153,9 @@ namespace GARVIRIO.ViewModels.CustomerPages
                 newCardModel.FirstName = Helpers.Utils.CustomerInfo.FirstName;
                 newCardModel.LastName = Helpers.Utils.CustomerInfo.LastName;
                 newCardModel.Exp = Expiration;
-                // Convert.ToDateTime uses the current culture, and an unparseable expiration
-                // throws into the catch block.
-                newCardModel.Expiration = Convert.ToDateTime(Expiration);
+                // Expiration is read month first whatever the device's culture, and an
+                // unparseable expiration throws into the catch block.
+                newCardModel.Expiration = Convert.ToDateTime(Expiration, System.Globalization.CultureInfo.InvariantCulture);
                 newCardModel.IsDeleted = true;
 
                 decimal _amount = Convert.ToDecimal(Amount.Replace("$", ""));
