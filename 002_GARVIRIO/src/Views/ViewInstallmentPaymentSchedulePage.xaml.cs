@@ -38,7 +38,8 @@ namespace GARVIRIO.Views
             // active while the page is shown.
             MessagingCenter.Subscribe<App>(this, "ApplicationRestart", async (sender) =>
             {
-                await PopupNavigation.Instance.PopAsync(true);
+                if (PopupNavigation.Instance.PopupStack.Count > 0)
+                    await PopupNavigation.Instance.PopAsync(true);
                 return;
             });
 
