@@ -126,10 +126,10 @@ namespace GARVIRIO.Views
                     return;
                 }
                 var monthYear = Expiration.Text.Split('/');
-                // The first part of the expiry is read as the month and the second as the year,
-                // giving the first day of that month. Bad values throw here and end up in the
-                // catch below.
-                DateTime date = new(Convert.ToInt32(monthYear[1]), Convert.ToInt32(monthYear[0]), 1);
+                // The first part of the expiry is read as the month and the second as the year
+                // (a two-digit year in its century), giving the first day of that month. Bad
+                // values throw here and end up in the catch below.
+                DateTime date = new(System.Globalization.CultureInfo.InvariantCulture.Calendar.ToFourDigitYear(Convert.ToInt32(monthYear[1])), Convert.ToInt32(monthYear[0]), 1);
                 // Invariant culture keeps the slashes literal whatever the device locale.
                 viewModel.Expiration = date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                 viewModel.NewCardNumber = Regex.Replace(NewCardNumber.Text, @"\s", "");
