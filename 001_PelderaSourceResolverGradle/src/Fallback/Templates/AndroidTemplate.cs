@@ -94,7 +94,7 @@ namespace Peldera.SourceResolver.Gradle.Fallback.Templates
                     ExtractDependencies(gradleNode, dependencies, DefaultTab);
                     continue;
                 }
-                else if (gradleNode.Name.Contains("ext"))
+                else if (gradleNode.Name.Contains("ext") && !gradleNode.Name.Contains("apply plugin:"))
                 {
                     ExtractExtVariables(gradleNode, extVars, DefaultTab);
                     continue;
