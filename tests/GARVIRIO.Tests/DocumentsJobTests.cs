@@ -185,10 +185,19 @@ namespace GARVIRIO.Tests
         [Fact]
         public void DocumentsNotTickedAsReadAreRefused()
         {
-            Sign(Contracts(205), "Ann", "Lee", tick: false);
+            var page = Contracts(205);
+            Sign(page, "Ann", "Lee", tick: false);
 
             Assert.Equal(("Check Button", "Please check all radio buttons"), (LastAlert.Title, LastAlert.Message));
             Assert.IsType<LoanContractsPage>(Top);
+
+            // The first document ticked, unticked and ticked again leaves the second unread.
+            var first = All(page).OfType<RadioButton>().First();
+            TapOn(first);
+            TapOn(first);
+            TapOn(first);
+            Sign(page, "Ann", "Lee", tick: false);
+            Assert.Equal(("Check Button", "Please check all radio buttons"), (LastAlert.Title, LastAlert.Message));
         }
 
         [Fact]

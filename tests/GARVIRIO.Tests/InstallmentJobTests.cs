@@ -208,9 +208,12 @@ namespace GARVIRIO.Tests
             Press("NEXT");
             Press("Select");
             Press("SUBMIT PAYMENT");
+            // A second tap while the first is paying is not sent.
+            Press("SUBMIT PAYMENT");
 
             Alerted("Approved!");
             Until(() => Loan("paymentPlan", 104).TotalBalance == 120);
+            Assert.DoesNotContain(HeadlessPlatform.Alerts.Skip(alertsBefore), a => a.Title == "Declined!");
             PressIn(Card("paymentPlan", 104), "SCHEDULED PAYMENT HISTORY");
             var page = Opened<ViewPaymentSchedulePage>();
             var grid = page.FindByName<Syncfusion.SfDataGrid.XForms.SfDataGrid>("MyPaymentSchedule");

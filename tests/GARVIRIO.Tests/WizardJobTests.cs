@@ -146,6 +146,8 @@ namespace GARVIRIO.Tests
             Until(() => Android.Webkit.WebView.Loads.Any(l => l.Url.Contains("/Dashboard/BankVerification/Verify?id=501")));
             var load = Android.Webkit.WebView.Loads.Last();
             Assert.StartsWith(lender.Url + "/Pages/Login.aspx?ReturnUrl=", load.Url);
+            // Unescaped by the log-in page, the return address carries the id and the page's own parameters apart.
+            Assert.EndsWith("/Dashboard/BankVerification/Verify?id=501&Menu=false&tab=ibv", Uri.UnescapeDataString(load.Url));
             Assert.Equal("Bearer " + Utils.AccessToken, load.Headers["Authorization"]);
         }
 
