@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Autofac.Features.Indexed;
 using Peldera.SourceResolver.Gradle.PreProcessors;
@@ -35,7 +36,7 @@ namespace Peldera.SourceResolver.Gradle
         }
 
         /// <summary>
-        /// Takes the first line naming both the module and ".buildFileName" and returns the text
+        /// Takes the first project(':module').buildFileName line of the module and returns the text
         /// after the last '='; for "project(':app').buildFileName = 'app.gradle'" this gives
         /// "app.gradle". Returns an empty string when no line matches.
         /// </summary>
@@ -44,7 +45,7 @@ namespace Peldera.SourceResolver.Gradle
             const string buildFileNameKey = ".buildFileName";
             var buildFileName =
                 (from line in settingsFileContent
-                 where line.Contains(moduleName) && line.Contains(buildFileNameKey)
+                 where Regex.IsMatch(line, @"project\(['""]:*" + Regex.Escape(moduleName) + @"['""]\)") && line.Contains(buildFileNameKey)
                  select line.Split("=", StringSplitOptions.None).LastOrDefault()).FirstOrDefault();
             return buildFileName?.Replace('\'', ' ').Replace('"', ' ').Trim() ?? string.Empty;
         }
