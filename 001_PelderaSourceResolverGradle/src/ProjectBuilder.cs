@@ -21,7 +21,7 @@ namespace Peldera.SourceResolver.Gradle
         private const string RegexModuleExtractorQuotes = @"(\""(.*)\"")";
         private const string RegexModulePathExtractorByAliasTemplate = @"findProject\(':(?<path>.*)'\).name\s*=\s*'{0}'";
         private const string RegexModuleAliasExtractor = @"findProject\(':*(.*):.*'\).name\s*=\s*'(.*)'";
-        private const string RegexIncludeFlatModule = @"includeFlat\s.*({0}).*";
+        private const string RegexIncludeFlatModule = @"includeFlat\s.*['""]({0})['""].*";
 
         private readonly IGradleSettingsFileReader _settingsFileReader;
         private readonly IFileSystem _fileSystem;
@@ -134,7 +134,7 @@ namespace Peldera.SourceResolver.Gradle
         {
             module = GetRealModuleName(module, settingsContent);
 
-            var includeFlatModule =  string.Format(RegexIncludeFlatModule, module);
+            var includeFlatModule =  string.Format(RegexIncludeFlatModule, Regex.Escape(module));
             var includeFlatRegex = new Regex(includeFlatModule, RegexOptions.Compiled);
             // includeFlat modules live beside the root directory, so the search starts at the
             // parent of basePath.
