@@ -51,6 +51,20 @@ public sealed class GarvirioResolverTests : IDisposable
     }
 
     [Fact]
+    public async Task AnalyzerLeavesASiblingWithALongerNameToItsOwnResolution()
+    {
+        _host.Write("app/package.json", """{"name":"app","version":"1.0.0","workspaces":["packages/*"]}""");
+        _host.Write("app/packages/one/package.json", """{"name":"one","version":"1.0.0"}""");
+        _host.Write("app2/package.json", """{"name":"app2","version":"1.0.0"}""");
+
+        var configuration = await _host.Analyzer.GenerateResolveOptions(
+            new[] { "app/package.json", "app2/package.json", "app/packages/one/package.json" }, _host.Folder, _host.ScanArguments);
+
+        Assert.Equal(new[] { "app/package.json", "app2/package.json" }, configuration.FileResolveConfigurations.Keys.Order());
+        Assert.Equal(new[] { "app/packages/one/package.json" }, configuration.IgnoreFiles);
+    }
+
+    [Fact]
     public async Task AnalyzerSkipsAnInvalidPackageJson()
     {
         _host.WriteApp(App);
