@@ -1,9 +1,0 @@
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-
-namespace GARVIRIO.Views
-{
-    public partial class DashboardTabbedPage : TabbedPage
-    {
-    }
-}

@@ -1,9 +1,0 @@
-namespace GARVIRIO.Views
-{
-    using Xamarin.Forms;
-    using Xamarin.Forms.Xaml;
-
-    public partial class DashboardTabbedPage : TabbedPage
-    {
-    }
-}
