@@ -1,7 +1,7 @@
 namespace GARVIRIO
 {
     /// <summary>
-    /// The eligibility item the loan-offer converters (Views/ApplyNewLoan.2.xaml.cs) test for:
+    /// The eligibility item the loan-offer converters (Views/ApplyNewLoan.Layout.xaml.cs) test for:
     /// the members they read.
     /// </summary>
     public class ElligibleList
