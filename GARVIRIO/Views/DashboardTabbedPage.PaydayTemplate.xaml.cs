@@ -5,7 +5,7 @@ namespace GARVIRIO.Views
     using Xamarin.Forms.Internals;
 
     public partial class DashboardTabbedPage : global::Xamarin.Forms.TabbedPage {
-        private sealed partial class fc {
+        private sealed partial class PaydayCardTemplate {
             internal object[] parentValues;
 
             internal object LoadDataTemplate() {

@@ -6,7 +6,7 @@ namespace GARVIRIO.Views
 {
     public partial class DashboardTabbedPage : TabbedPage
     {
-        private sealed partial class fd
+        private sealed partial class PaymentPlanCardTemplate
         {
             internal object[] parentValues;
 

@@ -4,7 +4,7 @@ using Xamarin.Forms.Xaml;
 
 namespace GARVIRIO.Views {
     public partial class DashboardTabbedPage : TabbedPage {
-        private sealed partial class fg {
+        private sealed partial class PendingApplicationCardTemplate {
             internal object[] parentValues;
 
             internal object LoadDataTemplate() {

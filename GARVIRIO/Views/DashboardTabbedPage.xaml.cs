@@ -24,9 +24,9 @@ namespace GARVIRIO.Views
             BindableLayout.SetItemTemplate(InstallmentExtendPaymentList, CreateInstallmentItemTemplate());
             BindableLayout.SetItemTemplate(TexasPaydayView, new DataTemplate(LoadDataTemplate));
             BindableLayout.SetItemTemplate(TexasPaydayPendingRolloverView, new DataTemplate(CreatePendingRolloverLoanCard));
-            BindableLayout.SetItemTemplate(caPaydayList, new DataTemplate(new fc { parentValues = new object[] { this } }.LoadDataTemplate));
-            BindableLayout.SetItemTemplate(paymentPlan, new DataTemplate(new fd { parentValues = new object[] { this } }.LoadDataTemplate));
-            BindableLayout.SetItemTemplate(PendingApplications, new DataTemplate(new fg { parentValues = new object[] { this } }.LoadDataTemplate));
+            BindableLayout.SetItemTemplate(caPaydayList, new DataTemplate(new PaydayCardTemplate { parentValues = new object[] { this } }.LoadDataTemplate));
+            BindableLayout.SetItemTemplate(paymentPlan, new DataTemplate(new PaymentPlanCardTemplate { parentValues = new object[] { this } }.LoadDataTemplate));
+            BindableLayout.SetItemTemplate(PendingApplications, new DataTemplate(new PendingApplicationCardTemplate { parentValues = new object[] { this } }.LoadDataTemplate));
             BindableLayout.SetItemTemplate(PendingChanges, CreatePendingChangesTemplate());
             BindableLayout.SetItemTemplate(PtpPraposalList, CreatePaymentPlanTemplate());
             BindableLayout.SetItemTemplate(lHistoryStack, new DataTemplate(LoadHistoryDataTemplate));
