@@ -198,8 +198,7 @@ namespace Peldera.SourceResolver.Gradle
             searchDirs.AddRange(module.Split(':'));
             searchDirs.Add(buildFileName);
 
-            var buildFilePath = Path.Combine(searchDirs.ToArray());
-            return buildFilePath;
+            return Path.Combine(searchDirs.ToArray());
         }
     }
 }

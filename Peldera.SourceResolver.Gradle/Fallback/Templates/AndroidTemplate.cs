@@ -57,7 +57,7 @@ namespace Peldera.SourceResolver.Gradle.Fallback.Templates
 
         private string ReadAndroidFallbackTemplate()
         {
-            using (var resourceStream = ((EmbeddedResourceKey)new EmbeddedResourceKey<NamespaceProvider>("Resources.AndroidTemplate.gradle")).OpenResourceStream())
+            using (var resourceStream = new EmbeddedResourceKey<NamespaceProvider>("Resources.AndroidTemplate.gradle").OpenResourceStream())
             using (var reader = new StreamReader(resourceStream))
             {
                 return reader.ReadToEnd();

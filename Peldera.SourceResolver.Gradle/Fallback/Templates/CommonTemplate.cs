@@ -49,7 +49,7 @@ namespace Peldera.SourceResolver.Gradle.Fallback.Templates
 
         private string ReadCommonFallbackTemplate()
         {
-            using (var resourceStream = ((EmbeddedResourceKey)new EmbeddedResourceKey<NamespaceProvider>("Resources.CommonTemplate.gradle")).OpenResourceStream())
+            using (var resourceStream = new EmbeddedResourceKey<NamespaceProvider>("Resources.CommonTemplate.gradle").OpenResourceStream())
             using (var reader = new StreamReader(resourceStream))
             {
                 return reader.ReadToEnd();
