@@ -10,8 +10,7 @@ namespace GARVIRIO.Views {
 
 		private void MilitaryRadio_SelectedItemChanged(object sender, System.EventArgs e) {
 			// Sender must be a RadioButtonGroupView, or this line throws on null.
-			var selectedIndex = (sender as Plugin.InputKit.Shared.Controls.RadioButtonGroupView).SelectedIndex;
-			viewModel.MilitarySelectedIndex = selectedIndex;
+			viewModel.MilitarySelectedIndex = (sender as Plugin.InputKit.Shared.Controls.RadioButtonGroupView).SelectedIndex;
 		}
 	}
 }

@@ -128,9 +128,7 @@ namespace GARVIRIO.Views
 
         private async void ChangeDuedateBtn_Clicked(object sender, EventArgs e)
         {
-            var loanid = _loanId;
-            var selecteditem = _selecteditem;
-            await Navigation.PushAsync(new PaydayDueDateExtensionDoc(selecteditem, loanid));
+            await Navigation.PushAsync(new PaydayDueDateExtensionDoc(_selecteditem, _loanId));
             await PopupNavigation.Instance.PopAsync(true);
 
         }

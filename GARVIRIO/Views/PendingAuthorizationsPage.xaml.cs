@@ -56,14 +56,12 @@ namespace GARVIRIO.Views
 
         private void FirstNameEntry_TextChanged(object sender, TextChangedEventArgs e)
         {
-            var text = FirstNameEntry.Text;
-            viewModel.FirstName = text;
+            viewModel.FirstName = FirstNameEntry.Text;
         }
 
         private void LastNameEntry_TextChanged(object sender, TextChangedEventArgs e)
         {
-            var text = LastNameEntry.Text;
-            viewModel.LastName = text;
+            viewModel.LastName = LastNameEntry.Text;
         }
 
         private void RadioButton_Checked(object sender, EventArgs e)
@@ -86,8 +84,7 @@ namespace GARVIRIO.Views
                     viewModel.SignedDocs = false;
                 }
 
-                var root = button.CommandParameter;
-                var child = root as Section;
+                var child = button.CommandParameter as Section;
 
                 if (child != null && child.options != null && child.options.Count > 0)
                 {

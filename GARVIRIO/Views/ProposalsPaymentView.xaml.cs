@@ -302,9 +302,7 @@ namespace GARVIRIO.Views
 
             // The chosen date and the chosen time of day are combined into a single callback
             // DateTime. Its Kind is Unspecified.
-            DateTime dt = new DateTime(date.Year, date.Month, date.Day, time.Hours, time.Minutes, time.Seconds);
-
-            emailProposal.PreferredResponse.Note = dt;
+            emailProposal.PreferredResponse.Note = new DateTime(date.Year, date.Month, date.Day, time.Hours, time.Minutes, time.Seconds);
 
             // If this call throws, activity3 is never reset, and later sends and saves are
             // ignored.

@@ -252,14 +252,13 @@ namespace GARVIRIO.Views
 
                             // The outer frame adds the shadow and grey border, with zero padding
                             // so the grey grid background reaches its edges.
-                            Frame GridOverall = new Frame
+                            return new Frame
                             {
                                 HasShadow = true,
                                 BorderColor = Color.LightGray,
                                 Padding = 0,
                                 Content = GridParent
                             };
-                            return GridOverall;
                         });
 
             return header_template;

@@ -18,7 +18,7 @@ namespace GARVIRIO.Helpers.Mappers
         /// </summary>
         public static BasicLoan GetMappedLoan(LoanKind kind, LoanModel lModel, List<AchTransactionModel> achTrans, List<Models.LOC.Statements.LOCStatement> statements)
         {
-            var mLoan = new BasicLoan
+            return new BasicLoan
             {
                 LoanID = lModel.LoanID,
                 LoanType = lModel.LoanType.ToString(),
@@ -34,8 +34,6 @@ namespace GARVIRIO.Helpers.Mappers
                 AvailableLimit = Convert.ToDouble(lModel.AvailableLimit),
                 TotalBalance = Convert.ToDouble(lModel.Balance.Total)
             };
-
-            return mLoan;
         }
 
         /// <summary>
