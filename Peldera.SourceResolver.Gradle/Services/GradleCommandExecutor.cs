@@ -138,7 +138,7 @@ namespace Peldera.SourceResolver.Gradle.Services
 
             // For example Gradle 4 with Java 11 falls through and switches to JAVA_HOME_8, while
             // Gradle 4 with Java 8 or Gradle 6 with Java 17 keeps the environment unchanged.
-            if (gradleVersion >= 5 || javaVersion <= 8)
+            if (gradleVersion >= Constants.MinGradleVersionForJavaAbove8 || javaVersion <= Constants.Java8Version)
             {
                 return envVars;
             }
