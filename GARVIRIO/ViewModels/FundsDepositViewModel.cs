@@ -1,3 +1,4 @@
+using GARVIRIO.Enums;
 using GARVIRIO.Helpers;
 using GARVIRIO.Models;
 using System;
@@ -136,7 +137,7 @@ namespace GARVIRIO.ViewModels
             if (IsBusy)
                 return;
             // Back always goes to step 9 and passes over the step argument from the view.
-            MessagingCenter.Send<FundsDepositViewModel, int>(this, "SignupSteps", 9);
+            MessagingCenter.Send<FundsDepositViewModel, int>(this, "SignupSteps", (int)SignupStepsEnums.PersonalInformationCont);
         }
     }
 }

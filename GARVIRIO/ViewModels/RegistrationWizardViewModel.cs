@@ -1,3 +1,4 @@
+using GARVIRIO.Enums;
 using GARVIRIO.Models.User;
 using GARVIRIO.Views;
 using System;
@@ -132,7 +133,7 @@ namespace GARVIRIO.ViewModels
 
                 SelectedIndex = index;
                 // Index 17 is LoanDeniedView, so the denied step is told to load its content.
-                if (index == 17)
+                if (index == (int)SignupStepsEnums.Denial)
                 {
                     MessagingCenter.Send<RegistrationWizardViewModel, string>(this, "LoadDeniedSteps", "Load");
                     
@@ -148,7 +149,7 @@ namespace GARVIRIO.ViewModels
                 {
                     MessagingCenter.Send<RegistrationWizardViewModel, string>(this, "LoadContractSteps", "Load");
                 }
-                else if (SelectedIndex == 14)
+                else if (SelectedIndex == (int)SignupStepsEnums.PreapprovedLoans)
                 {
                     MessagingCenter.Send<RegistrationWizardViewModel, string>(this, "LoadLegalSteps", "Load");
                 }
@@ -161,7 +162,7 @@ namespace GARVIRIO.ViewModels
             MessagingCenter.Subscribe<SignLoanAgreementViewModel, NewCustStatementModel>(this, "SignupSteps", (obj, stmtModel) => {
                 if (String.IsNullOrEmpty(stmtModel.Status))
                 {
-                    SelectedIndex = 14;
+                    SelectedIndex = (int)SignupStepsEnums.PreapprovedLoans;
                 }
                 else
                 {
@@ -217,12 +218,12 @@ namespace GARVIRIO.ViewModels
                 // One-time loads for a wizard that opens directly on the contract (15) or legal
                 // (13) step. Landing on any index above 11 clears the flag, so these loads do not
                 // repeat later.
-                if (SelectedIndex == 15 && IsInstantInitialied)
+                if (SelectedIndex == (int)SignupStepsEnums.Funding && IsInstantInitialied)
                 {
                     IsInstantInitialied = false;
                     MessagingCenter.Send<RegistrationWizardViewModel, string>(this, "LoadContractSteps", "Load");
                 }
-                else if (SelectedIndex == 13 && IsInstantInitialied)
+                else if (SelectedIndex == (int)SignupStepsEnums.Legal && IsInstantInitialied)
                 {
                     IsInstantInitialied = false;
                     MessagingCenter.Send<RegistrationWizardViewModel, string>(this, "LoadLegalSteps", "Load");

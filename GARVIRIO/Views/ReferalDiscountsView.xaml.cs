@@ -1,3 +1,4 @@
+using GARVIRIO.Enums;
 using GARVIRIO.Helpers;
 using GARVIRIO.Models;
 using System;
@@ -113,7 +114,7 @@ namespace GARVIRIO.Views
                         Utils.UserModel = getStepsResult;
                     }
 
-                    MessagingCenter.Send<ReferalDiscountsView, int>(this, "SignupSteps", 13);
+                    MessagingCenter.Send<ReferalDiscountsView, int>(this, "SignupSteps", (int)SignupStepsEnums.Legal);
                 }
             }
             catch (Exception ex)
