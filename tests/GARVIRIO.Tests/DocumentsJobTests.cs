@@ -38,7 +38,7 @@ namespace GARVIRIO.Tests
 
     /// <summary>
     /// Sign or cancel a pending application, sign pending changes, view a loan's or an
-    /// application's documents (issue 13), as Ann on the dashboard.
+    /// application's documents, as Ann on the dashboard.
     /// </summary>
     public class DocumentsJobTests : JobTests, IClassFixture<DocumentsBackEnd>
     {

@@ -35,7 +35,7 @@ namespace GARVIRIO.Tests
     }
 
     /// <summary>
-    /// Installment loans, past-due loans and payment plans (issue 12): pay, change the due date, see
+    /// Installment loans, past-due loans and payment plans: pay, change the due date, see
     /// the schedule, pay in collections, set up a plan from a proposal, pay it and see its schedule.
     /// </summary>
     public class InstallmentJobTests : JobTests, IClassFixture<InstallmentBackEnd>

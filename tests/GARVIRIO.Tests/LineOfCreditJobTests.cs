@@ -35,7 +35,7 @@ namespace GARVIRIO.Tests
     }
 
     /// <summary>
-    /// A line of credit (issue 14): draw on it, see its statements, their billing statement and its
+    /// A line of credit: draw on it, see its statements, their billing statement and its
     /// ACH history, pay it and close it, from its card on the dashboard.
     /// </summary>
     public class LineOfCreditJobTests : JobTests, IClassFixture<LineOfCreditBackEnd>

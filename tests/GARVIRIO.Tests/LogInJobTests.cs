@@ -36,7 +36,7 @@ namespace GARVIRIO.Tests
     }
 
     /// <summary>
-    /// Log in with an SMS code and land on the dashboard (issue 7), through MainActivity on the
+    /// Log in with an SMS code and land on the dashboard, through MainActivity on the
     /// stand-ins against the lender back end stand-in.
     /// </summary>
     public class LogInJobTests : JobTests, IClassFixture<LogInBackEnd>

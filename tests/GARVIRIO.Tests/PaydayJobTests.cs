@@ -34,7 +34,7 @@ namespace GARVIRIO.Tests
     }
 
     /// <summary>
-    /// A Texas customer's payday loans (issue 11): paid with a saved or a new card, a payment
+    /// A Texas customer's payday loans: paid with a saved or a new card, a payment
     /// scheduled under a signed rollover contract and cancelled, the due date extended.
     /// </summary>
     public class PaydayJobTests : JobTests, IClassFixture<PaydayBackEnd>

@@ -35,8 +35,8 @@ namespace GARVIRIO.Tests
     }
 
     /// <summary>
-    /// Edit one's profile, answer the survey and reach the dashboard after an expired password
-    /// (issue 15), through MainActivity against the lender back end stand-in.
+    /// Edit one's profile, answer the survey and reach the dashboard after an expired password,
+    /// through MainActivity against the lender back end stand-in.
     /// </summary>
     public class ProfileJobTests : JobTests, IClassFixture<ProfileBackEnd>
     {

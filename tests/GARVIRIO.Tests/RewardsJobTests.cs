@@ -43,7 +43,7 @@ namespace GARVIRIO.Tests
     }
 
     /// <summary>
-    /// See one's rewards and redeem them for a new loan (issue 16), through MainActivity on the
+    /// See one's rewards and redeem them for a new loan, through MainActivity on the
     /// stand-ins against the lender back end stand-in.
     /// </summary>
     public class RewardsJobTests : JobTests, IClassFixture<RewardsBackEnd>

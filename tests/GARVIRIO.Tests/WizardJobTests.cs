@@ -32,7 +32,7 @@ namespace GARVIRIO.Tests
     }
 
     /// <summary>
-    /// Apply for a first loan through the sign-up wizard (issue 10): an applicant continues from
+    /// Apply for a first loan through the sign-up wizard: an applicant continues from
     /// log-in to the approved view and the bank verification page, a new customer creates an
     /// account, an application is denied; and the refusals the steps check.
     /// </summary>
