@@ -19,7 +19,7 @@ namespace GARVIRIO.Views
         DocumentModel _customer;
         string fname;
         string lname;
-        BasicLoan Lt;
+        BasicLoan _loan;
         List<string> selectedList;
         public string AccessToken { get; set; }
         public DocumentModel Customer
@@ -43,12 +43,12 @@ namespace GARVIRIO.Views
             InitializeComponent();
 
             cust = Utils.CustomerInfo;
-            Lt = loan;
+            _loan = loan;
             inputLName.HelperText = "Last Name : " + cust.LastName;
             viewModel.Amount = amount;
-            var helsytxt = new LabelStyle() { FontSize = 17 };
-            inputFName.HelperLabelStyle = helsytxt;
-            inputLName.HelperLabelStyle = helsytxt;
+            var helperLabelStyle = new LabelStyle() { FontSize = 17 };
+            inputFName.HelperLabelStyle = helperLabelStyle;
+            inputLName.HelperLabelStyle = helperLabelStyle;
             inputFName.HelperText = "First Name : " + cust.FirstName;
         }
         protected override void OnAppearing()
@@ -74,9 +74,9 @@ namespace GARVIRIO.Views
             var lbel = sender as Label;
             var gestureRecognizer = lbel.GestureRecognizers[0] as TapGestureRecognizer;
             // The parameter is the bound Section; its contract string is opened in the web view.
-            string contr = (gestureRecognizer.CommandParameter as Section).contract;
-            Cont = contr;
-            await Navigation.PushAsync(new Views.ContractPageWebView(contr));
+            string contractHtml = (gestureRecognizer.CommandParameter as Section).contract;
+            Cont = contractHtml;
+            await Navigation.PushAsync(new Views.ContractPageWebView(contractHtml));
         }
 
         private void FirstNameEntry_TextChanged(object sender, TextChangedEventArgs e)
@@ -95,10 +95,10 @@ namespace GARVIRIO.Views
         {
             try
             {
-                var rbutton = sender as Plugin.InputKit.Shared.Controls.RadioButton;
-                if (rbutton.IsChecked)
+                var radioButton = sender as Plugin.InputKit.Shared.Controls.RadioButton;
+                if (radioButton.IsChecked)
                 {
-                    selectedList.Add(rbutton.IsChecked.ToString());
+                    selectedList.Add(radioButton.IsChecked.ToString());
                     // SignedDocs counts ticked sections: an entry is added on check and removed
                     // on uncheck, so the count reaches the section total only when all are ticked.
                     SignedDocs = (selectedList.Count == viewModel.Contract.Sections.Count);
@@ -109,13 +109,13 @@ namespace GARVIRIO.Views
                     SignedDocs = false;
                 }
 
-                var sections = rbutton.CommandParameter;
-                var exproblem = sections as Section;
-                if (exproblem != null && exproblem.options != null && exproblem.options.Count > 0)
+                var parameter = radioButton.CommandParameter;
+                var section = parameter as Section;
+                if (section != null && section.options != null && section.options.Count > 0)
                 {
                     // Sub-options copy the section's checked state, so ticking a section ticks all
                     // of its options and unticking clears them.
-                    exproblem.options.ToList().ForEach(x => x.isChecked = exproblem.isChecked);
+                    section.options.ToList().ForEach(x => x.isChecked = section.isChecked);
                 }
             }
             catch (Exception ex)
@@ -126,9 +126,9 @@ namespace GARVIRIO.Views
 
         async void btnNudge_Clicked(object sender, EventArgs e)
         {
-            var xBtn = sender as Button;
-            var Parameter = xBtn.CommandParameter as String;
-            if (Parameter == "YES")
+            var nudgeButton = sender as Button;
+            var answer = nudgeButton.CommandParameter as String;
+            if (answer == "YES")
             {
                 viewModel.IsNudgeOpened = false;
             }
@@ -181,15 +181,15 @@ namespace GARVIRIO.Views
                     await DisplayAlert("Check Button", "Please check all radio buttons", "OK");
                     return;
                 }
-                var militaryCheckList = viewModel.ContractsCollection.FirstOrDefault(x => x.options.Count > 0);
+                var authorizationSection = viewModel.ContractsCollection.FirstOrDefault(x => x.options.Count > 0);
                 // The nudge is skipped when it was already answered with NO or when the customer
                 // has no card on file.
-                if (militaryCheckList != null && !viewModel.IsExecutedFromNodge && viewModel.IsCardExists)
+                if (authorizationSection != null && !viewModel.IsExecutedFromNodge && viewModel.IsCardExists)
                 {
                     // The nudge opens when any option of the first section with options is
                     // unchecked and the second option is also unchecked. Indexing options[1]
                     // assumes at least two options, and with one it throws into the catch.
-                    if (militaryCheckList.options.FirstOrDefault(x => !x.isChecked) != null && !militaryCheckList.options[1].isChecked)
+                    if (authorizationSection.options.FirstOrDefault(x => !x.isChecked) != null && !authorizationSection.options[1].isChecked)
                     {
                         viewModel.IsNudgeOpened = true;
                         viewModel.IsBusy = false;
@@ -208,14 +208,14 @@ namespace GARVIRIO.Views
                 // The fee is the first payable's CabFee plus ProjectedInterest. Only Payables[0]
                 // is read, so an empty Payables list throws here and the catch below shows the
                 // generic failure alert.
-                var feeAmount = Lt.Payables[0].CabFee + Lt.Payables[0].ProjectedInterest;
+                var feeAmount = _loan.Payables[0].CabFee + _loan.Payables[0].ProjectedInterest;
                 // Example: Balance 500, ProjectedInterest 75, Interest 25 gives 550. With CabFee
                 // 50 the fee is 125, so the rollover amount is 425.
-                var amount = (Lt.Payables[0].Balance + Lt.Payables[0].ProjectedInterest) - Lt.Payables[0].Interest;
+                var amount = (_loan.Payables[0].Balance + _loan.Payables[0].ProjectedInterest) - _loan.Payables[0].Interest;
 
                 rollover = new RolloverModel
                 {
-                    originalLoanID = Lt.LoanID,
+                    originalLoanID = _loan.LoanID,
                     amount = Convert.ToInt32(amount - feeAmount),
                     buydown = (viewModel.Amount - feeAmount).ToString(),
                     signature = cust.FirstName + " " + cust.LastName,
@@ -226,7 +226,7 @@ namespace GARVIRIO.Views
                 }; 
                 // Only Payday loans are posted. Other types fall through, clear IsBusy, and show
                 // nothing.
-                if (Lt.LoanType.ToString() == "Payday")
+                if (_loan.LoanType.ToString() == "Payday")
                 {
                     var val = await App.ServiceManager.PostSignedPaydayRolloverContract(rollover);
                     if (val == "OK")
