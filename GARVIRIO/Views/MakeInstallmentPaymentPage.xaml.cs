@@ -49,43 +49,43 @@ namespace GARVIRIO.Views
                 viewModel.LoanModel = value;
                 // For a LineOfCredit the loan amount replaces TotalBalance on the shared model, so
                 // the custom-amount cap, labels and balance check all use it.
-                var val = viewModel.LoanModel.LoanType == "LineOfCredit" ? viewModel.LoanModel.LoanAmount : viewModel.LoanModel.TotalBalance;
-                viewModel.LoanModel.TotalBalance = val;
+                var balance = viewModel.LoanModel.LoanType == "LineOfCredit" ? viewModel.LoanModel.LoanAmount : viewModel.LoanModel.TotalBalance;
+                viewModel.LoanModel.TotalBalance = balance;
                 Models.Customer customerInfo = Helpers.Utils.CustomerInfo;
 
                 // Distinct runs only when there is more than one card.
                 var cards = (customerInfo.CreditCards.Count > 1 ? customerInfo.CreditCards?.Distinct() : customerInfo.CreditCards);
 
                 BindableLayout.SetItemsSource(custom, cards);
-                var pd = "";
+                var pastDuePrefix = "";
                 if (viewModel.LoanModel.PastDueBalance > 0)
                 {
                     // With a past-due balance, the current-due label reads "Past & Current due
                     // ...".
-                    pd = "Past & ";
+                    pastDuePrefix = "Past & ";
                     pastpaymentrb.IsVisible = true;
                     pastpaymentrb.Text = string.Format("Past due ${0} due on {1}", viewModel.LoanModel.PastDueBalance, viewModel.LoanModel.PastDueOn.ToString("MMMM dd, yyyy"));
 
                 }
 
-                var compcur = viewModel.LoanModel.DueBalance;
-                var payamount = viewModel.LoanModel.TotalBalance;
+                var currentDue = viewModel.LoanModel.DueBalance;
+                var maxPayment = viewModel.LoanModel.TotalBalance;
 
                 if (viewModel.LoanModel.Payables != null && viewModel.LoanModel.Payables.Count > 0)
                 {
                     // Only the first payable's due date is shown.
                     string PayableDate = viewModel.LoanModel.Payables[0].DueDate.ToString("MMMM dd, yyyy");
-                    paymentrb.Text = string.Format("{0}Current due ${1} due on {2}", pd, compcur, PayableDate);
+                    paymentrb.Text = string.Format("{0}Current due ${1} due on {2}", pastDuePrefix, currentDue, PayableDate);
                 }
                 else
                 {
                     paymentrb.IsVisible = false;
                 }
 
-                optionalPymt.Text = string.Format("Any amount up to ${0} [Min: $20.00]", payamount);
+                optionalPymt.Text = string.Format("Any amount up to ${0} [Min: $20.00]", maxPayment);
                 // Starts at the $20 minimum so the custom option is valid as soon as it is picked.
                 amountentry.Text = "20";
-                amountentry.Placeholder = string.Format("Amount($20-${0})", payamount);
+                amountentry.Placeholder = string.Format("Amount($20-${0})", maxPayment);
             }
             catch (Exception)
             {
