@@ -14,13 +14,13 @@ namespace GARVIRIO.Views
         public partial class PaydayDueDateExtensionDoc : ContentPage
         {
             List<string> selectedList; 
-            public PaydayDueDateExtensionDoc(string D,int loanID)
+            public PaydayDueDateExtensionDoc(string newDueDate,int loanID)
             {
             InitializeComponent();
             viewModel.Cust = Utils.CustomerInfo;
             viewModel.LoanID = loanID;
-            // D must be a date string that Convert.ToDateTime can parse.
-            viewModel.Date = Convert.ToDateTime(D);
+            // newDueDate must be a date string that Convert.ToDateTime can parse.
+            viewModel.Date = Convert.ToDateTime(newDueDate);
             var labelStyle = new Syncfusion.XForms.TextInputLayout.LabelStyle()
             {
                 FontSize = 17
@@ -67,8 +67,8 @@ namespace GARVIRIO.Views
                     selectedList.Remove(true.ToString());
                     viewModel.SignedDocs = false;
                  }
-             var ticker = radioButton.CommandParameter;
-            var section = ticker as Section;
+             var parameter = radioButton.CommandParameter;
+            var section = parameter as Section;
 
                 if (section != null && section.options != null && section.options.Count > 0)
                 {
