@@ -19,10 +19,10 @@ namespace GARVIRIO.Views
 
         #region CONSTRUCTOR
 
-        public ViewInstallmentPaymentSchedulePage(List<BasicLoan> cLones)
+        public ViewInstallmentPaymentSchedulePage(List<BasicLoan> loans)
         {
             InitializeComponent();
-            this.CustLoans = cLones;
+            this.CustLoans = loans;
             paymentScheduleGrid.GridStyle.AlternatingRowColor = Color.LightGray;
             paymentScheduleGrid.AlternationCount = 2;
             Indicator.IsRunning = true;
