@@ -125,10 +125,10 @@ namespace GARVIRIO.Views
         {
             try
             {
-                Plugin.InputKit.Shared.Controls.RadioButton checkBox = (sender as Plugin.InputKit.Shared.Controls.RadioButton);
-                if (checkBox.IsChecked==true)
+                Plugin.InputKit.Shared.Controls.RadioButton radioButton = (sender as Plugin.InputKit.Shared.Controls.RadioButton);
+                if (radioButton.IsChecked==true)
                 {
-                    viewModel.SelectedList.Add(checkBox.IsChecked.ToString());
+                    viewModel.SelectedList.Add(radioButton.IsChecked.ToString());
                     // SignedDocs becomes true only when the number of checked entries equals the
                     // number of contract sections.
                     viewModel.SignedDocs = viewModel.SelectedList.Count == viewModel.SectionList.Count;
@@ -140,15 +140,15 @@ namespace GARVIRIO.Views
                     viewModel.SignedDocs = false;
                 }
 
-                var Parent = checkBox.CommandParameter as Models.Section;
-                if (Parent!=null)
+                var section = radioButton.CommandParameter as Models.Section;
+                if (section!=null)
                 {
-                    if (Parent.options != null && Parent.options.Count > 0)
+                    if (section.options != null && section.options.Count > 0)
                     {
                         // Each sub-option copies the parent section's isChecked state.
-                        Parent.options.ForEach(x =>
+                        section.options.ForEach(x =>
                         {
-                            x.isChecked = Parent.isChecked;
+                            x.isChecked = section.isChecked;
                         });
                     }
                 }
