@@ -21,7 +21,7 @@ namespace GARVIRIO.Views
         private string thirdduedate;
         private string fourthduedate;
         private string fifthduedate;
-        private string _selecteditem = string.Empty;
+        private string _selectedDueDate = string.Empty;
         public string selecteditem { get; set; }
 
 
@@ -119,7 +119,7 @@ namespace GARVIRIO.Views
         {
             var picker = sender as Picker;
             var selectedItem = picker.SelectedItem;
-            _selecteditem =  selectedItem.ToString();
+            _selectedDueDate =  selectedItem.ToString();
 
 
 
@@ -130,10 +130,10 @@ namespace GARVIRIO.Views
             try
             {
                 var culture = CultureInfo.InvariantCulture;
-            var order = _loanId;
-            // The button stays disabled until a date label is tapped, so _selecteditem always
+            var loanId = _loanId;
+            // The button stays disabled until a date label is tapped, so _selectedDueDate always
             // holds one of the five date strings here.
-            var newDueDate = Convert.ToDateTime(_selecteditem);
+            var newDueDate = Convert.ToDateTime(_selectedDueDate);
             // A loan without payables sends nothing and shows no message.
             if (loan.Payables != null && loan.Payables.Count > 0)
             {
@@ -151,7 +151,7 @@ namespace GARVIRIO.Views
                 };
 
                 string response =
-                    await App.ServiceManager.PostChangeDueDate(extendDate, payablesDueDate, order);
+                    await App.ServiceManager.PostChangeDueDate(extendDate, payablesDueDate, loanId);
                           // Only the exact response "OK" counts as success.
                           if(response == "OK")
                             {
@@ -191,8 +191,8 @@ namespace GARVIRIO.Views
             ThirdDate.TextColor = Color.Blue;
             FirstDate.TextColor = Color.Green;
             SecondDate.TextColor = Color.Blue;
-            _selecteditem = string.Empty;
-             _selecteditem = firstduedate;
+            _selectedDueDate = string.Empty;
+             _selectedDueDate = firstduedate;
              ChangeDuedateBtn.IsEnabled = true;
         }
 
@@ -203,8 +203,8 @@ namespace GARVIRIO.Views
             ThirdDate.TextColor = Color.Blue;
             SecondDate.TextColor = Color.Green;
             FirstDate.TextColor = Color.Blue;
-            _selecteditem = string.Empty;
-            _selecteditem = secondduedate;
+            _selectedDueDate = string.Empty;
+            _selectedDueDate = secondduedate;
 
             ChangeDuedateBtn.IsEnabled = true;
         }
@@ -216,8 +216,8 @@ namespace GARVIRIO.Views
             ThirdDate.TextColor = Color.Green;
             SecondDate.TextColor = Color.Blue;
             FirstDate.TextColor = Color.Blue;
-            _selecteditem = string.Empty;
-            _selecteditem = thirdduedate;
+            _selectedDueDate = string.Empty;
+            _selectedDueDate = thirdduedate;
 
             ChangeDuedateBtn.IsEnabled = true;
         }
@@ -229,8 +229,8 @@ namespace GARVIRIO.Views
             ThirdDate.TextColor = Color.Blue;
             SecondDate.TextColor = Color.Blue;
             FirstDate.TextColor = Color.Blue;
-            _selecteditem = string.Empty;
-            _selecteditem = fourthduedate;
+            _selectedDueDate = string.Empty;
+            _selectedDueDate = fourthduedate;
 
             ChangeDuedateBtn.IsEnabled = true;
         }
@@ -242,8 +242,8 @@ namespace GARVIRIO.Views
             ThirdDate.TextColor = Color.Blue;
             SecondDate.TextColor = Color.Blue;
             FirstDate.TextColor = Color.Blue;
-            _selecteditem = string.Empty;
-            _selecteditem = fifthduedate;
+            _selectedDueDate = string.Empty;
+            _selectedDueDate = fifthduedate;
 
             ChangeDuedateBtn.IsEnabled = true;
         }
