@@ -18,7 +18,7 @@ namespace GARVIRIO.Views
     public partial class RIPaymentPage : PopupPage
     {
         public readonly RIPaymentViewModel viewModel;
-        public RIPaymentPage(BasicLoan riLoans)
+        public RIPaymentPage(BasicLoan pastDueLoan)
         {
             InitializeComponent();
             viewModel = new(); ;
@@ -32,13 +32,13 @@ namespace GARVIRIO.Views
             // list is bound as is.
             var validCard = customer.CreditCards.Count > 1 ? customer.CreditCards?.Distinct() : customer.CreditCards;
             BindableLayout.SetItemsSource(this.custom, validCard);
-            viewModel.RIModel = riLoans;
+            viewModel.RIModel = pastDueLoan;
             // The due date shown is the last payable's; for three payables that is index 2, and an
             // empty Payables list throws here.
-            paymentRI.Text = $"Past due ${riLoans.TotalBalance} due on {riLoans.Payables[(riLoans.Payables.Count)-1].DueDate.ToString("MMMM d, yyyy")}";
-            optionalRIPymt.Text = $"Any amount up to ${riLoans.TotalBalance} [Min: $20.00]";
+            paymentRI.Text = $"Past due ${pastDueLoan.TotalBalance} due on {pastDueLoan.Payables[(pastDueLoan.Payables.Count)-1].DueDate.ToString("MMMM d, yyyy")}";
+            optionalRIPymt.Text = $"Any amount up to ${pastDueLoan.TotalBalance} [Min: $20.00]";
             amountRIEntry.Text = "20";
-            amountRIEntry.Placeholder=$"($20-${riLoans.TotalBalance})";
+            amountRIEntry.Placeholder=$"($20-${pastDueLoan.TotalBalance})";
             // The full balance, checked in the XAML, is the amount until another choice is made.
             RadioButtonGroupView_SelectedItemChanged(paymentRI, EventArgs.Empty);
            
@@ -205,12 +205,12 @@ namespace GARVIRIO.Views
             RIPaymentStack.IsVisible = false;
             CreditCardStack.IsVisible = false;
             // Each card's button carries its card as the CommandParameter.
-            var cardpaybtn = (sender as Button).CommandParameter as CreditCard;
-            viewModel.CreditCard = cardpaybtn;
-            var cardNum = cardpaybtn.Number;
+            var card = (sender as Button).CommandParameter as CreditCard;
+            viewModel.CreditCard = card;
+            var cardNum = card.Number;
             txtSelCardNo.Text = cardNum;
             viewModel.SelectedCardNumber = cardNum;
-            txtExpriry.Text = cardpaybtn.Exp;
+            txtExpriry.Text = card.Exp;
             finalPaymentStep.IsVisible = true;
         }
 
