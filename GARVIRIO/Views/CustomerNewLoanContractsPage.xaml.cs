@@ -47,11 +47,11 @@ namespace GARVIRIO.Views
 
         private async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
-            var gr = sender as Label;
+            var label = sender as Label;
             // Both tappable labels in the item template carry one tap recognizer whose parameter
             // is that row's Section.
-            var tGesture = (TapGestureRecognizer)gr.GestureRecognizers[0];
-            var section = tGesture.CommandParameter as Section;
+            var tap = (TapGestureRecognizer)label.GestureRecognizers[0];
+            var section = tap.CommandParameter as Section;
 
             viewModel.Cont = section.contract;
             await Navigation.PushAsync(new ContractPageWebView(viewModel.Cont));
@@ -77,8 +77,8 @@ namespace GARVIRIO.Views
                     viewModel.SignedDocs = false;
                 }
 
-                var dummy = btn.CommandParameter;
-                var item = dummy as Section;
+                var parameter = btn.CommandParameter;
+                var item = parameter as Section;
 
                 if (item != null && item.options != null && item.options.Count > 0)
                 {

@@ -47,20 +47,20 @@ namespace GARVIRIO.Views
         {
 			// Both labels in a row carry the row's Section as the first recognizer's
 			// CommandParameter.
-			var con = (((TapGestureRecognizer)(sender as Label).GestureRecognizers[0]).CommandParameter as Section).contract;
-			viewModel.Cont = con;
-			await Navigation.PushAsync(new ContractPageWebView(con));
+			var contractHtml = (((TapGestureRecognizer)(sender as Label).GestureRecognizers[0]).CommandParameter as Section).contract;
+			viewModel.Cont = contractHtml;
+			await Navigation.PushAsync(new ContractPageWebView(contractHtml));
 		}
 
         private void RadioButton_Checked(object sender, EventArgs e)
         {
 			try
 			{
-				var myelement = sender as Plugin.InputKit.Shared.Controls.RadioButton;
-				if (myelement.IsChecked)
+				var radioButton = sender as Plugin.InputKit.Shared.Controls.RadioButton;
+				if (radioButton.IsChecked)
 				{
-					viewModel.btnChecked = myelement.IsChecked.ToString();
-					viewModel.SelectedList.Add(myelement.IsChecked.ToString());
+					viewModel.btnChecked = radioButton.IsChecked.ToString();
+					viewModel.SelectedList.Add(radioButton.IsChecked.ToString());
 					// Signing is enabled only once the number of recorded ticks equals the number
 					// of contract sections.
 					viewModel.SignedDocs = viewModel.SelectedList.Count == viewModel.Contract.Sections.Count;
@@ -70,8 +70,8 @@ namespace GARVIRIO.Views
 					viewModel.SelectedList.Remove(bool.TrueString);
 					viewModel.SignedDocs = false;
 				}
-				var com = myelement.CommandParameter;
-				var item = com as Section;
+				var parameter = radioButton.CommandParameter;
+				var item = parameter as Section;
 				if (item != null && item.options != null && item.options.Count>0)
 				{
 					// Sub-options follow the parent section's checked state.
