@@ -514,16 +514,16 @@ namespace GARVIRIO.Views
                         // The service replies with a message string. Text containing "Invalid",
                         // "Decline" or "Something", or an empty reply, is treated as a rejection
                         // and keeps the customer on the card form.
-                        var _newcard = await App.ServiceManager.AddOrEditCard(req);
+                        var addCardResult = await App.ServiceManager.AddOrEditCard(req);
 
-                        if (string.IsNullOrEmpty(_newcard) || _newcard.Contains("Invalid") || _newcard.Contains("Decline") || _newcard.Contains("Something"))
+                        if (string.IsNullOrEmpty(addCardResult) || addCardResult.Contains("Invalid") || addCardResult.Contains("Decline") || addCardResult.Contains("Something"))
                         {
-                            await DisplayAlert("Invalid!", _newcard, "OK");
+                            await DisplayAlert("Invalid!", addCardResult, "OK");
                             return;
                         }
                         else
                         {
-                            await DisplayAlert("Success!", _newcard, "OK");
+                            await DisplayAlert("Success!", addCardResult, "OK");
 
                             SelectAmount.IsVisible = true;
 
@@ -602,10 +602,10 @@ namespace GARVIRIO.Views
 
         void LoanTypeSelect_Tapped(object sender, EventArgs e)
         {
-            var currentButton = ((Xamarin.Forms.Frame)sender);
+            var productFrame = ((Xamarin.Forms.Frame)sender);
             // The tapped frame carries its Eligibility as its binding context. A null context
             // leaves Submit unchanged.
-            var model = (Eligibility)currentButton.BindingContext;
+            var model = (Eligibility)productFrame.BindingContext;
 
             if (model != null)
             {
