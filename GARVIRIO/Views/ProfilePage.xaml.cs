@@ -86,10 +86,10 @@ namespace GARVIRIO.Views
             // Expiration text is taken as MM/YY: "28/" goes in after the month and "20" before the
             // year, so "07/26" becomes "07/28/2026", day 28 of that month, read month first
             // whatever the device's culture.
-            DateTime temp;
+            DateTime expiration;
             try
             {
-                temp = Convert.ToDateTime(txtExpiration.Text.Insert(3, "28/").Insert(6,"20"), System.Globalization.CultureInfo.InvariantCulture);
+                expiration = Convert.ToDateTime(txtExpiration.Text.Insert(3, "28/").Insert(6,"20"), System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (Exception ex) when (ex is FormatException || ex is ArgumentOutOfRangeException)
             {
@@ -115,7 +115,7 @@ namespace GARVIRIO.Views
                 IsNew = true,
                 FirstName = txtFirstName.Text,
                 LastName = txtLastName.Text,
-                Expiration = temp,
+                Expiration = expiration,
                 IsDeleted = true
             };
 
@@ -128,18 +128,18 @@ namespace GARVIRIO.Views
         
         private async void Card_Clicked(object sender, EventArgs e)
         {
-            var parameter = sender as Button;
+            var cardButton = sender as Button;
             // The button label doubles as state: the first tap only relabels it, and the second
             // tap submits the card in CommandParameter.
-            if(parameter.Text == "Edit Card")
+            if(cardButton.Text == "Edit Card")
             {
-                parameter.Text = "Update";
+                cardButton.Text = "Update";
                 
             }else
             {
-                var card = parameter.CommandParameter as CreditCard;
+                var card = cardButton.CommandParameter as CreditCard;
                 await viewModel.ExecuteEditCardCommand(card);
-                parameter.Text = "Edit Card";
+                cardButton.Text = "Edit Card";
             }
         }
 
