@@ -7,7 +7,7 @@ namespace GARVIRIO.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ApplicationWebView : ContentPage
     {
-        string _contract;
+        string _url;
         /// <summary>
         /// The url argument is the address of a page on the lender's site (the legal step's policies
         /// and disclosures); GARVIRIO_API_URL stands for the lender's host as for every address.
@@ -15,7 +15,7 @@ namespace GARVIRIO.Views
         public ApplicationWebView(string url)
         {
             InitializeComponent();
-            _contract = url;
+            _url = url;
         }
         protected override void OnAppearing()
         {
@@ -28,7 +28,7 @@ namespace GARVIRIO.Views
         }
         public void DocumentView()
         {
-            Policy.Source = RestService.Address(_contract);
+            Policy.Source = RestService.Address(_url);
             Policy.IsVisible = true;
         }
         /// <summary>
