@@ -21,10 +21,10 @@ namespace GARVIRIO.Views
 
         /// <summary>
         /// Fills billing fields from Utils.CustomerInfo and sets both amounts from the first
-        /// payable. minAmt is the loan's DueBalance when isCancelSch is true, otherwise the first
+        /// payable. minAmt is the loan's DueBalance when hasScheduledPayment is true, otherwise the first
         /// payable's balance.
         /// </summary>
-        public MakePaydayPaymentPage(BasicLoan value, bool isCancelSch)
+        public MakePaydayPaymentPage(BasicLoan value, bool hasScheduledPayment)
         {
             InitializeComponent();
             viewModel = new MakePaydayPaymentViewModel();
@@ -43,7 +43,7 @@ namespace GARVIRIO.Views
 
             BindableLayout.SetItemsSource(custom, cards);
             viewModel.LoanModel = value;
-            minAmt = isCancelSch ? (double)viewModel.LoanModel.DueBalance : viewModel.LoanModel.Payables[0].Balance;
+            minAmt = hasScheduledPayment ? (double)viewModel.LoanModel.DueBalance : viewModel.LoanModel.Payables[0].Balance;
             // The total and the amount sent to the view model are always the first payable's
             // balance, whichever minAmt was picked.
             totalAmt = viewModel.LoanModel.Payables[0].Balance;
@@ -52,10 +52,10 @@ namespace GARVIRIO.Views
             viewModel.Amount = totalAmt.ToString();
             next.IsEnabled = true;
             // Compares dates only, so a payable due today still counts as current.
-            string pastDue = viewModel.LoanModel.Payables[0].DueDate.Date >= DateTime.Now.Date ? "Current due" : "Past due";
+            string dueCaption = viewModel.LoanModel.Payables[0].DueDate.Date >= DateTime.Now.Date ? "Current due" : "Past due";
 
             // minAmt is interpolated without a format, so 125.5 shows as "$125.5".
-            paymentPayDay.Text = $"{pastDue} ${minAmt} due on {viewModel.LoanModel.Payables[0].DueDate.ToString("MMMM dd, yyyy")}";
+            paymentPayDay.Text = $"{dueCaption} ${minAmt} due on {viewModel.LoanModel.Payables[0].DueDate.ToString("MMMM dd, yyyy")}";
         }
 
         protected override void OnAppearing()
