@@ -64,10 +64,10 @@ namespace GARVIRIO.Views
         {
             // The copy and the toast run on the main thread, because clipboard access and UI
             // updates both need it there.
-            MainThread.BeginInvokeOnMainThread(async () => await clipboardTask());
+            MainThread.BeginInvokeOnMainThread(async () => await CopyReferralCodeAsync());
         }
 
-        async Task clipboardTask()
+        async Task CopyReferralCodeAsync()
         {
             // This copies whatever text the label shows at this moment, so a value that has not
             // loaded yet is copied as it stands.
@@ -78,10 +78,10 @@ namespace GARVIRIO.Views
 
         void RewardsBtn2_Clicked(System.Object sender, System.EventArgs e)
         {
-            MainThread.BeginInvokeOnMainThread(async () => await clipboard2Task());
+            MainThread.BeginInvokeOnMainThread(async () => await CopyReferralLinkAsync());
         }
 
-        async Task clipboard2Task()
+        async Task CopyReferralLinkAsync()
         {
             // Same as the code copy, but it takes the referral link label.
             await Clipboard.SetTextAsync(lblRefUrl.Text);
