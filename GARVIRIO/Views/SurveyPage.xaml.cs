@@ -10,9 +10,9 @@ namespace GARVIRIO.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SurveyPage : ContentPage
     {
-        SurveyModel MySurvey;
-        List<Question> MyList = new List<Question>();
-        int MyCount;
+        SurveyModel _survey;
+        List<Question> _questions = new List<Question>();
+        int _questionCount;
 
         public SurveyPage()
         {
@@ -26,24 +26,24 @@ namespace GARVIRIO.Views
         protected override async void OnAppearing()
         {
             var SurveyResponse = await App.ServiceManager.GetSurveyModelAsync();
-            MySurvey = SurveyResponse;
+            _survey = SurveyResponse;
             var QuestionList = SurveyResponse.questions;
-            MyList = QuestionList;
+            _questions = QuestionList;
             // The total counts one step beyond the service list for the fixed comment step, so
             // five questions show as "of 6".
-            MyCount = MyList.Count + 1;
-            QuestionOneLabel.Text = String.Format("Question 1 of {0}", MyCount);
-            SurveyOne.Text = MyList[0].question;
-            QuestionTwoLabel.Text = String.Format("Question 2 of {0}", MyCount);
-            QuestionThreeLabel.Text = String.Format("Question 3 of {0}", MyCount);
-            QuestionFourLabel.Text = String.Format("Question 4 of {0}", MyCount);
-            QuestionFiveLabel.Text = String.Format("Question 5 of {0}", MyCount);
-            QuestionSixLabel.Text = String.Format("Question 6 of {0}", MyCount);
+            _questionCount = _questions.Count + 1;
+            QuestionOneLabel.Text = String.Format("Question 1 of {0}", _questionCount);
+            SurveyOne.Text = _questions[0].question;
+            QuestionTwoLabel.Text = String.Format("Question 2 of {0}", _questionCount);
+            QuestionThreeLabel.Text = String.Format("Question 3 of {0}", _questionCount);
+            QuestionFourLabel.Text = String.Format("Question 4 of {0}", _questionCount);
+            QuestionFiveLabel.Text = String.Format("Question 5 of {0}", _questionCount);
+            QuestionSixLabel.Text = String.Format("Question 6 of {0}", _questionCount);
 
-            SurveyTwo.Text = MyList[1].question;
-            SurveyThree.Text = MyList[2].question;
-            SurveyFour.Text = MyList[3].question;
-            SurveyFive.Text = MyList[4].question;
+            SurveyTwo.Text = _questions[1].question;
+            SurveyThree.Text = _questions[2].question;
+            SurveyFour.Text = _questions[3].question;
+            SurveyFive.Text = _questions[4].question;
             // The sixth step is a fixed comment prompt, not a question from the service.
             SurveySix.Text = "Why did you answer that way? ";
         }
@@ -54,16 +54,16 @@ namespace GARVIRIO.Views
             // SelectedIndex is zero-based, so the first option is sent as rating 1. With nothing
             // selected, SelectedIndex is -1 and the rating sent is 0.
             int ResponseOne = SurveyOneRadio.SelectedIndex + 1;
-            SendSurveyQuestionModel Response = new SendSurveyQuestionModel
+            SendSurveyQuestionModel answer = new SendSurveyQuestionModel
             {
-                questionID = MyList[0].questionID,
+                questionID = _questions[0].questionID,
                 rating = ResponseOne,
             };
 
             // The rating is sent before moving on, so each answer is stored as soon as it is
             // given. If the call throws, the async void handler does not reach the step change and
             // the indicator keeps running.
-            await App.ServiceManager.PutSurveyQuestion(Response, MySurvey.customerSurveyID);
+            await App.ServiceManager.PutSurveyQuestion(answer, _survey.customerSurveyID);
 
             StackOne.IsVisible = false;
             StackTwo.IsVisible = true;
@@ -74,13 +74,13 @@ namespace GARVIRIO.Views
         {
             Indicator.IsRunning = true;
             int ResponseTwo = SurveyTwoRadio.SelectedIndex + 1; 
-            SendSurveyQuestionModel Response = new SendSurveyQuestionModel
+            SendSurveyQuestionModel answer = new SendSurveyQuestionModel
             {
-                questionID = MyList[1].questionID,
+                questionID = _questions[1].questionID,
                 rating = ResponseTwo,
             };
 
-            await App.ServiceManager.PutSurveyQuestion(Response, MySurvey.customerSurveyID);
+            await App.ServiceManager.PutSurveyQuestion(answer, _survey.customerSurveyID);
 
             StackOne.IsVisible = false;
             StackTwo.IsVisible = false;
@@ -92,13 +92,13 @@ namespace GARVIRIO.Views
         {
             Indicator.IsRunning = true;
             int ResponseThree = SurveyThreeRadio.SelectedIndex + 1;
-            SendSurveyQuestionModel Response = new SendSurveyQuestionModel
+            SendSurveyQuestionModel answer = new SendSurveyQuestionModel
             {
-                questionID = MyList[2].questionID,
+                questionID = _questions[2].questionID,
                 rating = ResponseThree,
             };
 
-            await App.ServiceManager.PutSurveyQuestion(Response, MySurvey.customerSurveyID);
+            await App.ServiceManager.PutSurveyQuestion(answer, _survey.customerSurveyID);
 
             StackOne.IsVisible = false;
             StackTwo.IsVisible = false;
@@ -111,13 +111,13 @@ namespace GARVIRIO.Views
         {
             Indicator.IsRunning = true;
             int ResponseFour = SurveyFourRadio.SelectedIndex + 1;
-            SendSurveyQuestionModel Response = new SendSurveyQuestionModel
+            SendSurveyQuestionModel answer = new SendSurveyQuestionModel
             {
-                questionID = MyList[3].questionID,
+                questionID = _questions[3].questionID,
                 rating = ResponseFour,
             };
 
-            await App.ServiceManager.PutSurveyQuestion(Response, MySurvey.customerSurveyID);
+            await App.ServiceManager.PutSurveyQuestion(answer, _survey.customerSurveyID);
 
             StackOne.IsVisible = false;
             StackTwo.IsVisible = false;
@@ -133,13 +133,13 @@ namespace GARVIRIO.Views
             // Convert.ToInt32 rounds the slider value to the nearest integer, with halves going to
             // even: 4.5 becomes 4 and 5.5 becomes 6.
             int SurveyOneAnswer = Convert.ToInt32(servaySlider.Value);
-            SendSurveyQuestionModel Response = new SendSurveyQuestionModel
+            SendSurveyQuestionModel answer = new SendSurveyQuestionModel
             {
-                questionID = MyList[4].questionID,
+                questionID = _questions[4].questionID,
                 rating = SurveyOneAnswer,
             };
 
-            await App.ServiceManager.PutSurveyQuestion(Response, MySurvey.customerSurveyID);
+            await App.ServiceManager.PutSurveyQuestion(answer, _survey.customerSurveyID);
 
             StackOne.IsVisible = false;
             StackTwo.IsVisible = false;
@@ -157,12 +157,12 @@ namespace GARVIRIO.Views
             if (!string.IsNullOrEmpty(QuestionSixComments.Text))
             {
                 Indicator.IsRunning = true;
-                SendSurveyCommentsModel Response = new SendSurveyCommentsModel
+                SendSurveyCommentsModel answer = new SendSurveyCommentsModel
                 {
                     comment = QuestionSixComments.Text,
                 };
 
-                await App.ServiceManager.PutSurveyComments(Response, MySurvey.customerSurveyID);
+                await App.ServiceManager.PutSurveyComments(answer, _survey.customerSurveyID);
 
                 StackOne.IsVisible = false;
                 StackTwo.IsVisible = false;
