@@ -20,7 +20,7 @@ namespace GARVIRIO.Views
         /// Sum of the Balance of every ticked payable. Unticking subtracts the same amount, so
         /// ticking and unticking one row returns to the previous total.
         /// </summary>
-        public decimal PriceAllContent = 0.0M;
+        public decimal SelectedTotal = 0.0M;
         private Customer Custinfo;
 
         private BasicLoan payLoan;
@@ -66,8 +66,8 @@ namespace GARVIRIO.Views
 
             if (selection.IsChecked == true)
             {
-                PriceAllContent += Convert.ToDecimal(payable.Balance);
-                // Kept in step with PriceAllContent. These IDs are the statements sent with the
+                SelectedTotal += Convert.ToDecimal(payable.Balance);
+                // Kept in step with SelectedTotal. These IDs are the statements sent with the
                 // payment.
                 statementIDs.Add(payable.StatementID);
                 // Hides the "nothing selected" error once any statement is ticked.
@@ -75,7 +75,7 @@ namespace GARVIRIO.Views
             }
             else
             {
-                PriceAllContent -= Convert.ToDecimal(payable.Balance);
+                SelectedTotal -= Convert.ToDecimal(payable.Balance);
                 statementIDs.Remove(payable.StatementID);
             }
         }
@@ -90,7 +90,7 @@ namespace GARVIRIO.Views
         {
             // Moving on requires a positive total. With nothing ticked, the error label is shown
             // instead.
-            if (PriceAllContent > 0.0M)
+            if (SelectedTotal > 0.0M)
             {
                 lblTitle.Text = "Select Payment Method";
                 PtpPayment.IsVisible = true;
@@ -114,7 +114,7 @@ namespace GARVIRIO.Views
 
             lblMethod.Text = "Ending in " + SelectedCreditCard.Number + ", Exp. " + SelectedCreditCard.Exp;
             lblBalance.Text = payLoan.TotalBalance.ToString("C2");
-            lblPayable.Text = PriceAllContent.ToString("C2");
+            lblPayable.Text = SelectedTotal.ToString("C2");
         }
 
         private void NewCardBtn_Clicked(object sender, EventArgs e)
@@ -261,7 +261,7 @@ namespace GARVIRIO.Views
             // the last four digits.
             lblMethod.Text = "Ending in " + SelectedCreditCard.Number.Substring(SelectedCreditCard.Number.Length - 4) + ", Exp. " + SelectedCreditCard.Exp;
             lblBalance.Text = payLoan.TotalBalance.ToString("C2");
-            lblPayable.Text = PriceAllContent.ToString("C2");
+            lblPayable.Text = SelectedTotal.ToString("C2");
         }
 
         /// <summary>
