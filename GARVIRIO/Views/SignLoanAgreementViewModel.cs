@@ -254,14 +254,14 @@ namespace GARVIRIO.Views
                 try
                 {
                     // The first section that has options is treated as the funding choice.
-                    var nudgeObj = Contracts.Sections.FirstOrDefault(x => x.options.Count > 0);
-                    if (nudgeObj != null && IsExecutedFromNodge == false && IsCardExists == true)
+                    var authorizationSection = Contracts.Sections.FirstOrDefault(x => x.options.Count > 0);
+                    if (authorizationSection != null && IsExecutedFromNodge == false && IsCardExists == true)
                     {
-                        var isNotCheckExistsInOption = nudgeObj.options.FirstOrDefault(x => x.isChecked == false);
+                        var firstUncheckedOption = authorizationSection.options.FirstOrDefault(x => x.isChecked == false);
                         // Indexes options[1] directly, so the nudge section is expected to have at
                         // least two options. The nudge opens while any option is unchecked and the
                         // second one is not.
-                        if (isNotCheckExistsInOption != null && nudgeObj.options[1].isChecked == false)
+                        if (firstUncheckedOption != null && authorizationSection.options[1].isChecked == false)
                         {
                             IsNudgeOpened = true;
                             return;

@@ -285,10 +285,10 @@ namespace GARVIRIO.ViewModels.CustomerPages
                 // The first section that has options is treated as the funding choice. The prompt
                 // opens when any of its options is unticked and the second option is also
                 // unticked. options[1] assumes there are at least two options.
-                Section bonusSection = SectionList.FirstOrDefault(x => x.options.Count > 0);
-                if (bonusSection != null && IsExecutedFromNodge == false && IsCardExists == true)
+                Section authorizationSection = SectionList.FirstOrDefault(x => x.options.Count > 0);
+                if (authorizationSection != null && IsExecutedFromNodge == false && IsCardExists == true)
                 {
-                    if (bonusSection.options.FirstOrDefault(o => o.isChecked == false) != null && bonusSection.options[1].isChecked == false)
+                    if (authorizationSection.options.FirstOrDefault(o => o.isChecked == false) != null && authorizationSection.options[1].isChecked == false)
                     {
                         // Stops here with the prompt open. Answering "YES" closes it, and any
                         // other answer calls this method again with the prompt bypassed.

@@ -188,13 +188,13 @@ namespace GARVIRIO.ViewModels.CustomerPages
                 // Uses the first section that has options. If its second option is unchecked and
                 // the customer has a card, the nudge opens instead of submitting, so options must
                 // hold at least two entries when any of them is unchecked.
-                var sections = SectionList.FirstOrDefault(x => x.options.Count > 0);
+                var authorizationSection = SectionList.FirstOrDefault(x => x.options.Count > 0);
 
-                if (sections != null && !IsExecutedFromNodge && IsCardExists)
+                if (authorizationSection != null && !IsExecutedFromNodge && IsCardExists)
                 {
-                    if (sections.options.FirstOrDefault(x => x.isChecked == false) != null)
+                    if (authorizationSection.options.FirstOrDefault(x => x.isChecked == false) != null)
                     {
-                        if (!sections.options[1].isChecked)
+                        if (!authorizationSection.options[1].isChecked)
                         {
                             IsNudgeOpened = true;
                             IsBusy = false;

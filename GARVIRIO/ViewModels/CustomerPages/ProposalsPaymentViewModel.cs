@@ -127,10 +127,10 @@ namespace GARVIRIO.ViewModels.CustomerPages
                     return;
                 }
 
-                var option = SectionList.FirstOrDefault(x => x.options.Count > 0);
-                if (option != null && !IsExecutedFromNodge && IsCardExists)
+                var authorizationSection = SectionList.FirstOrDefault(x => x.options.Count > 0);
+                if (authorizationSection != null && !IsExecutedFromNodge && IsCardExists)
                 {
-                    if (option.options.FirstOrDefault(x => !x.isChecked) != null && !option.options[1].isChecked)
+                    if (authorizationSection.options.FirstOrDefault(x => !x.isChecked) != null && !authorizationSection.options[1].isChecked)
                     {
                         IsNudgeOpened = true;
                         IsBusy = false;
