@@ -179,10 +179,10 @@ namespace GARVIRIO.ViewModels.CustomerPages
                 // The nudge looks at the first section that has options. It opens when some option
                 // is unchecked and the second option is unchecked too, which needs at least two
                 // options or the index throws into the catch below.
-                var option = SectionList.FirstOrDefault(x => x.options.Count > 0);
-                if (option != null && !IsExecutedFromNodge && IsCardExists)
+                var authorizationSection = SectionList.FirstOrDefault(x => x.options.Count > 0);
+                if (authorizationSection != null && !IsExecutedFromNodge && IsCardExists)
                 {
-                    if (option.options.FirstOrDefault(x => !x.isChecked) != null && !option.options[1].isChecked)
+                    if (authorizationSection.options.FirstOrDefault(x => !x.isChecked) != null && !authorizationSection.options[1].isChecked)
                     {
                         IsNudgeOpened = true;
                         IsBusy = false;
@@ -191,13 +191,13 @@ namespace GARVIRIO.ViewModels.CustomerPages
                 }
 
                 IsNudgeOpened = false;
-                IList<Models.Section> result = new List<Models.Section>();
-                // result points to the same list as ContractsModel.Sections, so marking each
+                IList<Models.Section> signedSections = new List<Models.Section>();
+                // signedSections points to the same list as ContractsModel.Sections, so marking each
                 // section checked changes the contract model itself before it is sent.
-                result = ContractsModel.Sections;
+                signedSections = ContractsModel.Sections;
                 for (int i = 0; i < ContractsModel.Sections.Count; i++)
                 {
-                    result[i].isChecked = true;
+                    signedSections[i].isChecked = true;
                 }
                 // This repeats the test from Initialize, including the null check on changes, so both
                 // places must agree on which endpoint is used.
@@ -208,7 +208,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
                         signature = Cust.FirstName + " " + Cust.LastName,
                         tilaPackage = new TilaPackage()
                         {
-                            sections = result,
+                            sections = signedSections,
 
                         }
                     };
@@ -235,17 +235,17 @@ namespace GARVIRIO.ViewModels.CustomerPages
                     }
                 }
 
-                var model1 = new AddendumPackageModel()
+                var addendumPackage = new AddendumPackageModel()
                 {
                     signature = Cust.FirstName + " " + Cust.LastName,
                     addendumPackage = new AddendumPackage()
                     {
-                        sections = result,
+                        sections = signedSections,
 
                     }
                 };
 
-                var resultAddendum = await App.ServiceManager.PostSignedAddendum(model1);
+                var resultAddendum = await App.ServiceManager.PostSignedAddendum(addendumPackage);
                 if (resultAddendum == "OK")
                 {
                     Utils.IsLoansLoaded = false;
