@@ -156,9 +156,9 @@ namespace GARVIRIO
 
         //Deplogin
         #region login
-        public async Task<List<string>> UsersAsync()
+        public async Task<List<string>> GetUserRolesAsync()
         {
-            return await restService.UsersAsync();
+            return await restService.GetUserRolesAsync();
         }
 
         public async Task<bool> PostIsCustomerAsync(string email)
@@ -195,9 +195,9 @@ namespace GARVIRIO
             return await restService.GetScheduledLoansAsync();
         }
 
-        public async Task<List<BasicLoan>> GetPaydayLoansAsync()
+        public async Task<List<BasicLoan>> GetLoansAsync()
         {
-            return await restService.GetPaydayLoansAsync();
+            return await restService.GetLoansAsync();
         }
         #endregion
 
@@ -296,12 +296,12 @@ namespace GARVIRIO
         }
 
         /// <summary>
-        /// The meaning of c is decided by restService. This layer only forwards it with the
+        /// The meaning of isMailingAddress is decided by restService. This layer only forwards it with the
         /// address.
         /// </summary>
-        public async Task<bool> PutEditAddress(Address address,bool c)
+        public async Task<bool> PutEditAddress(Address address,bool isMailingAddress)
         {
-            return await restService.PutEditAddress(address,c);
+            return await restService.PutEditAddress(address,isMailingAddress);
         }
 
         public async Task<bool> PutEditPhoneNumber(Customer cust)
@@ -433,12 +433,12 @@ namespace GARVIRIO
         }
 
         /// <summary>
-        /// The loan id parameter is named l here. It is forwarded in first position, as the other
+        /// The loan id parameter is named loanId here. It is forwarded in first position, as the other
         /// contract-signing calls do.
         /// </summary>
-        public async Task<string> PostSignedSkipPayment(int l,TilaPackageModel qc)
+        public async Task<string> PostSignedSkipPayment(int loanId,TilaPackageModel qc)
         {
-            return await restService.PostSignedSkipPayment(l,qc);
+            return await restService.PostSignedSkipPayment(loanId,qc);
         }
 
 
@@ -484,8 +484,8 @@ namespace GARVIRIO
         }
 
         //SkipPay
-       public async Task<ContractsModel> NewSkipPaymentAsync(int appId) {
-            return await restService.NewSkipPaymentAsync(appId);
+       public async Task<ContractsModel> GetSkipPaymentContractAsync(int loanId) {
+            return await restService.GetSkipPaymentContractAsync(loanId);
         }
 
 

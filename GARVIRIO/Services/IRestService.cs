@@ -47,12 +47,12 @@ namespace GARVIRIO.Services
         Task<string> GetMFATokenAsync(string email);
         Task<string> GetMFACodeValidateAsync(string code);
         Task<string> MFALoginAsync(string password);
-        Task<List<string>> UsersAsync();
-        Task<bool> PostIsCustomerAsync(string e);
+        Task<List<string>> GetUserRolesAsync();
+        Task<bool> PostIsCustomerAsync(string email);
         Task<Customer> GetCustomerInfoModelAsync();
         Task<LoanOptionsDTO> GetLoanOptions(BasicLoan lm);
         Task<List<ScheduledLoan>> GetScheduledLoansAsync();
-        Task<List<BasicLoan>> GetPaydayLoansAsync();
+        Task<List<BasicLoan>> GetLoansAsync();
         Task<Rollover> GetRolloverModelAsync(int LoanId);
         Task<List<PendingChange>> GetPendingChangesAsync();
         Task<List<Eligibility>> GetCustomerLoansEligibilityAsync();
@@ -69,9 +69,9 @@ namespace GARVIRIO.Services
         Task<NotificationsModel> GetNotificationsModelAsync();
         Task<string> PutNotifications(NotificationsModel nModel);
         /// <summary>
-        /// The bool c changes the request, but its meaning is not given by this contract.
+        /// The bool isMailingAddress changes the request, but its meaning is not given by this contract.
         /// </summary>
-        Task<bool> PutEditAddress(Address address, bool c);
+        Task<bool> PutEditAddress(Address address, bool isMailingAddress);
         Task<bool> PutEditPhoneNumber(Customer c);
         Task<bool> PutEditDrivingLicenceNumber(CustomerDlNumberDTO dlNumber);
         Task<bool> PutEditEmployment(Employment emp);
@@ -109,7 +109,7 @@ namespace GARVIRIO.Services
         Task<string> PostSignedApplicationContract(ContractBody qc);
         Task<string> PostSignedPaydayRolloverContract(RolloverModel qc);
         Task<string> PostSignedAddendum(AddendumPackageModel qc);
-        Task<string> PostSignedSkipPayment(int l, TilaPackageModel qc);
+        Task<string> PostSignedSkipPayment(int loanId, TilaPackageModel qc);
 
         Task<SmsResponse> NewSmsPost(int appID, Sms s);
         Task<MilitaryCheck> GetMilitaryCheckAsync();
@@ -122,7 +122,7 @@ namespace GARVIRIO.Services
 
         Task<List<AddendumModel>> GetAddendumAsync();
         Task<InstallmentModel> GetInstallmentAsync(int LoanID);
-        Task<ContractsModel> NewSkipPaymentAsync(int appId);
+        Task<ContractsModel> GetSkipPaymentContractAsync(int loanId);
         /// <summary>
         /// loanType is a free-form string, so any value the server expects has to be matched
         /// exactly by callers.
@@ -199,7 +199,7 @@ namespace GARVIRIO.Services
         Task<string> PostPromoCode(string code);
         Task<string> PostPromoCheck(string promocode);
 
-        Task<string> PostReferralCode(string r);
+        Task<string> PostReferralCode(string code);
         Task<ReferralCode> GetReferralCodeModelAsync();
 
 

@@ -149,13 +149,13 @@ namespace GARVIRIO.Services
 
         public Task<string> MFALoginAsync(string password) => Text(Post, Constants.URL_V1_Auth + "/login", new { email = mfaEmail, password, token = mfaToken });
 
-        public Task<List<string>> UsersAsync() => Json<List<string>>(Get, Constants.URL_V1_Auth + "/roles");
+        public Task<List<string>> GetUserRolesAsync() => Json<List<string>>(Get, Constants.URL_V1_Auth + "/roles");
 
         public Task<Authentication> GetUserInfoAsync() => Json<Authentication>(Get, Constants.URL_V1_Auth + "/me");
 
         public Task<string> PostChangePassword(ChangePasswordModel p) => Text(Post, Constants.URL_V1_Auth + "/password", p);
 
-        public Task<bool> PostIsCustomerAsync(string e) => Json<bool>(Post, Constants.URL_V1 + "/customers/exists", new { email = e });
+        public Task<bool> PostIsCustomerAsync(string email) => Json<bool>(Post, Constants.URL_V1 + "/customers/exists", new { email = email });
 
         #endregion
 
@@ -165,7 +165,7 @@ namespace GARVIRIO.Services
 
         public Task<List<Eligibility>> GetCustomerLoansEligibilityAsync() => Json<List<Eligibility>>(Get, Constants.URL_V1 + "/customer/eligibilities");
 
-        public Task<bool> PutEditAddress(Address address, bool c) => Done(Put, Constants.URL_V1 + "/customer/address?mailing=" + c.ToString().ToLower(), address);
+        public Task<bool> PutEditAddress(Address address, bool isMailingAddress) => Done(Put, Constants.URL_V1 + "/customer/address?mailing=" + isMailingAddress.ToString().ToLower(), address);
 
         public Task<bool> PutEditPhoneNumber(Customer c) => Done(Put, Constants.URL_V1 + "/customer/phones", c);
 
@@ -199,7 +199,7 @@ namespace GARVIRIO.Services
 
         public Task<List<ScheduledLoan>> GetScheduledLoansAsync() => Json<List<ScheduledLoan>>(Get, Constants.URL_V1 + "/loans/scheduled");
 
-        public Task<List<BasicLoan>> GetPaydayLoansAsync() => Json<List<BasicLoan>>(Get, Constants.URL_V1 + "/loans");
+        public Task<List<BasicLoan>> GetLoansAsync() => Json<List<BasicLoan>>(Get, Constants.URL_V1 + "/loans");
 
         public Task<Rollover> GetRolloverModelAsync(int LoanId) => Json<Rollover>(Get, Constants.URL_V1 + "/loans/" + LoanId + "/rollover");
 
@@ -219,9 +219,9 @@ namespace GARVIRIO.Services
 
         public Task<string> MakeCollectionsPayment(int loanId, string lType, decimal amount, CreditCard card, double payAmt) => Text(Post, Constants.URL_V1 + "/collections/" + lType + "/" + loanId + "/payments", new { amount, card, payAmt });
 
-        public Task<ContractsModel> NewSkipPaymentAsync(int appId) => Json<ContractsModel>(Get, Constants.URL_V1 + "/loans/" + appId + "/skip-payment");
+        public Task<ContractsModel> GetSkipPaymentContractAsync(int loanId) => Json<ContractsModel>(Get, Constants.URL_V1 + "/loans/" + loanId + "/skip-payment");
 
-        public Task<string> PostSignedSkipPayment(int l, TilaPackageModel qc) => Text(Post, Constants.URL_V1 + "/loans/" + l + "/skip-payment", qc);
+        public Task<string> PostSignedSkipPayment(int loanId, TilaPackageModel qc) => Text(Post, Constants.URL_V1 + "/loans/" + loanId + "/skip-payment", qc);
 
         public Task<string> PostSignedPaydayRolloverContract(RolloverModel qc) => Text(Post, Constants.URL_V1 + "/loans/" + qc.originalLoanID + "/rollover", qc);
 
@@ -343,7 +343,7 @@ namespace GARVIRIO.Services
 
         public Task<string> PostPromoCheck(string promocode) => Text(Post, Constants.URL_V1 + "/promo-codes/check", new { code = promocode });
 
-        public Task<string> PostReferralCode(string r) => Text(Post, Constants.URL_V1 + "/referral-codes", new { code = r });
+        public Task<string> PostReferralCode(string code) => Text(Post, Constants.URL_V1 + "/referral-codes", new { code = code });
 
         public Task<ReferralCode> GetReferralCodeModelAsync() => Json<ReferralCode>(Get, Constants.URL_V1 + "/referral-codes");
 

@@ -186,10 +186,10 @@ namespace GARVIRIO.ViewModels
 
                         Utils.AccessToken = result;
                         Utils.TempPassword = Password.Trim();
-                        var data = await App.ServiceManager.UsersAsync();
-                        if (data != null)
+                        var roles = await App.ServiceManager.GetUserRolesAsync();
+                        if (roles != null)
                         {
-                            if (data.Contains("application") == true)//ADDITIONAL STEPS
+                            if (roles.Contains("application") == true)//ADDITIONAL STEPS
                             {
                                 var model = await App.ServiceManager.ApplyGetAsync();
                                 if (model != null)
@@ -280,7 +280,7 @@ namespace GARVIRIO.ViewModels
                                     await Application.Current.MainPage.DisplayAlert("Failed", "Login failed, Internal server error.", "OK");
                                 }
                             }
-                            else if (data.Contains("client") == true|| data.Contains("administrator") == true) //DASHBOARD
+                            else if (roles.Contains("client") == true|| roles.Contains("administrator") == true) //DASHBOARD
                             {
                                     Utils.IsLoansLoaded = false;
                                     Application.Current.MainPage = new NavigationPage(new DashboardTabbedPage());

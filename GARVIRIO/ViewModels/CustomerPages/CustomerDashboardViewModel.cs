@@ -174,7 +174,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
         async Task LoadLoans()
         {
             var scheduled = await App.ServiceManager.GetScheduledLoansAsync() ?? new List<ScheduledLoan>();
-            var loans = await App.ServiceManager.GetPaydayLoansAsync() ?? new List<BasicLoan>();
+            var loans = await App.ServiceManager.GetLoansAsync() ?? new List<BasicLoan>();
             foreach (var loan in loans)
                 SetBalances(loan, scheduled.FirstOrDefault(s => s.LoanID == loan.LoanID));
 

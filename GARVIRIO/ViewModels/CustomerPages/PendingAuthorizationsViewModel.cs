@@ -75,7 +75,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
                     // contract.
                     if (AddendumList[0].loanType == "InterestBearing" && AddendumList[0].changes != null && AddendumList[0].changes.ContainsKey(Models.PendingChangeType.DueDate))
                     {
-                        var result = await App.ServiceManager.NewSkipPaymentAsync(AddendumList[0].loanID);
+                        var result = await App.ServiceManager.GetSkipPaymentContractAsync(AddendumList[0].loanID);
                         ContractsModel = result;
                         SectionList = new ObservableCollection<Models.Section>(result.Sections);
 
