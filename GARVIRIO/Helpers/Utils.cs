@@ -210,7 +210,7 @@ namespace GARVIRIO.Helpers
         /// The installment loan's payables up to the one now due: unpaid ones in due-date order,
         /// ending with the first due today or later. The loan itself is left unchanged.
         /// </summary>
-        public static BasicLoan GetInstallmentLoanDueDate(BasicLoan loan)
+        public static BasicLoan WithPayablesDueSoFar(BasicLoan loan)
         {
             var ordered = (loan.Payables ?? new List<Payable>()).OrderBy(p => p.DueDate).ToList();
             var unpaid = ordered.Where(p => p.Balance > 0).ToList();

@@ -137,9 +137,9 @@ namespace GARVIRIO.Views
             // A loan without payables sends nothing and shows no message.
             if (loan.Payables != null && loan.Payables.Count > 0)
             {
-                        List<Payable> payList = Utils.GetInstallmentLoanDueDate(loan).Payables;
+                        List<Payable> payList = Utils.WithPayablesDueSoFar(loan).Payables;
                         // After Reverse, payList[0] is the last entry of the list returned by
-                        // GetInstallmentLoanDueDate. Its due date goes to the server along with
+                        // WithPayablesDueSoFar. Its due date goes to the server along with
                         // the new date.
                         payList.Reverse();
                 DateTime payablesDueDate = Convert.ToDateTime(payList[0].DueDate);

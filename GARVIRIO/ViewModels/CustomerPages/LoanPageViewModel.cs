@@ -117,7 +117,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
                 // the statement options.
                 if (LoanModel.LoanType == "InterestBearing" || LoanModel.LoanType == "Installment")
                 {
-                    List<GARVIRIO.Models.Payable> payables = GARVIRIO.Helpers.Utils.GetInstallmentLoanDueDate(LoanModel).Payables;
+                    List<GARVIRIO.Models.Payable> payables = GARVIRIO.Helpers.Utils.WithPayablesDueSoFar(LoanModel).Payables;
                     payables.Reverse();
                     paymentUntildate = payables[0].DueDate;
                 }
