@@ -118,9 +118,9 @@ namespace GARVIRIO.ViewModels.CustomerPages
                 {
                     // Five history rows per page, rounded up. For example, 12 rows give 12 / 5 = 2
                     // with remainder 2, so 3 pages; 10 rows give exactly 2 pages.
-                    var trans = RewardsData.History.Count % 5;
+                    var lastPageRemainder = RewardsData.History.Count % 5;
                     var pages = RewardsData.History.Count / 5;
-                    PageCount = pages + (trans == 0 ? 0 : 1);
+                    PageCount = pages + (lastPageRemainder == 0 ? 0 : 1);
                 }
                 TotalRewards = RewardsData.CurrentPoints;
                 // Tiers are cumulative. A balance of 2500 shows the 1K and 2K options, and
@@ -206,43 +206,43 @@ namespace GARVIRIO.ViewModels.CustomerPages
                         IsBusy = false;
                         return;
                     }
-                    var data = Utils.Eligibilities[0];
-                    var LoanType = data.loanProduct.LoanType;
-                    if (data.isEligible)
+                    var eligibility = Utils.Eligibilities[0];
+                    var loanType = eligibility.loanProduct.LoanType;
+                    if (eligibility.isEligible)
                     {
-                        if (!String.IsNullOrEmpty(data.ineligibleReason))
+                        if (!String.IsNullOrEmpty(eligibility.ineligibleReason))
                         {
-                            string message = data.ineligibleReason;
-                            // Text from '<' onward is not shown. Substring stops at charToSplit -
+                            string message = eligibility.ineligibleReason;
+                            // Text from '<' onward is not shown. Substring stops at markupIndex -
                             // 1, which also drops the character just before '<'.
-                            var charToSplit = message.IndexOf('<');
-                            if (charToSplit >= 0)
+                            var markupIndex = message.IndexOf('<');
+                            if (markupIndex >= 0)
                             {
-                                var splittedMessage = message.Substring(0, charToSplit - 1);
+                                var splittedMessage = message.Substring(0, markupIndex - 1);
                                 await App.Current.MainPage.DisplayAlert("Sorry!", splittedMessage, "OK");
                             }
                             else
                             { 
-                                await App.Current.MainPage.DisplayAlert("Sorry!", data.ineligibleReason, "OK");
+                                await App.Current.MainPage.DisplayAlert("Sorry!", eligibility.ineligibleReason, "OK");
                             }
                             IsBusy = false;
                             return;
                         }
                         // The promo code is set before navigating, so ApplyNewLoan can read it
                         // from Utils.
-                        LoadPoints(points);
-                        await App.Current.MainPage.Navigation.PushAsync(new ApplyNewLoan(LoanType));
+                        SetRedeemPromoCode(points);
+                        await App.Current.MainPage.Navigation.PushAsync(new ApplyNewLoan(loanType));
                     }
-                    else if (!data.isEligible)
+                    else if (!eligibility.isEligible)
                     {
 
-                        if (LoanType == LoanType.InterestBearing)
+                        if (loanType == LoanType.InterestBearing)
                         {
-                            string message = String.IsNullOrEmpty(data.ineligibleReason) ? "You are not eligible for new loan" : data.ineligibleReason;
-                            var charToSplit = message.IndexOf('<');
-                            if (charToSplit >= 0)
+                            string message = String.IsNullOrEmpty(eligibility.ineligibleReason) ? "You are not eligible for new loan" : eligibility.ineligibleReason;
+                            var markupIndex = message.IndexOf('<');
+                            if (markupIndex >= 0)
                             {
-                                var splittedMessage = message.Substring(0, charToSplit - 1);
+                                var splittedMessage = message.Substring(0, markupIndex - 1);
                                 await App.Current.MainPage.DisplayAlert("Sorry!", splittedMessage, "OK");
                             } 
                             else
@@ -252,11 +252,11 @@ namespace GARVIRIO.ViewModels.CustomerPages
                         }
                         else
                         {
-                            string message = String.IsNullOrEmpty(data.ineligibleReason) ? "You are not eligible for new loan" : data.ineligibleReason;
-                            var charToSplit = message.IndexOf('<');
-                            if (charToSplit >= 0)
+                            string message = String.IsNullOrEmpty(eligibility.ineligibleReason) ? "You are not eligible for new loan" : eligibility.ineligibleReason;
+                            var markupIndex = message.IndexOf('<');
+                            if (markupIndex >= 0)
                             {
-                                var splittedMessage = message.Substring(0, charToSplit - 1);
+                                var splittedMessage = message.Substring(0, markupIndex - 1);
                                 // A message that ends in "or" offers a Contact Us choice in place
                                 // of a plain alert.
                                 if (splittedMessage.EndsWith("or"))
@@ -294,26 +294,26 @@ namespace GARVIRIO.ViewModels.CustomerPages
                         return;
                     }
 
-                    var data1 = Utils.Eligibilities[0];
-                    var LoanType1 = data1.loanProduct.LoanType;
-                    var data2 = Utils.Eligibilities[1];
+                    var firstEligibility = Utils.Eligibilities[0];
+                    var firstLoanType = firstEligibility.loanProduct.LoanType;
+                    var secondEligibility = Utils.Eligibilities[1];
 
-                    if (String.IsNullOrEmpty(data1.ineligibleReason) || String.IsNullOrEmpty(data2.ineligibleReason) || data1.isEligible || data2.isEligible)
+                    if (String.IsNullOrEmpty(firstEligibility.ineligibleReason) || String.IsNullOrEmpty(secondEligibility.ineligibleReason) || firstEligibility.isEligible || secondEligibility.isEligible)
                     {
-                        if(data1.isEligible || data2.isEligible)
+                        if(firstEligibility.isEligible || secondEligibility.isEligible)
                         {
                             // Either product being eligible is enough, but the loan page always
                             // opens with the first product's LoanType.
-                            LoadPoints(points);
-                            await App.Current.MainPage.Navigation.PushAsync(new ApplyNewLoan(LoanType1));
+                            SetRedeemPromoCode(points);
+                            await App.Current.MainPage.Navigation.PushAsync(new ApplyNewLoan(firstLoanType));
                         }
                         else
                         {
-                            string message = !String.IsNullOrEmpty(data1.ineligibleReason) ? data1.ineligibleReason : !String.IsNullOrEmpty(data2.ineligibleReason) ? data2.ineligibleReason : "You are not eligible for new loan";
-                            var charToSplit = message.IndexOf('<');
-                            if (charToSplit >= 0)
+                            string message = !String.IsNullOrEmpty(firstEligibility.ineligibleReason) ? firstEligibility.ineligibleReason : !String.IsNullOrEmpty(secondEligibility.ineligibleReason) ? secondEligibility.ineligibleReason : "You are not eligible for new loan";
+                            var markupIndex = message.IndexOf('<');
+                            if (markupIndex >= 0)
                             {
-                                var splittedMessage = message.Substring(0, charToSplit - 1);
+                                var splittedMessage = message.Substring(0, markupIndex - 1);
                                 if (splittedMessage.EndsWith("or"))
                                 {
                                     var actionSheetRes = await App.Current.MainPage.DisplayActionSheet("Sorry", "Cancel", null, splittedMessage + " click below", "Contact Us");
@@ -335,11 +335,11 @@ namespace GARVIRIO.ViewModels.CustomerPages
                     }
                     else
                     {
-                        string message = !String.IsNullOrEmpty(data1.ineligibleReason) ? data1.ineligibleReason : data2.ineligibleReason;
-                        var charToSplit = message.IndexOf('<');
-                        if (charToSplit >= 0)
+                        string message = !String.IsNullOrEmpty(firstEligibility.ineligibleReason) ? firstEligibility.ineligibleReason : secondEligibility.ineligibleReason;
+                        var markupIndex = message.IndexOf('<');
+                        if (markupIndex >= 0)
                         {
-                            var splittedMessage = message.Substring(0, charToSplit - 1);
+                            var splittedMessage = message.Substring(0, markupIndex - 1);
                             if (splittedMessage.EndsWith("or"))
                             {
                                 var actionSheetRes = await App.Current.MainPage.DisplayActionSheet("Sorry", "Cancel", null, splittedMessage + " click below", "Contact Us");
@@ -369,7 +369,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
         /// Maps a tier string to its promo code. Any other value clears the code, so nothing from
         /// an earlier redeem is carried over.
         /// </summary>
-        private void LoadPoints(string points)
+        private void SetRedeemPromoCode(string points)
         {
             switch(points)
             {
