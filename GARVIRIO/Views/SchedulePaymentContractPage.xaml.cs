@@ -62,7 +62,7 @@ namespace GARVIRIO.Views
         public async void DocumentView()
         {
             viewModel.IsBusy = true;
-            await viewModel.GeyMilitaryCheck();
+            await viewModel.LoadNewLoanContractAsync();
             if (Utils.CustomerInfo.CreditCards !=null &&   Utils.CustomerInfo.CreditCards.Count > 0)
             {
                 viewModel.IsCardExists = true;

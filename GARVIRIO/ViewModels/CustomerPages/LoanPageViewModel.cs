@@ -110,7 +110,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
         {
             try
             {
-                var c = await App.ServiceManager.GetLoanOptions(this.LoanModel);
+                var loanOptions = await App.ServiceManager.GetLoanOptions(this.LoanModel);
                 DateTime paymentUntildate = this.LoanModel.Payables[0].DueDate;
                 // For instalment-type loans, the helper's payables are reversed so that index 0 is
                 // the last one in the helper's order, and that due date is the one matched against
@@ -124,22 +124,22 @@ namespace GARVIRIO.ViewModels.CustomerPages
 
                 // A due date with no matching option is treated as not extendable, which shows the
                 // cannot-change popup.
-                var des = c.StatementOptions.Find(x => x.OrigDueDate == paymentUntildate)?.CanExtend ?? false;
-                if (des && this.LoanModel.LoanType == "Payday")
+                var canExtend = loanOptions.StatementOptions.Find(x => x.OrigDueDate == paymentUntildate)?.CanExtend ?? false;
+                if (canExtend && this.LoanModel.LoanType == "Payday")
                 {
                     DateTime date = paymentUntildate;
                     int loadid = this.LoanModel.LoanID;
-                    await Application.Current.MainPage.Navigation.PushPopupAsync((Rg.Plugins.Popup.Pages.PopupPage)new GARVIRIO.Views.PaydayPage(date, loadid, c));
+                    await Application.Current.MainPage.Navigation.PushPopupAsync((Rg.Plugins.Popup.Pages.PopupPage)new GARVIRIO.Views.PaydayPage(date, loadid, loanOptions));
                 }
-                else if (des && (LoanModel.LoanType == "InterestBearing" || LoanModel.LoanType == "Installment"))
+                else if (canExtend && (LoanModel.LoanType == "InterestBearing" || LoanModel.LoanType == "Installment"))
                 {
                     DateTime date = paymentUntildate;
                     int loadid = this.LoanModel.LoanID;
-                    await Application.Current.MainPage.Navigation.PushPopupAsync((Rg.Plugins.Popup.Pages.PopupPage)new GARVIRIO.Views.InstallmentPage(date, loadid, this.LoanModel, c));
+                    await Application.Current.MainPage.Navigation.PushPopupAsync((Rg.Plugins.Popup.Pages.PopupPage)new GARVIRIO.Views.InstallmentPage(date, loadid, this.LoanModel, loanOptions));
                 }
                 else
                 {
-                    if (!des)
+                    if (!canExtend)
                     {
                         await Application.Current.MainPage.Navigation.PushPopupAsync((Rg.Plugins.Popup.Pages.PopupPage)new CannotChangeDueDatePage(this.LoanModel));
                     }
@@ -176,7 +176,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
         /// Builds a new-loan contract for the current Amount with a fixed loan config ID of 701.
         /// Returns null and shows an alert on any failure.
         /// </summary>
-        public async Task<ObservableCollection<Section>> GeyMilitaryCheck()
+        public async Task<ObservableCollection<Section>> LoadNewLoanContractAsync()
         {
             try
             {
