@@ -186,10 +186,10 @@ namespace GARVIRIO.ViewModels
             DateTime expDate = DateTime.Now;
             try
             {
-                string myvalue = CardExpiry;
-                myvalue = myvalue.Insert(3, "20");
-                myvalue = myvalue.Insert(2, "/28");
-                expDate = Convert.ToDateTime(myvalue, CultureInfo.InvariantCulture);
+                string expiryText = CardExpiry;
+                expiryText = expiryText.Insert(3, "20");
+                expiryText = expiryText.Insert(2, "/28");
+                expDate = Convert.ToDateTime(expiryText, CultureInfo.InvariantCulture);
 
                 if (expDate < DateTime.Now || expDate >= DateTime.Now.AddYears(10))
                 {
