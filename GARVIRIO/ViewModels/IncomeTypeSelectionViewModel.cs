@@ -464,32 +464,32 @@ namespace GARVIRIO.ViewModels
                                 return false;
                             }
 
-                            int tempDate = Convert.ToInt32(SameDateEveryMonthSelection);
+                            int dayOfMonth = Convert.ToInt32(SameDateEveryMonthSelection);
                             var firstDate = DateTime.Now;
 
                             try
                             {
                                 // A day past the end of this month throws; the catch shows an
                                 // alert and the method returns false.
-                                var tempDateTime = new DateTime(firstDate.Year, firstDate.Month, tempDate);
+                                var paydayThisMonth = new DateTime(firstDate.Year, firstDate.Month, dayOfMonth);
 
                                 // A day already passed starts next month: on the 20th with the
                                 // 10th chosen, the paydays are the 10th of next month and the
                                 // month after.
-                                if (tempDate < DateTime.Now.Day)
+                                if (dayOfMonth < DateTime.Now.Day)
                                 {
-                                    nextPaydate = tempDateTime.AddMonths(1);
-                                    secondPaydate = tempDateTime.AddMonths(2);
+                                    nextPaydate = paydayThisMonth.AddMonths(1);
+                                    secondPaydate = paydayThisMonth.AddMonths(2);
                                 }
                                 else
                                 {
-                                    nextPaydate = tempDateTime;
-                                    secondPaydate = tempDateTime.AddMonths(1);
+                                    nextPaydate = paydayThisMonth;
+                                    secondPaydate = paydayThisMonth.AddMonths(1);
                                 }
                             }
                             catch (Exception ex)
                             {
-                                ShowRelivantError(firstDate, tempDate);
+                                ShowRelivantError(firstDate, dayOfMonth);
                                 IsBusy = false;
                                 return false;
                             }
@@ -510,33 +510,33 @@ namespace GARVIRIO.ViewModels
                             // WhichDaySelectionIndex is cast straight to DayOfWeek, so 0 is Sunday
                             // through 6 is Saturday.
                             DayOfWeek selDay = (DayOfWeek)WhichDaySelectionIndex;
-                            var tempDate = DateTime.Now;
+                            var paydayMonth = DateTime.Now;
 
-                            var tempWeek = Utils.GetWeekNumberOfMonth(DateTime.Now);
+                            var currentWeekOfMonth = Utils.GetWeekNumberOfMonth(DateTime.Now);
 
                             // Compares the current week of the month with the chosen week to
                             // decide whether the nth weekday falls this month or next.
-                            if (tempWeek > MonthWeekSelectionIndex)
+                            if (currentWeekOfMonth > MonthWeekSelectionIndex)
                             {
-                                if (MonthWeekSelection.Contains(tempWeek.ToString()))
+                                if (MonthWeekSelection.Contains(currentWeekOfMonth.ToString()))
                                 {
                                     if ((int)selDay < (int)DateTime.Now.DayOfWeek)
                                     {
-                                        tempDate = DateTime.Now.AddMonths(1);
+                                        paydayMonth = DateTime.Now.AddMonths(1);
                                     }
                                     else
                                     {
-                                        tempDate = DateTime.Now;
+                                        paydayMonth = DateTime.Now;
                                     }
                                 }
                                 else
                                 {
-                                    tempDate = DateTime.Now.AddMonths(1);
+                                    paydayMonth = DateTime.Now.AddMonths(1);
                                 }
                             }
-                            else if (tempWeek < MonthWeekSelectionIndex)
+                            else if (currentWeekOfMonth < MonthWeekSelectionIndex)
                             {
-                                tempDate = DateTime.Now;
+                                paydayMonth = DateTime.Now;
                             }
                             else
                             {
@@ -544,21 +544,21 @@ namespace GARVIRIO.ViewModels
 
                                 if (currentDay <= WhichDaySelectionIndex)
                                 {
-                                    tempDate = DateTime.Now;
+                                    paydayMonth = DateTime.Now;
                                 }
                                 else
                                 {
-                                    tempDate = DateTime.Now.AddMonths(1);
+                                    paydayMonth = DateTime.Now.AddMonths(1);
                                 }
                             }
 
-                            var daysofCurrentMonth = Utils.AllDatesInMonth(tempDate).Where(i => i.DayOfWeek == selDay);
+                            var daysofCurrentMonth = Utils.AllDatesInMonth(paydayMonth).Where(i => i.DayOfWeek == selDay);
                             // This takes the nth matching weekday of the chosen month by
                             // zero-based index. When that month has fewer matches, the list index
                             // throws and the outer catch returns false.
                             nextPaydate = daysofCurrentMonth.ToList()[MonthWeekSelectionIndex];
 
-                            var daysNextMonth = Utils.AllDatesInMonth(tempDate.AddMonths(1)).Where(i => i.DayOfWeek == selDay);
+                            var daysNextMonth = Utils.AllDatesInMonth(paydayMonth.AddMonths(1)).Where(i => i.DayOfWeek == selDay);
                             secondPaydate = daysNextMonth.ToList()[MonthWeekSelectionIndex];
 
                             sameDate = false;
@@ -588,32 +588,32 @@ namespace GARVIRIO.ViewModels
             try
             {
                 var current = DateTime.Now;
-                var currentNow = (int)current.DayOfWeek;
+                var todayDayOfWeek = (int)current.DayOfWeek;
                 var selectedDay = WhichDaySelectionIndex;
-                if (currentNow == selectedDay)
+                if (todayDayOfWeek == selectedDay)
                 {
                     current = payCycle == 3 && Week2PickerSelection == "Next Week" ? DateTime.Now.AddDays(7) : DateTime.Now;
                 }
-                else if (currentNow > selectedDay)
+                else if (todayDayOfWeek > selectedDay)
                 {
                     // When the chosen weekday has passed this week, it moves to next week, or two
                     // weeks ahead for biweekly without "Next Week". On a Friday (5) with Monday
                     // (1) chosen, weekly gives 1 - 5 + 7 = 3 days ahead.
-                    var calculateDaysLeft = selectedDay - currentNow + (payCycle == 3 && Week2PickerSelection != "Next Week" ? 14 : 7);
-                    current = DateTime.Now.AddDays(calculateDaysLeft);
+                    var daysUntilPayday = selectedDay - todayDayOfWeek + (payCycle == 3 && Week2PickerSelection != "Next Week" ? 14 : 7);
+                    current = DateTime.Now.AddDays(daysUntilPayday);
                 }
                 else
                 {
-                    var calculateDaysLeft = selectedDay - currentNow;
+                    var daysUntilPayday = selectedDay - todayDayOfWeek;
 
                     // For a weekday still ahead this week, "Next Week" adds 7 days. This check
                     // does not look at payCycle, so a "Next Week" value left from an earlier
                     // biweekly choice also moves a weekly date.
-                    if (Week2PickerSelection == "Next Week" && calculateDaysLeft < 7)
+                    if (Week2PickerSelection == "Next Week" && daysUntilPayday < 7)
                     {
-                        calculateDaysLeft += 7;
+                        daysUntilPayday += 7;
                     }
-                    current = DateTime.Now.AddDays(calculateDaysLeft);
+                    current = DateTime.Now.AddDays(daysUntilPayday);
                 }
 
                 return current;
