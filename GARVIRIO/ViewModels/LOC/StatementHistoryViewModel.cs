@@ -24,7 +24,7 @@ namespace GARVIRIO.ViewModels.LOC
         /// Holds the full statement list, newest first, so each period filter starts from every
         /// statement rather than from the last filtered result.
         /// </summary>
-        public List<LOCStatement> TempStatementHistory;
+        public List<LOCStatement> AllStatements;
         private string _statementDate;
         private int _statementSelPeriod;
         private bool _isStatementHistoryAvailable;
@@ -62,7 +62,7 @@ namespace GARVIRIO.ViewModels.LOC
                 // Reverses the order the service returned, so the list shows the last-returned
                 // statement first.
                 _sthistory.Reverse();
-                TempStatementHistory = _sthistory;
+                AllStatements = _sthistory;
                 StatementHistory = new ObservableCollection<LOCStatement>(_sthistory);
 
                 IsStatementHistoryAvailable = StatementHistory != null && StatementHistory.Count > 0;
@@ -133,38 +133,38 @@ namespace GARVIRIO.ViewModels.LOC
         /// </summary>
         private void ExecuteStatementPeriodChangedCommand(string selectedOption)
         {
-            if (TempStatementHistory != null && TempStatementHistory.Count > 0)
+            if (AllStatements != null && AllStatements.Count > 0)
             {
                 List<LOCStatement> locHistory = new List<LOCStatement>();
                 switch (selectedOption)
                 {
                     case "Current Month":
-                        locHistory = TempStatementHistory
+                        locHistory = AllStatements
                                         .Where(x => x.OrigDueDate > DateTime.Now.AddDays(-DateTime.Now.Day))
                                         .ToList();
                         break;
                     case "Last Month":
-                        locHistory = TempStatementHistory
+                        locHistory = AllStatements
                                         .Where(x => x.OrigDueDate > DateTime.Now.AddMonths(-1))
                                         .ToList();
                         break;
                     case "Last 3 Months":
-                        locHistory = TempStatementHistory
+                        locHistory = AllStatements
                                         .Where(x => x.OrigDueDate > DateTime.Now.AddMonths(-3))
                                         .ToList();
                         break;
                     case "Last 6 Months":
-                        locHistory = TempStatementHistory
+                        locHistory = AllStatements
                                         .Where(x => x.OrigDueDate > DateTime.Now.AddMonths(-6))
                                         .ToList();
                         break;
                     case "Last 1 Year":
-                        locHistory = TempStatementHistory
+                        locHistory = AllStatements
                                         .Where(x => x.OrigDueDate > DateTime.Now.AddYears(-1))
                                         .ToList();
                         break;
                     default:
-                        locHistory = TempStatementHistory;
+                        locHistory = AllStatements;
                         break;
                 }
                 StatementHistory = new ObservableCollection<LOCStatement>(locHistory);
