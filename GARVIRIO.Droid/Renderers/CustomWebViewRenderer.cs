@@ -34,7 +34,7 @@ namespace GARVIRIO.Droid.Renderers
         /// Static, so it holds the URL most recently loaded by any renderer instance, not a
         /// per-view value.
         /// </summary>
-        public static string Myurl;
+        public static string LastRequestedUrl;
         protected override void OnElementChanged(ElementChangedEventArgs<CustomWebView> e)
         {
             base.OnElementChanged(e);
@@ -56,7 +56,7 @@ namespace GARVIRIO.Droid.Renderers
             {
                 // This replaces the client set above; the final client is then chosen by the
                 // header branches below, except when no key or token is stored.
-                Control.SetWebViewClient(new CustomWebViewClient(CookieWebView));
+                Control.SetWebViewClient(new CustomWebViewClient(WebViewElement));
             }
 
             if (e.NewElement != null)
@@ -79,7 +79,7 @@ namespace GARVIRIO.Droid.Renderers
                     // Only UrlWebViewSource is handled. If the source is any other kind, or
                     // missing, source is null and reading source.Url throws.
                     var source = (Element as Xamarin.Forms.WebView)?.Source as UrlWebViewSource;
-                    Myurl = source?.Url;
+                    LastRequestedUrl = source?.Url;
                     // The headers go only on this first request; later navigations inside the page
                     // are loaded without them.
                     if (source != null)
@@ -98,7 +98,7 @@ namespace GARVIRIO.Droid.Renderers
                     webView.SetWebViewClient(new CustomWebViewClient(requestHeaders));
 
                     var source = (Element as Xamarin.Forms.WebView)?.Source as UrlWebViewSource;
-                    Myurl = source?.Url;
+                    LastRequestedUrl = source?.Url;
                     if (source != null)
                         webView.LoadUrl(url: source.Url, additionalHttpHeaders: requestHeaders);
                 }
@@ -111,7 +111,7 @@ namespace GARVIRIO.Droid.Renderers
                     webView.ScrollbarFadingEnabled = false;
 
                     var source = (Element as Xamarin.Forms.WebView)?.Source as UrlWebViewSource;
-                    Myurl = source?.Url;
+                    LastRequestedUrl = source?.Url;
                     if (source != null)
                         webView.LoadUrl(source.Url);
                 }
@@ -119,7 +119,7 @@ namespace GARVIRIO.Droid.Renderers
             }
         }
 
-        public CustomWebView CookieWebView => Element;
+        public CustomWebView WebViewElement => Element;
 
         private class CustomWebViewClient : WebViewClient
         {
@@ -129,7 +129,7 @@ namespace GARVIRIO.Droid.Renderers
             /// Replaced only by the CustomWebView constructor; the other constructors keep this
             /// new, unattached instance.
             /// </summary>
-            private readonly CustomWebView _cookieWebView = new CustomWebView();
+            private readonly CustomWebView _webView = new CustomWebView();
             public CustomWebViewClient(CustomWebViewRenderer renderer)
             {
                 _renderer = renderer ?? throw new System.ArgumentNullException("renderer");
@@ -139,9 +139,9 @@ namespace GARVIRIO.Droid.Renderers
             {
                 headers = requestHeaders;
             }
-            public CustomWebViewClient(CustomWebView cookieWebView)
+            public CustomWebViewClient(CustomWebView webView)
             {
-                _cookieWebView = cookieWebView;
+                _webView = webView;
             }
             public override void OnPageStarted(Android.Webkit.WebView view, string url, Bitmap favicon)
             {
