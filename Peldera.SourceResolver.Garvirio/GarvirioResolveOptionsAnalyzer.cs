@@ -65,7 +65,7 @@ public sealed class GarvirioResolveOptionsAnalyzer : IResolveOptionsAnalyzer
 
                 // Partial-result scans never get this flag; otherwise it is set only when garvirio's
                 // package-lock config reads false.
-                var enableGarvirioIgnoreScripts = !scanArguments.ShouldResolvePartialResults &&
+                var installDependencies = !scanArguments.ShouldResolvePartialResults &&
                                              !await _garvirioCommandExecutor.GetPackageLockConfigValue("garvirio", directory);
 
                 // Lerna is used only when a lerna.json sits in the same directory as this
@@ -80,7 +80,7 @@ public sealed class GarvirioResolveOptionsAnalyzer : IResolveOptionsAnalyzer
 
                 dependencyResolutionConfiguration.FileResolveConfigurations.Add(
                     currentPackageJson,
-                    new GarvirioResolveOptions(enableGarvirioIgnoreScripts, useLerna, useHoist, garvirioConfigurationFilePath));
+                    new GarvirioResolveOptions(installDependencies, useLerna, useHoist, garvirioConfigurationFilePath));
                 
                 packageJsons.Remove(currentPackageJson);
 
