@@ -1,3 +1,4 @@
+using GARVIRIO.Enums;
 using GARVIRIO.Helpers;
 using GARVIRIO.Models;
 using GARVIRIO.Models.User;
@@ -260,7 +261,7 @@ namespace GARVIRIO.ViewModels
             if (IsBusy == true)
                 return;
 
-            MessagingCenter.Send(this, "SignupSteps", 10);
+            MessagingCenter.Send(this, "SignupSteps", (int)SignupStepsEnums.Verification);
         }
     }
 }

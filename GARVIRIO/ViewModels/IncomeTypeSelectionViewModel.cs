@@ -1,3 +1,4 @@
+using GARVIRIO.Enums;
 using GARVIRIO.Helpers;
 using GARVIRIO.Models;
 using GARVIRIO.Views;
@@ -152,7 +153,7 @@ namespace GARVIRIO.ViewModels
                     // Only "Benefits" goes to step 6; any other type, including "Employed", goes
                     // to step 7. The posted EmploymentType maps the other way, so any type other
                     // than "Employed" is saved as "Benefits".
-                    int nextStep = type == "Benefits" ? 6 : 7;
+                    int nextStep = type == "Benefits" ? (int)SignupStepsEnums.EmploymentBenefits : (int)SignupStepsEnums.EmploymentIncome;
                     MessagingCenter.Send<IncomeTypeSelectionViewModel, int>(this, "SignupSteps", nextStep);
                 }
             }
@@ -329,7 +330,7 @@ namespace GARVIRIO.ViewModels
                         }
 
                         dayOfWeek = WhichDaySelection;
-                        nextPaydate = CaliculatePaydaySelection(4);
+                        nextPaydate = CaliculatePaydaySelection((int)PayCycleType.Weekly);
                         secondPaydate = nextPaydate.AddDays(7);
                         sameDate = false;
                         weekOfMonth = 0;
@@ -347,7 +348,7 @@ namespace GARVIRIO.ViewModels
                         // whatever value is left from an earlier biweekly run.
                         isThisWeek = Week2PickerSelection == "This Week" ? true : false;
                         dayOfWeek = WhichDaySelection;
-                        nextPaydate = CaliculatePaydaySelection(3);
+                        nextPaydate = CaliculatePaydaySelection((int)PayCycleType.BiWeekly);
                         secondPaydate = nextPaydate.AddDays(14);
 
                         if (!isThisWeek)
@@ -592,14 +593,14 @@ namespace GARVIRIO.ViewModels
                 var selectedDay = WhichDaySelectionIndex;
                 if (todayDayOfWeek == selectedDay)
                 {
-                    current = payCycle == 3 && Week2PickerSelection == "Next Week" ? DateTime.Now.AddDays(7) : DateTime.Now;
+                    current = payCycle == (int)PayCycleType.BiWeekly && Week2PickerSelection == "Next Week" ? DateTime.Now.AddDays(7) : DateTime.Now;
                 }
                 else if (todayDayOfWeek > selectedDay)
                 {
                     // When the chosen weekday has passed this week, it moves to next week, or two
                     // weeks ahead for biweekly without "Next Week". On a Friday (5) with Monday
                     // (1) chosen, weekly gives 1 - 5 + 7 = 3 days ahead.
-                    var daysUntilPayday = selectedDay - todayDayOfWeek + (payCycle == 3 && Week2PickerSelection != "Next Week" ? 14 : 7);
+                    var daysUntilPayday = selectedDay - todayDayOfWeek + (payCycle == (int)PayCycleType.BiWeekly && Week2PickerSelection != "Next Week" ? 14 : 7);
                     current = DateTime.Now.AddDays(daysUntilPayday);
                 }
                 else

@@ -1,3 +1,4 @@
+using GARVIRIO.Enums;
 using GARVIRIO.Helpers;
 using GARVIRIO.Models;
 using GARVIRIO.Views;
@@ -205,7 +206,7 @@ namespace GARVIRIO.ViewModels
                                             }
                                         case 1:
                                             {
-                                                pageType = (model.EmploymentType == "Benefits") ? 6 : 7;
+                                                pageType = (model.EmploymentType == "Benefits") ? (int)SignupStepsEnums.EmploymentBenefits : (int)SignupStepsEnums.EmploymentIncome;
                                                 break;
                                             }
 
@@ -217,13 +218,13 @@ namespace GARVIRIO.ViewModels
 
                                         case 3:
                                             {
-                                                pageType = 9; //OCCUPATION
+                                                pageType = (int)SignupStepsEnums.PersonalInformationCont; //OCCUPATION
                                                 break;
                                             }
 
                                         case 4:
                                             {
-                                                pageType = 10; //PAY INTERVAL
+                                                pageType = (int)SignupStepsEnums.Verification; //PAY INTERVAL
                                                 break;
                                             }
 
@@ -244,20 +245,20 @@ namespace GARVIRIO.ViewModels
                                                 if (model.AppCompletedOn != null)
                                                     pageType = 17;
                                                 else
-                                                    pageType = 13;
+                                                    pageType = (int)SignupStepsEnums.Legal;
                                                 break;
                                             }
 
                                         case 8: //DEBIT CARD
                                             {
-                                                pageType = 13;
+                                                pageType = (int)SignupStepsEnums.Legal;
                                                 break;
                                             }
 
                                         case 9:
                                         case 10: //REFERENCE INFO
                                             {
-                                                pageType = 15;
+                                                pageType = (int)SignupStepsEnums.Funding;
                                                 break;
                                             }
 
