@@ -127,21 +127,17 @@ namespace GARVIRIO.ViewModels.CustomerPages
                 var canExtend = loanOptions.StatementOptions.Find(x => x.OrigDueDate == paymentUntildate)?.CanExtend ?? false;
                 if (canExtend && this.LoanModel.LoanType == "Payday")
                 {
-                    DateTime date = paymentUntildate;
-                    int loadid = this.LoanModel.LoanID;
-                    await Application.Current.MainPage.Navigation.PushPopupAsync((Rg.Plugins.Popup.Pages.PopupPage)new GARVIRIO.Views.PaydayPage(date, loadid, loanOptions));
+                    await Application.Current.MainPage.Navigation.PushPopupAsync(new GARVIRIO.Views.PaydayPage(paymentUntildate, this.LoanModel.LoanID, loanOptions));
                 }
                 else if (canExtend && (LoanModel.LoanType == "InterestBearing" || LoanModel.LoanType == "Installment"))
                 {
-                    DateTime date = paymentUntildate;
-                    int loadid = this.LoanModel.LoanID;
-                    await Application.Current.MainPage.Navigation.PushPopupAsync((Rg.Plugins.Popup.Pages.PopupPage)new GARVIRIO.Views.InstallmentPage(date, loadid, this.LoanModel, loanOptions));
+                    await Application.Current.MainPage.Navigation.PushPopupAsync(new GARVIRIO.Views.InstallmentPage(paymentUntildate, this.LoanModel.LoanID, this.LoanModel, loanOptions));
                 }
                 else
                 {
                     if (!canExtend)
                     {
-                        await Application.Current.MainPage.Navigation.PushPopupAsync((Rg.Plugins.Popup.Pages.PopupPage)new CannotChangeDueDatePage(this.LoanModel));
+                        await Application.Current.MainPage.Navigation.PushPopupAsync(new CannotChangeDueDatePage(this.LoanModel));
                     }
                 }
             }
