@@ -371,8 +371,7 @@ namespace GARVIRIO.Views
         void MilitaryRadio_SelectedItemChanged(object sender, EventArgs e)
         {
             // The chosen index is kept. Next_Clicked treats null as unanswered.
-            int Index = (sender as RadioButtonGroupView).SelectedIndex;
-            MilitarySelected = Index;
+            MilitarySelected = (sender as RadioButtonGroupView).SelectedIndex;
         }
 
         async void BackBtn_Clicked(object sender, EventArgs e)
@@ -419,8 +418,7 @@ namespace GARVIRIO.Views
                 // The amount choices are built from the maxAmount of the first eligibility entry.
                 // The first choice is preselected, which also sets viewModel.Amount through
                 // AmountPicker_SelectedIndexChanged.
-                var amount = Utils.GetLoanAmountList((Convert.ToInt32(viewModel.EligList[0].maxAmount)));
-                AmountPicker.ItemsSource = amount;
+                AmountPicker.ItemsSource = Utils.GetLoanAmountList((Convert.ToInt32(viewModel.EligList[0].maxAmount)));
                 AmountPicker.SelectedIndex = 0;
             }
             else if (MilitarySelected == null && (MilitaryStatus.IsVisible == true))
@@ -442,8 +440,7 @@ namespace GARVIRIO.Views
                     stackDebitInfo.IsVisible = true;
                 }
 
-                var amount = Utils.GetLoanAmountList((Convert.ToInt32(viewModel.EligList[0].maxAmount)));
-                AmountPicker.ItemsSource = amount;
+                AmountPicker.ItemsSource = Utils.GetLoanAmountList((Convert.ToInt32(viewModel.EligList[0].maxAmount)));
                 AmountPicker.SelectedIndex = 0;
             }
 

@@ -77,8 +77,7 @@ namespace GARVIRIO.Views
                     viewModel.SignedDocs = false;
                 }
 
-                var parameter = btn.CommandParameter;
-                var item = parameter as Section;
+                var item = btn.CommandParameter as Section;
 
                 if (item != null && item.options != null && item.options.Count > 0)
                 {

@@ -70,8 +70,7 @@ namespace GARVIRIO.Views
 					viewModel.SelectedList.Remove(bool.TrueString);
 					viewModel.SignedDocs = false;
 				}
-				var parameter = radioButton.CommandParameter;
-				var item = parameter as Section;
+				var item = radioButton.CommandParameter as Section;
 				if (item != null && item.options != null && item.options.Count>0)
 				{
 					// Sub-options follow the parent section's checked state.

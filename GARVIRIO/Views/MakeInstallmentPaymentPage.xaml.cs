@@ -49,8 +49,7 @@ namespace GARVIRIO.Views
                 viewModel.LoanModel = value;
                 // For a LineOfCredit the loan amount replaces TotalBalance on the shared model, so
                 // the custom-amount cap, labels and balance check all use it.
-                var balance = viewModel.LoanModel.LoanType == "LineOfCredit" ? viewModel.LoanModel.LoanAmount : viewModel.LoanModel.TotalBalance;
-                viewModel.LoanModel.TotalBalance = balance;
+                viewModel.LoanModel.TotalBalance = viewModel.LoanModel.LoanType == "LineOfCredit" ? viewModel.LoanModel.LoanAmount : viewModel.LoanModel.TotalBalance;
                 Models.Customer customerInfo = Helpers.Utils.CustomerInfo;
 
                 // Distinct runs only when there is more than one card.

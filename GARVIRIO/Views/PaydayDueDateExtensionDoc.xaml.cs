@@ -67,8 +67,7 @@ namespace GARVIRIO.Views
                     selectedList.Remove(true.ToString());
                     viewModel.SignedDocs = false;
                  }
-             var parameter = radioButton.CommandParameter;
-            var section = parameter as Section;
+            var section = radioButton.CommandParameter as Section;
 
                 if (section != null && section.options != null && section.options.Count > 0)
                 {

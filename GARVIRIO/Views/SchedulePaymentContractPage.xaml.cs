@@ -81,14 +81,12 @@ namespace GARVIRIO.Views
 
         private void FirstNameEntry_TextChanged(object sender, TextChangedEventArgs e)
         {
-            var entry = FirstNameEntry.Text;
-            fname = entry;
+            fname = FirstNameEntry.Text;
         }
 
         private void LastNameEntry_TextChanged(object sender, TextChangedEventArgs e)
         {
-            var entry = LastNameEntry.Text;
-            lname = entry;
+            lname = LastNameEntry.Text;
         }
 
         private void RadioButton_Checked(object sender, EventArgs e)
@@ -109,8 +107,7 @@ namespace GARVIRIO.Views
                     SignedDocs = false;
                 }
 
-                var parameter = radioButton.CommandParameter;
-                var section = parameter as Section;
+                var section = radioButton.CommandParameter as Section;
                 if (section != null && section.options != null && section.options.Count > 0)
                 {
                     // Sub-options copy the section's checked state, so ticking a section ticks all

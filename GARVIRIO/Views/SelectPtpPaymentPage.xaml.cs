@@ -210,7 +210,7 @@ namespace GARVIRIO.Views
                         DisplayAlert("Invalid", "Please enter the expiration as MM/YY", "OK");
                         return;
                     }
-                    CreditCard card = new CreditCard
+                    SelectedCreditCard = new CreditCard
                     {
                         Address = new Address
                         {
@@ -230,7 +230,6 @@ namespace GARVIRIO.Views
                         IsDeleted = true
                     };
 
-                    SelectedCreditCard = card;
                     PaymentReview.IsVisible = true;
                     PtpPayment.IsVisible = false;
                     PtpSchedule.IsVisible = false;

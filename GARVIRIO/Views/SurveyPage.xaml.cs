@@ -27,8 +27,7 @@ namespace GARVIRIO.Views
         {
             var SurveyResponse = await App.ServiceManager.GetSurveyModelAsync();
             _survey = SurveyResponse;
-            var QuestionList = SurveyResponse.questions;
-            _questions = QuestionList;
+            _questions = SurveyResponse.questions;
             // The total counts one step beyond the service list for the fixed comment step, so
             // five questions show as "of 6".
             _questionCount = _questions.Count + 1;

@@ -74,8 +74,7 @@ namespace GARVIRIO.ViewModels.CustomerPages
             {
                 IsCardExists = true;
             }
-            var contractResult = await App.ServiceManager.GetPaymentPlanContracts(PaymentPlanList);
-            ContractsModel = contractResult;
+            ContractsModel = await App.ServiceManager.GetPaymentPlanContracts(PaymentPlanList);
             SectionList = new ObservableCollection<Section>(ContractsModel.Sections);
             IsBusy = false;
         }
