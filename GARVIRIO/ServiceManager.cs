@@ -296,8 +296,7 @@ namespace GARVIRIO
         }
 
         /// <summary>
-        /// The meaning of isMailingAddress is decided by restService. This layer only forwards it with the
-        /// address.
+        /// Forwards the address and its mailing flag to restService.
         /// </summary>
         public async Task<bool> PutEditAddress(Address address,bool isMailingAddress)
         {
@@ -433,8 +432,7 @@ namespace GARVIRIO
         }
 
         /// <summary>
-        /// The loan id parameter is named loanId here. It is forwarded in first position, as the other
-        /// contract-signing calls do.
+        /// The loan id is forwarded in first position, as the other contract-signing calls do.
         /// </summary>
         public async Task<string> PostSignedSkipPayment(int loanId,TilaPackageModel qc)
         {

@@ -69,7 +69,7 @@ namespace GARVIRIO.Services
         Task<NotificationsModel> GetNotificationsModelAsync();
         Task<string> PutNotifications(NotificationsModel nModel);
         /// <summary>
-        /// The bool isMailingAddress changes the request, but its meaning is not given by this contract.
+        /// isMailingAddress is sent as the request's mailing flag.
         /// </summary>
         Task<bool> PutEditAddress(Address address, bool isMailingAddress);
         Task<bool> PutEditPhoneNumber(Customer c);
