@@ -36,8 +36,8 @@ namespace GARVIRIO.Views
                 viewModel.EligList = Utils.Eligibilities;
 
                 // Both pay dates are moved earlier when they fall on a weekend or a US public
-                // holiday, so the customer confirms the day funds actually arrive. Each branch
-                // below sets payDayString1 from the first date and secondPay from the second.
+                // holiday, so the customer confirms the day funds actually arrive. The branches
+                // below set payDayString1 from the first date, then secondPay from the second.
                 DateTime payDate1 = customer.Employment.payCycle.nextPayDate;
                 DateTime payDate2 = customer.Employment.payCycle.secondPayDate;
 
@@ -45,7 +45,7 @@ namespace GARVIRIO.Views
                 DayOfWeek payDayofWeek2 = payDate2.DayOfWeek;
 
                 string payDayString1 = string.Empty;
-                DateTime secondPay = DateTime.Now;
+                DateTime secondPay;
 
                 // A Saturday pay date moves to Friday, or to Thursday if that Friday is a holiday.
                 // For example, Sat 7/6 becomes Fri 7/5, or Thu 7/4 if 7/5 were a holiday.
@@ -60,89 +60,11 @@ namespace GARVIRIO.Views
                     {
                         newPayDate = payDate1.Date.AddDays(-2);
                         payDayString1 = string.Format("{0:M/d/yyyy}", newPayDate);
-
-                        //if second pay day is Saturday
-                        if (payDayofWeek2 == DayOfWeek.Saturday)
-                        {
-                            secondPay = payDate2.Subtract(TimeSpan.FromDays(1));
-                        }
-                        //if second pay day is sunday
-                        else if (payDayofWeek2 == DayOfWeek.Sunday)
-                        {
-                            secondPay = payDate2.Subtract(TimeSpan.FromDays(2));
-                        }
-                        //if second pay day is monday
-                        else if (payDayofWeek2 == DayOfWeek.Monday)
-                        {
-                            // For a Monday second pay date, the preceding Friday (three days back)
-                            // is checked. If that Friday is a holiday, the date goes to Thursday,
-                            // four days back. The Monday is always moved to a Friday or Thursday,
-                            // whether or not the Monday itself is a holiday.
-                            bool IsPubHoliday = DateSystem.IsPublicHoliday(payDate2.Subtract(TimeSpan.FromDays(3)), CountryCode.US);
-                            if (IsPubHoliday == true)
-                            {
-                                secondPay = payDate2.Subtract(TimeSpan.FromDays(4));
-                            }
-                            else
-                            {
-                                secondPay = payDate2.Subtract(TimeSpan.FromDays(3));
-                            }
-                        }
-                        else
-                        {
-                            bool IsPubHoliday = DateSystem.IsPublicHoliday(payDate2, CountryCode.US);
-                            if (IsPubHoliday == true)
-                            {
-                                secondPay = payDate2.Subtract(TimeSpan.FromDays(1));
-                            }
-                            else
-                            {
-                                secondPay = payDate2.Subtract(TimeSpan.FromDays(0));
-                            }
-                        }
                     }
                     else
                     {
                         newPayDate = payDate1.Date.AddDays(-1);
                         payDayString1 = string.Format("{0:M/d/yyyy}", newPayDate);
-
-                        //if second pay day is Saturday
-                        if (payDayofWeek2 == DayOfWeek.Saturday)
-                        {
-                            secondPay = payDate2.Subtract(TimeSpan.FromDays(1));
-                        }
-                        //if second pay day is sunday
-                        else if (payDayofWeek2 == DayOfWeek.Sunday)
-                        {
-                            secondPay = payDate2.Subtract(TimeSpan.FromDays(2));
-                        }
-                        //if second pay day is monday
-                        else if (payDayofWeek2 == DayOfWeek.Monday)
-                        {
-                            bool IsPubHoliday = DateSystem.IsPublicHoliday(payDate2.Subtract(TimeSpan.FromDays(3)), CountryCode.US);
-                            if (IsPubHoliday == true)
-                            {
-                                secondPay = payDate2.Subtract(TimeSpan.FromDays(4));
-                            }
-                            else
-                            {
-                                secondPay = payDate2.Subtract(TimeSpan.FromDays(3));
-                            }
-                        }
-                        else
-                        {
-                            // A weekday second pay date that is a holiday moves back one day.
-                            // Otherwise it stays as it is.
-                            bool IsPubHoliday = DateSystem.IsPublicHoliday(payDate2, CountryCode.US);
-                            if (IsPubHoliday == true)
-                            {
-                                secondPay = payDate2.Subtract(TimeSpan.FromDays(1));
-                            }
-                            else
-                            {
-                                secondPay = payDate2.Subtract(TimeSpan.FromDays(0));
-                            }
-                        }
                     }
                 }
                 else if (payDayofWeek1 == DayOfWeek.Sunday)
@@ -151,42 +73,6 @@ namespace GARVIRIO.Views
                     // checked for a holiday.
                     DateTime newPayDate = payDate1.Date.AddDays(-2);
                     payDayString1 = string.Format("{0:M/d/yyyy}", newPayDate);
-
-                    //if second pay day is Saturday
-                    if (payDayofWeek2 == DayOfWeek.Saturday)
-                    {
-                        secondPay = payDate2.Subtract(TimeSpan.FromDays(1));
-                    }
-                    //if second pay day is sunday
-                    else if (payDayofWeek2 == DayOfWeek.Sunday)
-                    {
-                        secondPay = payDate2.Subtract(TimeSpan.FromDays(2));
-                    }
-                    //if second pay day is monday
-                    else if (payDayofWeek2 == DayOfWeek.Monday)
-                    {
-                        bool IsPubHoliday = DateSystem.IsPublicHoliday(payDate2.Subtract(TimeSpan.FromDays(3)), CountryCode.US);
-                        if (IsPubHoliday == true)
-                        {
-                            secondPay = payDate2.Subtract(TimeSpan.FromDays(4));
-                        }
-                        else
-                        {
-                            secondPay = payDate2.Subtract(TimeSpan.FromDays(3));
-                        }
-                    }
-                    else
-                    {
-                        bool IsPubHoliday = DateSystem.IsPublicHoliday(payDate2, CountryCode.US);
-                        if (IsPubHoliday == true)
-                        {
-                            secondPay = payDate2.Subtract(TimeSpan.FromDays(1));
-                        }
-                        else
-                        {
-                            secondPay = payDate2.Subtract(TimeSpan.FromDays(0));
-                        }
-                    }
                 }
                 else
                 {
@@ -196,42 +82,6 @@ namespace GARVIRIO.Views
                     {
                         DateTime newPayDate = payDate1.Date.AddDays(-1);
                         payDayString1 = string.Format("{0:M/d/yyyy}", newPayDate);
-
-                        //if second pay day is Saturday
-                        if (payDayofWeek2 == DayOfWeek.Saturday)
-                        {
-                            secondPay = payDate2.Subtract(TimeSpan.FromDays(1));
-                        }
-                        //if second pay day is sunday
-                        else if (payDayofWeek2 == DayOfWeek.Sunday)
-                        {
-                            secondPay = payDate2.Subtract(TimeSpan.FromDays(2));
-                        }
-                        //if second pay day is monday
-                        else if (payDayofWeek2 == DayOfWeek.Monday)
-                        {
-                            bool IsPubHoliday = DateSystem.IsPublicHoliday(payDate2.Subtract(TimeSpan.FromDays(3)), CountryCode.US);
-                            if (IsPubHoliday == true)
-                            {
-                                secondPay = payDate2.Subtract(TimeSpan.FromDays(4));
-                            }
-                            else
-                            {
-                                secondPay = payDate2.Subtract(TimeSpan.FromDays(3));
-                            }
-                        }
-                        else
-                        {
-                            bool IsPubHoliday = DateSystem.IsPublicHoliday(payDate2, CountryCode.US);
-                            if (IsPubHoliday == true)
-                            {
-                                secondPay = payDate2.Subtract(TimeSpan.FromDays(1));
-                            }
-                            else
-                            {
-                                secondPay = payDate2.Subtract(TimeSpan.FromDays(0));
-                            }
-                        }
                     }
                     else if (DateSystem.IsPublicHoliday(payDate1, CountryCode.US) && payDayofWeek1 == DayOfWeek.Monday)
                     {
@@ -239,75 +89,54 @@ namespace GARVIRIO.Views
                         // example, Mon 9/2 gives Fri 8/30.
                         DateTime newPayDate = payDate1.Date.AddDays(-3);
                         payDayString1 = string.Format("{0:M/d/yyyy}", newPayDate);
-
-                        //if second pay day is Saturday
-                        if (payDayofWeek2 == DayOfWeek.Saturday)
-                        {
-                            secondPay = payDate2.Subtract(TimeSpan.FromDays(1));
-                        }
-                        //if second pay day is sunday
-                        else if (payDayofWeek2 == DayOfWeek.Sunday)
-                        {
-                            secondPay = payDate2.Subtract(TimeSpan.FromDays(2));
-                        }
-                        //if second pay day is monday
-                        else if (payDayofWeek2 == DayOfWeek.Monday)
-                        {
-                            bool IsPubHoliday = DateSystem.IsPublicHoliday(payDate2.Subtract(TimeSpan.FromDays(3)), CountryCode.US);
-                            if (IsPubHoliday == true)
-                            {
-                                secondPay = payDate2.Subtract(TimeSpan.FromDays(4));
-                            }
-                            else
-                            {
-                                secondPay = payDate2.Subtract(TimeSpan.FromDays(3));
-                            }
-                        }
-                        else
-                        {
-                            bool IsPubHoliday = DateSystem.IsPublicHoliday(payDate2, CountryCode.US);
-                            if (IsPubHoliday == true)
-                            {
-                                secondPay = payDate2.Subtract(TimeSpan.FromDays(1));
-                            }
-                            else
-                            {
-                                secondPay = payDate2.Subtract(TimeSpan.FromDays(0));
-                            }
-                        }
                     }
                     else
                     {
                         // An ordinary weekday is shown unchanged.
                         payDayString1 = string.Format("{0:M/d/yyyy}", payDate1);
+                    }
+                }
 
-                        //if second pay day is Saturday
-                        if (payDayofWeek2 == DayOfWeek.Saturday)
-                        {
-                            secondPay = payDate2.Subtract(TimeSpan.FromDays(1));
-                        }
-                        //if second pay day is sunday
-                        else if (payDayofWeek2 == DayOfWeek.Sunday)
-                        {
-                            secondPay = payDate2.Subtract(TimeSpan.FromDays(2));
-                        }
-                        //if second pay day is monday
-                        else if (payDayofWeek2 == DayOfWeek.Monday)
-                        {
-                            bool IsPubHoliday = DateSystem.IsPublicHoliday(payDate2.Subtract(TimeSpan.FromDays(3)), CountryCode.US);
-                            if (IsPubHoliday == true)
-                            {
-                                secondPay = payDate2.Subtract(TimeSpan.FromDays(4));
-                            }
-                            else
-                            {
-                                secondPay = payDate2.Subtract(TimeSpan.FromDays(3));
-                            }
-                        }
-                        else
-                        {
-                            secondPay = payDate2.Subtract(TimeSpan.FromDays(0));
-                        }
+                // The second pay date moves the same way whichever way the first one moved.
+                //if second pay day is Saturday
+                if (payDayofWeek2 == DayOfWeek.Saturday)
+                {
+                    secondPay = payDate2.Subtract(TimeSpan.FromDays(1));
+                }
+                //if second pay day is sunday
+                else if (payDayofWeek2 == DayOfWeek.Sunday)
+                {
+                    secondPay = payDate2.Subtract(TimeSpan.FromDays(2));
+                }
+                //if second pay day is monday
+                else if (payDayofWeek2 == DayOfWeek.Monday)
+                {
+                    // For a Monday second pay date, the preceding Friday (three days back)
+                    // is checked. If that Friday is a holiday, the date goes to Thursday,
+                    // four days back. The Monday is always moved to a Friday or Thursday,
+                    // whether or not the Monday itself is a holiday.
+                    bool IsPubHoliday = DateSystem.IsPublicHoliday(payDate2.Subtract(TimeSpan.FromDays(3)), CountryCode.US);
+                    if (IsPubHoliday == true)
+                    {
+                        secondPay = payDate2.Subtract(TimeSpan.FromDays(4));
+                    }
+                    else
+                    {
+                        secondPay = payDate2.Subtract(TimeSpan.FromDays(3));
+                    }
+                }
+                else
+                {
+                    // A weekday second pay date that is a holiday moves back one day.
+                    // Otherwise it stays as it is.
+                    bool IsPubHoliday = DateSystem.IsPublicHoliday(payDate2, CountryCode.US);
+                    if (IsPubHoliday == true)
+                    {
+                        secondPay = payDate2.Subtract(TimeSpan.FromDays(1));
+                    }
+                    else
+                    {
+                        secondPay = payDate2.Subtract(TimeSpan.FromDays(0));
                     }
                 }
 
