@@ -18,11 +18,6 @@ namespace GARVIRIO.Droid.Renderers
     }
     public class CustomWebViewRenderer : ViewRenderer<CustomWebView, Android.Webkit.WebView>
     {
-        /// <summary>
-        /// Static and overwritten on every element change, so with several web views only the last
-        /// one is tracked.
-        /// </summary>
-        private static CustomWebView _xwebView;
         public CustomWebViewRenderer(Context context) : base(context)
         {
             _localContext = context;
@@ -39,7 +34,6 @@ namespace GARVIRIO.Droid.Renderers
         {
             base.OnElementChanged(e);
 
-            _xwebView = e.NewElement;
             var webView = Control;
 
             if (Control != null)
