@@ -104,6 +104,9 @@ namespace GARVIRIO.Tests
         [Fact]
         public void RedeemingPointsAppliesForANewLoanThatShowsPendingOnTheDashboard()
         {
+            // This device has had its mobile app's points, so the rewards page shown again
+            // after signing earns none while the balance is read.
+            Settings.IsRewardsEnabled = true;
             Rewards("dee@example.com", "Dee#12345");
             Redeem();
             // No card on file: the debit card form first.
