@@ -150,7 +150,7 @@ namespace GARVIRIO.Droid.Renderers
             {
                 base.OnPageFinished(view, url);
 
-                if (view.Parent is CustomWebViewRenderer)
+                if (view.Parent is CustomWebViewRenderer renderer)
                 {
                     // Polls until the page reports a non-zero height: at most 10 waits of 100 ms,
                     // so about one second. If it is still 0 after that, HeightRequest is set to 0.
@@ -162,9 +162,8 @@ namespace GARVIRIO.Droid.Renderers
 
                     // HeightRequest goes to the element currently attached to the renderer that
                     // owns this view.
-                    var owner = (view.Parent as CustomWebViewRenderer)?.Element;
-                    if (owner != null)
-                        owner.HeightRequest = view.ContentHeight;
+                    if (renderer.Element != null)
+                        renderer.Element.HeightRequest = view.ContentHeight;
                 }
 
                 base.OnPageFinished(view, url);
