@@ -176,7 +176,7 @@ namespace Peldera.SourceResolver.Gradle
             var regexModuleAliasExtractor = new Regex(regexModuleAliasExtractorString, RegexOptions.Compiled);
             // The first findProject line that matches the alias gives the project path.
             var match = findProjectLines.Select(line => regexModuleAliasExtractor.Match(line)).FirstOrDefault(m => m.Success);
-            if (match != null && match.Success)
+            if (match != null)
             {
                 module = match.Groups["path"].Value;
             }
