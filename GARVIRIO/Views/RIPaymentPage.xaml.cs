@@ -61,10 +61,10 @@ namespace GARVIRIO.Views
                 if (decimal.TryParse(amount, out var enteredAmount) && enteredAmount >= 20 && enteredAmount <= Convert.ToDecimal(viewModel.RIModel.TotalBalance))
                 {
                     txtSelectedAmount.Text = viewModel.RIModel.TotalBalance.ToString("C2");
-                    txtPayAmount.Text = Convert.ToDecimal(amount).ToString("C2");
+                    txtPayAmount.Text = enteredAmount.ToString("C2");
                     // The amount is stored currency-formatted, e.g. 25 becomes "$25.00" in en-US,
                     // so the review step parses it back with NumberStyles.Currency.
-                    viewModel.Amount = Convert.ToDecimal(amount).ToString("C2");
+                    viewModel.Amount = enteredAmount.ToString("C2");
                     lblPopTitle.Text = "Select Payment Method";
                     RIPaymentStack.IsVisible = false;
                     CreditCardStack.IsVisible = true;
