@@ -73,7 +73,7 @@ namespace GARVIRIO.Views
                 }
                 else
                 {
-                    viewModel.SelectedList.Remove(true.ToString());
+                    viewModel.SelectedList.Remove(bool.TrueString);
                     viewModel.SignedDocs = false;
                 }
 

@@ -64,7 +64,7 @@ namespace GARVIRIO.Views
                  }
                  else
                  {
-                    selectedList.Remove(true.ToString());
+                    selectedList.Remove(bool.TrueString);
                     viewModel.SignedDocs = false;
                  }
             var section = radioButton.CommandParameter as Section;

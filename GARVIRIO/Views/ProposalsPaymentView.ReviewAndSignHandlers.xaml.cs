@@ -136,7 +136,7 @@ namespace GARVIRIO.Views
                 else
                 {
                     // Unchecking any option clears the signed flag.
-                    viewModel.SelectedList.Remove(true.ToString());
+                    viewModel.SelectedList.Remove(bool.TrueString);
                     viewModel.SignedDocs = false;
                 }
 

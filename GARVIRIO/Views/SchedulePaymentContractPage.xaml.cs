@@ -103,7 +103,7 @@ namespace GARVIRIO.Views
                 }
                 else
                 {
-                    selectedList.Remove(true.ToString());
+                    selectedList.Remove(bool.TrueString);
                     SignedDocs = false;
                 }
 
