@@ -236,9 +236,9 @@ namespace GARVIRIO.ViewModels.CustomerPages
                     else if (!eligibility.isEligible)
                     {
 
+                        string message = String.IsNullOrEmpty(eligibility.ineligibleReason) ? "You are not eligible for new loan" : eligibility.ineligibleReason;
                         if (loanType == LoanType.InterestBearing)
                         {
-                            string message = String.IsNullOrEmpty(eligibility.ineligibleReason) ? "You are not eligible for new loan" : eligibility.ineligibleReason;
                             var markupIndex = message.IndexOf('<');
                             if (markupIndex >= 0)
                             {
@@ -252,7 +252,6 @@ namespace GARVIRIO.ViewModels.CustomerPages
                         }
                         else
                         {
-                            string message = String.IsNullOrEmpty(eligibility.ineligibleReason) ? "You are not eligible for new loan" : eligibility.ineligibleReason;
                             var markupIndex = message.IndexOf('<');
                             if (markupIndex >= 0)
                             {
