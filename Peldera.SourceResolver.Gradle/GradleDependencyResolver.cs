@@ -62,7 +62,8 @@ public sealed partial class GradleDependencyResolver : IDependencyResolver
     /// <summary>
     /// Reads the build file, rewrites it through the deprecated-methods preprocessor, then resolves
     /// from its directory. The untouched build file content stays in originalContentOfFiles, so the
-    /// fallback's finally block writes it back along with the module and properties files.
+    /// fallback's finally block writes it back along with the module and properties files, and it
+    /// is written back once more when resolution ends, however it ends.
     /// </summary>
     private async Task<IEnumerable<DependencyResolutionResult>> TryResolveDependencies(IScanMetadataCollectionScope scope, ResolveOptions resolveOptions, string baseDirectory, string relativeFilePath)
     {
@@ -85,9 +86,19 @@ public sealed partial class GradleDependencyResolver : IDependencyResolver
         }
 
         var workingDirectory = Path.GetDirectoryName(buildFilePath);
-        // relativeFilePath was checked non-blank above, so the combined path has a directory part
-        // and GetDirectoryName does not return null here.
-        return await TryResolveDependenciesNewTree(baseDirectory, relativeFilePath, workingDirectory!, gradleResolveOptions, originalContentOfFiles);
+        try
+        {
+            // relativeFilePath was checked non-blank above, so the combined path has a directory
+            // part and GetDirectoryName does not return null here.
+            return await TryResolveDependenciesNewTree(baseDirectory, relativeFilePath, workingDirectory!, gradleResolveOptions, originalContentOfFiles);
+        }
+        finally
+        {
+            if (buildFileContent != null)
+            {
+                await _fileSystem.WriteFileAsync(buildFilePath, buildFileContent);
+            }
+        }
     }
 
     /// <summary>

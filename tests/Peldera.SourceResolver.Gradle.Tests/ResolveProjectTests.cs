@@ -33,10 +33,12 @@ public sealed class ResolvedProjectFixture : IDisposable
 public class ResolveProjectTests : IClassFixture<ResolvedProjectFixture>
 {
     private readonly List<DependencyResolutionResult> _results;
+    private readonly TestProject _project;
 
     public ResolveProjectTests(ResolvedProjectFixture fixture)
     {
         _results = fixture.Results;
+        _project = fixture.Project;
     }
 
     [Fact]
@@ -56,5 +58,7 @@ public class ResolveProjectTests : IClassFixture<ResolvedProjectFixture>
         Assert.False(_results[0].IsPartialResult);
         // The module renamed with findProject(...).name is resolved as "extras".
         Assert.Equal(new[] { "com.example:libt:1.0" }, TestProject.Lines(_results[3].Dependencies));
+        // The build file that Gradle read with doLast is the user's own again.
+        Assert.Contains("task hello << {", _project.Read("build.gradle"));
     }
 }
