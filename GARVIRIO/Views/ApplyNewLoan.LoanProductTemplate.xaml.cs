@@ -31,6 +31,7 @@ namespace GARVIRIO.Views
             var labelStyle = (Style)TemplateResource("LabelStyle");
             var loanTypeStringConverter = (IValueConverter)TemplateResource("LoanTypeStringConverter");
             var textInfoOneConverter = (IValueConverter)TemplateResource("TextInfoOneConverter");
+            var textInfoTwoConverter = (IValueConverter)TemplateResource("TextInfoTwoConverter");
 
             var prodFrame = new Frame
             {
@@ -141,7 +142,7 @@ namespace GARVIRIO.Views
             infoGrid.Children.Add(firstInfo, 1, 0);
 
             var secondInfo = CreateInfoText();
-            secondInfo.SetBinding(Label.TextProperty, new Binding("loanProduct.LoanType", converter: textInfoOneConverter));
+            secondInfo.SetBinding(Label.TextProperty, new Binding("loanProduct.LoanType", converter: textInfoTwoConverter));
             infoGrid.Children.Add(CreateBullet(), 0, 1);
             infoGrid.Children.Add(secondInfo, 1, 1);
 

@@ -111,11 +111,9 @@ namespace GARVIRIO.Views
                 firstInfoLabel.SetBinding(Label.TextProperty,
                     new Binding("LoanType", converter: (IValueConverter)Resources["TextInfoOneConverter"]));
 
-                // This row uses TextInfoOneConverter, the same converter as the first row, so both
-                // rows show the same text.
                 var secondInfoLabel = new Label { Style = (Style)App.Current.Resources["LabelStyle"] };
                 secondInfoLabel.SetBinding(Label.TextProperty,
-                    new Binding("LoanType", converter: (IValueConverter)Resources["TextInfoOneConverter"]));
+                    new Binding("LoanType", converter: (IValueConverter)Resources["TextInfoTwoConverter"]));
 
                 // Each row pairs a bullet in column 0 with its text in column 1, matching the four
                 // auto-height rows defined above.
